@@ -1,0 +1,509 @@
+using System;
+using System.Collections.Generic;
+using Constants.PlayerRelated;
+using UnityEngine;
+
+namespace SaveSystem
+{
+    /// <summary>
+    /// Holds the one cached save and loads it lazily; changing SaveName drops the cache so the next
+    /// ActiveSave read loads or creates under the new name.
+    /// </summary>
+    public static class SavesHandler
+    {
+        private static SaveData _activeSave;
+        /// <summary>
+        /// Load rejects any file whose Version differs from this, so raising it makes every older
+        /// save load as null and be replaced by a fresh one.
+        /// </summary>
+        public const int k_currentVersion = 17;
+        
+        private static FileOperatorBase _fileOperator = null;
+        private static string _saveName = "DevSave";
+        
+        public static string SaveName { 
+            get => _saveName;
+            set
+            {
+                _saveName = value;
+                // Clearing the cache makes the next ActiveSave read use the new name instead of
+                // returning the previous player's data.
+                _activeSave = null;
+            } 
+        }
+
+        /// <summary>
+        /// Never returns null: a missing, unreadable or wrong-version file falls through to
+        /// CreateNewSaveData, which writes a new file over the old name.
+        /// </summary>
+        public static SaveData ActiveSave
+        {
+            get
+            {
+                
+                if (_activeSave == null)
+                {
+                    Debug.Log("SaveSystem::ActiveSave: _activeSave is null. Loading;");
+                    _activeSave = Load(SaveName);
+                }
+
+                if (_activeSave == null)
+                {
+                    _activeSave = CreateNewSaveData(SaveName);
+                    Debug.Log("SavesHandler: Load fail. Creating new.");
+                }
+
+                return _activeSave;
+            }
+        }
+
+        static SavesHandler()
+        {
+            _fileOperator = FileOperatorBase.Instance;
+        }
+
+        /// <summary>
+        /// Builds a fresh save, writes it to disk at once and makes it the active save, so later
+        /// ActiveSave reads do not create it again.
+        /// </summary>
+        public static SaveData CreateNewSaveData(string playerName)
+        {
+            var newSave = new SaveData();
+            newSave.Version = k_currentVersion;
+            newSave.PlayerName = playerName;
+            newSave.PlayerData.PlayerOriginalData = new PlayerInstanceData
+            {
+                Position = Vector2.zero,
+                ShadingType = ShadingSettingsSO.EShadingChoice.Regular
+            };
+            newSave.PlayerData.PlayerCloneData = null;
+            newSave.PlayerData.IsControllingOriginal = true;
+            newSave.PlayerData.InventoryRepresentation = SInventoryRepresentation.GetDefault();
+            newSave.PlayerData.SkillTreeUnlockedSpells = true;
+            newSave.PlayerData.SkillTreeUnlockedBuffs = true;
+            newSave.PlayerData.SkillTreeUnlockedCombatSkills = true;
+            newSave.PlayerData.MaxWeaponTierAvailable = 0;
+            newSave.PlayerData.DiscoveredWeapons = new List<EPlayerWeaponType>();
+            
+            // Three -1 slots; the lists start empty rather than null so later Add and Contains
+            // calls on a new save do not throw.
+            newSave.BraveryData.BraveryBonusesActive = new();
+            newSave.BraveryData.BraveryBonusesAvailableToLearn = new int[] { -1, -1, -1 };
+            newSave.BraveryData.MoonblessedActiveBonuses = new();
+            
+            // A new save starts with these save points already unlocked.
+            newSave.WorldData.UnlockedSavePoints = new List<string> {
+                "savePoint_hub",
+                "savePoint_d02b126f-2d4d-41be-8770-43d983fb2a82",
+                "savePoint_02132c65-ebde-4b19-afad-be9c5caa5cbb" //boneyard
+            };
+            newSave.WorldData.PlayerGraves = new();
+            newSave.WorldData.ReinforcementSavePointDatas = new();
+            
+            newSave.WorldData.MapCustomMarks = new();
+            newSave.WorldData.DiscoveredMapAreas = new();
+            
+            // Written before it becomes active, so the file exists even if nothing else saves this
+            // session.
+            newSave.SaveToDisk(true);
+            _activeSave = newSave;
+            return newSave;
+        }
+
+        public static bool CheckSaveExists(string fileName)
+        {
+            return _fileOperator.CheckFileExists(fileName);
+        }
+
+        /// <summary>
+        /// Returns null when the file is missing, the JSON fails to parse or the version does not
+        /// match; ActiveSave treats every null the same way.
+        /// </summary>
+        public static SaveData Load(string playerName)
+        {
+            if(!_fileOperator.CheckFileExists(playerName))
+            {
+                Debug.Log("Load() - file does not exist");
+                return null;
+            }
+            
+            SaveData dataToReturn = null;
+            string json = null;
+            
+            
+
+            //retrieve data from the file storing it (via _fileOperator)
+            json = _fileOperator.Load(playerName);
+        
+            //convert to SaveData object
+            try
+            {
+                dataToReturn = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(json);
+            }
+            catch
+            {
+                Debug.LogWarning("Exception when deserializing JSON. Returning null;");
+                dataToReturn = null;
+            }
+
+            if(dataToReturn == null)
+            {
+                return null;
+            }
+
+            // No migration is attempted: any version other than the current one is refused.
+            if(dataToReturn.Version != k_currentVersion)
+            {
+                Debug.LogWarning($"SaveSystem::Load() - loaded data incompatible version. Version Current/Expected: {dataToReturn.Version}/{k_currentVersion}");
+                return null;
+            }
+            
+            return dataToReturn;
+        }
+        
+        public static void Save(SaveData data)
+        {
+            string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.Indented);
+            Debug.Log($"SaveSystem - json save: {jsonString}");
+            
+            Debug.Log($"SaveSystem - Save - data.PlayerName: {data.PlayerName}");
+            // The file name is the save's PlayerName, so a save created under SaveName is written
+            // back to that same file.
+            _fileOperator.Save(data.PlayerName, jsonString);
+        }
+
+        public static void Delete(string playerName)
+        {
+            _fileOperator.Delete(playerName);
+        }
+    }
+
+    /// <summary>
+    /// A struct, so callers must reach it through the owning SaveData field; a copy taken into a
+    /// local changes only the copy.
+    /// </summary>
+    [Serializable]
+    public struct WorldData
+    {
+        [Serializable]
+        public enum EMoonStatus
+        {
+            Default,
+            BloodMoon,
+            Defeated
+        }
+        
+        public bool MoonhungerActive;
+        public List<string> UnlockedSavePoints;
+        public List<PlayerGraveData> PlayerGraves;
+        public List<SavePointReinforcementData> ReinforcementSavePointDatas;
+        public int DeathCountOriginal;
+        public int DeathCountClone;
+        public int SpecialGeneratedCount;
+        public int CloneMachineUsedCount;
+        public int DoppelgangerCreationCount;
+        public EMoonStatus MoonStatus;
+        public ETutorialStage TutorialStage;
+        public bool TutorialInventoryFirstTimeOpened;
+        public bool TutorialSavePointFirstTimeOpened;
+        public bool TutorialHealHintFirstTimeShowed;
+        public bool TutorialSpiteMoonThreatShowed;
+
+        public List<MapCustomMark> MapCustomMarks;
+        /// <summary>
+        /// Unlocked map area indices.
+        /// </summary>
+        public List<int> DiscoveredMapAreas;
+        
+        /// <summary>
+        /// Events are not fields Json.NET writes, so listeners must subscribe again after each
+        /// load.
+        /// </summary>
+        public event Action<bool, bool> OnMoonhungerStateChanged; //oldValue, newValue
+        public event Action<PlayerGraveData> OnGraveAdded;
+        public event Action<PlayerGraveData> OnGraveRemoved;
+        
+        /// <summary>
+        /// BloodMoon turns moonhunger on and Defeated turns it off; Default only records the
+        /// status.
+        /// </summary>
+        public void SetMoonStatus(EMoonStatus newStatus)
+        {
+            MoonStatus = newStatus;
+            if (newStatus == EMoonStatus.BloodMoon)
+            {
+                SetMoonhungerActive(true);
+            }
+            else if( newStatus == EMoonStatus.Defeated)
+            {
+                SetMoonhungerActive(false);
+            }
+        }
+        
+        /// <summary>
+        /// The guards below leave moonhunger unchanged before the clone machine has been used or
+        /// the graves tutorial has been shown.
+        /// </summary>
+        public void SetMoonhungerActive(bool active)
+        {
+            //do not care if phase is not unlocked in the first place
+            {
+                //can be true only when testing in editor, eg when save is loaded from pre existing file, when the tutorial is not done;
+                if (CloneMachineUsedCount == 0)
+                {
+                    return;
+                }
+                else if (!SavesHandler.ActiveSave.PlayerData.TutorialGravesShowed)
+                {
+                    return;
+                }
+            }
+
+            //forbidden scenarios
+            {
+                // While the blood moon is up moonhunger cannot be switched off, and once the moon
+                // is Defeated it cannot be switched on.
+                if(!active)
+                {
+                    if (MoonStatus == EMoonStatus.BloodMoon)
+                    {
+                        return;
+                    }
+                }
+                
+                if( active)
+                {
+                    if (MoonStatus == EMoonStatus.Defeated)
+                    {
+                        return;
+                    }
+                }
+
+                if (!active)
+                {
+                    PlayerController player = Singleton<SceneController>.Instance.Player;
+                    if (player != null)
+                    {
+                        // A forced moonhunger modifier keeps it on unless the moon is already
+                        // Defeated.
+                        if (player.PlayerPawn.PlayerModifierController.MoonhungerForced &&
+                            MoonStatus != EMoonStatus.Defeated)
+                        {
+                            
+                            Debug.Log($"Moonhunger amulet equipped: ignoring moonhunger set to FALSE");
+                            return;
+                        }
+                    }
+                }
+            }
+            
+            // The event fires only on a real change, with old and new values.
+            if (MoonhungerActive != active)
+            {
+                var oldValue = MoonhungerActive;
+                MoonhungerActive = active;
+                Debug.Log($"Moonhunger active: {MoonhungerActive}");
+                OnMoonhungerStateChanged?.Invoke(oldValue, MoonhungerActive);
+            }
+        }
+        
+        /// <summary>
+        /// Returns 1 plus the configured bonus when moonhunger applies, else 1; a setting of 0.25
+        /// gives 1.25. Passing a value overrides the stored state.
+        /// </summary>
+        public float GetPlayerInputDamageMultiplier(bool? customMoonhunger = null)
+        {
+            bool moonhunger = customMoonhunger ?? MoonhungerActive;
+            return 1f + (moonhunger ? (AssetDatabaseSO.Instance.CloningSystemSettings.MoonhungerPlayerInputDamageMultiplier) : 0);
+        }
+
+        public float GetPlayerOnHitManaBonusMultiplier(bool? customMoonhunger = null)
+        {
+            bool moonhunger = customMoonhunger ?? MoonhungerActive;
+            return 1f + (moonhunger ? (AssetDatabaseSO.Instance.CloningSystemSettings.MoonhungerPlayerOnHitManaBonusMultiplier) : 0);
+        }
+
+        public float GetEnemyMaxHealthBonus(bool? customMoonhunger = null)
+        {
+            bool moonhunger = customMoonhunger ?? MoonhungerActive;
+            return 1f + (moonhunger ? (AssetDatabaseSO.Instance.CloningSystemSettings.MoonhungerEnemyBonusMaxHealth) : 0);
+        }
+
+        public float GetEnemyBonePowederDropBonus(bool? customMoonhunger = null)
+        {
+            bool moonhunger = customMoonhunger ?? MoonhungerActive;
+            return 1f + (moonhunger ? (AssetDatabaseSO.Instance.CloningSystemSettings.MoonhungerEnemyBonePowderDropBonus) : 0);
+        }
+
+        /// <summary>
+        /// Adds each GUID at most once, so the list stays free of duplicates.
+        /// </summary>
+        public void UnlockSavePoint(string guid)
+        {
+            if (!UnlockedSavePoints.Contains(guid))
+            {
+                UnlockedSavePoints.Add(guid);
+            }
+        }
+        
+        public bool GetIsSavePointUnlocked(string guid)
+        {
+            return UnlockedSavePoints.Contains(guid);
+        }
+
+        /// <summary>
+        /// Updates the existing entry in place, or appends one; SavePointReinforcementData is a
+        /// struct, so it is copied out, edited and written back.
+        /// </summary>
+        public void SetSavePointReinforcement(string guid, EReinforcementType reinforcementType)
+        {
+            for (int i = 0; i < ReinforcementSavePointDatas.Count; i++)
+            {
+                if( ReinforcementSavePointDatas[i].SavePointGUID == guid)
+                {
+                    var saveData = ReinforcementSavePointDatas[i];
+                    saveData.ReinforcementType = reinforcementType;
+                    ReinforcementSavePointDatas[i] = saveData;
+                    return;
+                }
+            }
+
+            ReinforcementSavePointDatas.Add(new SavePointReinforcementData(){
+            SavePointGUID = guid,
+            ReinforcementType = reinforcementType});
+        }
+        
+        /// <summary>
+        /// A save point with no entry reports None.
+        /// </summary>
+        public EReinforcementType GetSavePointReinforcement(string guid)
+        {
+            for (int i = 0; i < ReinforcementSavePointDatas.Count; i++)
+            {
+                if( ReinforcementSavePointDatas[i].SavePointGUID == guid)
+                {
+                    return ReinforcementSavePointDatas[i].ReinforcementType;
+                }
+            }
+
+            return EReinforcementType.None;
+        }
+
+        /// <summary>
+        /// Appends the new grave and, past MaxPlayerGraves, removes the oldest at index 0;
+        /// replacedOldGrave reports that removal. With a limit of 3, the fourth grave drops the
+        /// first.
+        /// </summary>
+        public PlayerGraveData AddGrave(out bool replacedOldGrave, Vector2 position, int bonePowder = 0, int darkAether = 0)
+        {
+            replacedOldGrave = false;
+            PlayerGraveData newGrave = new PlayerGraveData(){Position = position, BonePowder = bonePowder, DarkAether = darkAether};
+            PlayerGraves.Add(newGrave);
+            // Added fires before the removal, so listeners briefly see one grave over the limit.
+            OnGraveAdded?.Invoke(newGrave);
+            
+            //limit amount of created graves, remove first from list which is the oldest
+            if (PlayerGraves.Count > AssetDatabaseSO.Instance.CloningSystemSettings.MaxPlayerGraves)
+            {
+                var graveToRemove = PlayerGraves[0];
+                DeleteGrave(graveToRemove);
+                replacedOldGrave = true;
+            }
+
+            return newGrave;
+        }
+        
+        /// <summary>
+        /// PlayerGraveData is a class, so Remove matches by reference; the removed event fires even
+        /// if the grave was not in the list.
+        /// </summary>
+        public void DeleteGrave(PlayerGraveData grave)
+        {
+            PlayerGraves.Remove(grave);
+            OnGraveRemoved?.Invoke(grave);
+        }
+
+        public MapCustomMark AddMapCustomMark(Vector2 positionWorldSpace)
+        {
+            var newMark = new MapCustomMark(){PositionWorldSpace = positionWorldSpace};
+            MapCustomMarks.Add(newMark);
+            return newMark;
+        }
+
+        /// <summary>
+        /// MapCustomMark is a struct, so Remove drops the first mark with an equal position.
+        /// </summary>
+        public void RemoveMapCustomMark(MapCustomMark markInfo)
+        {
+            MapCustomMarks.Remove(markInfo);
+        }
+
+        public bool GetIsMapAreaDiscovered(int index)
+        {
+            return DiscoveredMapAreas.Contains(index);
+        }
+
+        public void SetMapAreaDiscovered(int index)
+        {
+            if (DiscoveredMapAreas.Contains(index))
+            {
+                Debug.Log($"WorldData::SetMapAreaDiscovered({index}) - this index is already discovered");
+                return;
+            }
+            
+            Debug.Log($"WorldData::SetMapAreaDiscovered({index}) - unlocking map area");
+            DiscoveredMapAreas.Add(index);
+        }
+        
+        [Serializable]
+        public enum EReinforcementType
+        {
+            None, 
+            BonePowder,
+            Ichor,
+            Gland
+        }
+
+        [SerializeField]
+        public enum ETutorialStage
+        {
+            Start,          //Starting Bloody Chasms
+            SpellLearning,  //Acquired Power
+            /// <summary>
+            /// Explicit 3 leaves 2 unused; the members after it follow on from 3, so values stored
+            /// in saves depend on this order.
+            /// </summary>
+            SpellUse = 3,
+            WaitForBravery, //simulating the time during which player encounters first explorer, acquires black golden and leaves the teleport area
+            HubStart,       //just Arrived in the hub area (the room is locked)
+            HubInside,       //Explorer killed and room unlocked
+            HubCloneCreated,
+            /// <summary>
+            /// 999 keeps END above every stage, so comparisons against END still hold when stages
+            /// are added.
+            /// </summary>
+            END = 999      //absolute end
+        }
+        
+        [Serializable]
+        public class PlayerGraveData
+        {
+            public Vector2 Position;
+            public int BonePowder;
+            public int DarkAether;
+        }
+
+        [Serializable]
+        public struct SavePointReinforcementData
+        {
+            public string SavePointGUID;
+            public EReinforcementType ReinforcementType;
+        }
+        
+        [Serializable]
+        public struct MapCustomMark
+        {
+            public Vector2 PositionWorldSpace;
+        }
+    }
+}
