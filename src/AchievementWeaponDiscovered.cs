@@ -1,4 +1,4 @@
-using Constants.PlayerRelated;
+using static Constants.PlayerRelated;
 using SaveSystem;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
-using Constants.Progression;
-using Constants.World;
+using static Constants.Progression;
 using SaveSystem;
 using System;
 using System.Collections;

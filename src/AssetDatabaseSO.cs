@@ -3,7 +3,6 @@ using ClockStone;
 using MoonscarsUI;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering.VirtualTexturing;
 using SaveSystem;
 
 [CreateAssetMenu(fileName = "AssetDatabase", menuName = "Global SO/Global Asset Database")]

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Constants;
+using static Constants;
 
 [CreateAssetMenu(fileName = "AudioUIDictionary", menuName = "Global SO/Audio UI Dictionary")]
 public class AudioUIDictionarySO : ScriptableObject

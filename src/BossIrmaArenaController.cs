@@ -1,5 +1,5 @@
 using System.Collections;
-using Constants;
+using static Constants;
 using MoonscarsUI;
 using SaveSystem;
 using ScriptedEvents;

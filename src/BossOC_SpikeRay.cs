@@ -22,9 +22,9 @@ public class BossOC_SpikeRay : MonoBehaviour
 	/// <summary>
 	/// Returns the hit point, or zero when nothing is hit. In that case the ray destroys itself.
 	/// </summary>
-	public Vector2 Init(Vector2 direction, float maxRaycastRange = 30f, float minRaycastRange = 0f)
+	public Vector2 Init(Vector2 direction, float radiusEndMax = 30f, float radiusEndMin = 0f)
 	{
-		if (Physics2D.Raycast((Vector2)base.transform.position + direction.normalized * minRaycastRange, direction, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, maxRaycastRange - minRaycastRange) == 0)
+		if (Physics2D.Raycast((Vector2)base.transform.position + direction.normalized * radiusEndMin, direction, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, radiusEndMax - radiusEndMin) == 0)
 		{
 			Object.Destroy(base.gameObject);
 			return Vector2.zero;

@@ -2,7 +2,6 @@ using MoonscarsUI;
 using SaveSystem;
 using ScriptedEvents;
 using UnityEngine;
-using UnitSystem;
 
 /// <summary>
 /// Runs the boss sequence: NPC kneels, pre-transform event tree, NPC death spawns stage 1, stage 1

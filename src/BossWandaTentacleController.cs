@@ -1,5 +1,4 @@
 using System.Collections;
-using UnitSystem;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Tools;
 using TMPro;
 using UnityEngine;
 

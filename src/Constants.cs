@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Animancer;
-using UnityEngine.Audio;
 using TMPro;
 
 public static class Constants
@@ -297,6 +295,14 @@ public static class Constants
         public const float UnitSpawnTickIntervalAddRandom = 0.2f;
         
         public const string EvilCloneSpawnerHubGUID = "evilCloneSpawn_Hub";
+    }
+
+    /// <summary>
+    /// Indexes into CutsceneManager's list of cutscene scene names, passed to RunCutscene.
+    /// </summary>
+    public static class ECutscenes
+    {
+        public const int Outro = 1;
     }
 
     public static class Physics

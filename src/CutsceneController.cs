@@ -63,7 +63,7 @@ public class CutsceneController : Singleton<CutsceneController>
         _holdInfo = Singleton<InputButtonHoldController>.Instance.RegisterHold(_skipHoldDuration);
         _holdInfo.PassthroughInputDisabled = true;
 
-        while (_holdInfo.Status == InputButtonHoldController.HoldInfo.EStatus.None ||
+        while (_holdInfo.Status == InputButtonHoldController.HoldInfo.EStatus.Preparing ||
             _holdInfo.Status == InputButtonHoldController.HoldInfo.EStatus.Waiting)
         {
             _skipFillImage.fillAmount = _holdInfo.Progress;

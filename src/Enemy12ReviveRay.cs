@@ -1,4 +1,3 @@
-using UnitSystem;
 using UnityEngine;
 
 /// <summary>

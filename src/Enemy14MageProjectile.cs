@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnitSystem;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Pushes every inspector value to this sprite's material, and does so again each frame.

@@ -23,7 +23,7 @@ public class GamepadVibrationController : Singleton<GamepadVibrationController>
     public void RunVibration(GamepadVibrationSO.VibrationCurve vibration, bool useUnscaledTime)
     {
         // PC platform skips rumble entirely; a missing platform controller does not.
-        if (InputPlatformSpecificController.Instance != null && InputPlatformSpecificController.Instance.CurrentPlatform == MoonscarsUI.Constants.EPlatform.PC)
+        if (InputPlatformSpecificController.Instance != null && InputPlatformSpecificController.Instance.CurrentPlatform == Constants.EPlatform.PC)
         {
             return;
         }

@@ -107,7 +107,7 @@ public class HealthEntity : MonoBehaviour
 
     #endregion
 
-    public void EnableBuddhaMode(Action<HealthEntity> onSaveCallback)
+    public void EnableBuddhaMode(Action<HealthEntity> onSaveCallback = null)
     { 
         _onBuddhaSave = onSaveCallback;
         _isBuddhaModeEnabled = true;
@@ -196,7 +196,7 @@ public class HealthEntity : MonoBehaviour
                     transform);
     }
 
-    public void Die(int deathAnimationIndex) => Die(deathAnimationIndex, null, false, false);
+    public void Die(int deathAnimationIndex = 0) => Die(deathAnimationIndex, null, false, false);
     public void Die(int deathAnimationIndex, DamagingTrigger damageSender=null, bool isPoison=false, bool isEffect=false)
     {
         if (_dead)
@@ -225,7 +225,7 @@ public class HealthEntity : MonoBehaviour
         }       
     }
 
-    public void SetMaxHP(int newMaxHP, bool keepRelativeCurrent)
+    public void SetMaxHP(int newMaxHP, bool keepRelativeCurrent = true)
     {
         // Ratio taken before _maxHP changes; e.g. 30 of 60 moved to a max of 80 gives 40. A
         // current max of 0 gives a NaN or infinite ratio.
@@ -285,12 +285,12 @@ public class HealthEntity : MonoBehaviour
         return IsGilded;
     }
 
-    public void SetGilded(bool status) 
+    public void SetGilded(bool state) 
     {
         // Gilded status lives on the first receiver only; an empty _receivers array throws here.
         DamageReceiver gildedHandlerReceiver = _receivers[0];
         if (gildedHandlerReceiver != null)
-            gildedHandlerReceiver.SetGilded(status);
+            gildedHandlerReceiver.SetGilded(state);
     }
 
     private void OnFirstReceiverGildedStatusChanged(bool newStatus)

@@ -15,11 +15,11 @@ public class LaiosHammerWave : MonoBehaviour
 	private Vector2 _velocity;
 	private float _startPosX;
 
-	public void Init(bool flippedLeft)
+	public void Init(bool left)
 	{
 		_velocity = new Vector2(_speed, 0);
 
-		if (flippedLeft) 
+		if (left) 
 		{ 
 			_velocity.x *= -1;
 			// Mirroring the damager keeps its hit area facing the direction of travel.
@@ -31,7 +31,7 @@ public class LaiosHammerWave : MonoBehaviour
 		Transform awe = Instantiate(_fxPrefab, transform.position, Quaternion.identity);
 		// The effect is mirrored when the wave goes right, so the effect prefab is expected to
 		// face left by default.
-		if (!flippedLeft)
+		if (!left)
 			awe.transform.localScale = new Vector3(-1, 1, 1);
 	}
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using SaveSystem;
-using SaveSystem.Data;
 
 public class LeverSimple : MonoBehaviour
 {

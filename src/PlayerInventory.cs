@@ -1,4 +1,3 @@
-using GalaxyPrototype.Player;
 using MoonscarsUI;
 using System;
 using System.Collections.Generic;
@@ -340,7 +339,7 @@ public static class PlayerInventory
     /// Moves all gold from the other instance into this one, e.g. 120 held by the original becomes
     /// 120 on the clone when toClone is true.
     /// </summary>
-    public static void TransferGold(bool toClone)
+    public static void TransferGold(bool toClone = false)
     {
         int transferGold = GetGoldOwned(!toClone);
         RemoveGoldForInstance(transferGold, !toClone);
@@ -709,7 +708,7 @@ public static class PlayerInventory
     /// requested value minus the actual gain, e.g. value 100 with a gain of only 30 clears 170
     /// debt, capped at the current debt.
     /// </summary>
-    public static void ModifyMana(int value, bool affectDebt)
+    public static void ModifyMana(int value, bool affectDebt = true, bool showAmountAboveHead = false)
     {
         int currentManaOld = _manaCurrent;
         _manaCurrent = Mathf.Clamp(_manaCurrent + value, 0, _manaMaxAvailable - ManaPenalized);
@@ -720,6 +719,12 @@ public static class PlayerInventory
         // Debt can never exceed current mana.
         _manaDebt = Mathf.Clamp(_manaDebt - debtChanged, 0, _manaCurrent);
         OnManaChanged?.Invoke();
+
+        // The requested amount floats over the player, as heal and damage numbers do over units.
+        if (showAmountAboveHead && SceneController.Instance.Player != null)
+        {
+            UnityEngine.Object.Instantiate(AssetDatabaseSO.Instance.DamageTextPrefab).Init(value, Vector2.up, Color.blue, SceneController.Instance.Player.transform);
+        }
     }
     public static void RefillMana()
     {

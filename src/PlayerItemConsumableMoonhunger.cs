@@ -11,7 +11,7 @@ public class PlayerItemConsumableMoonhunger : PlayerItemConsumable
     {
         base.UseConsumable();
         SaveSystem.SavesHandler.ActiveSave.WorldData.SetMoonhungerActive(_setState);
-        ScreenUIController.Instance.SystemMessageController.ShowMessageTemplate(_setState ? SystemMessagesSO.EMessageTemplate.MoonhuingerAdded : SystemMessagesSO.EMessageTemplate.MoonhungerRemoved);
+        ScreenUIController.Instance.SystemMessageController.ShowMessageTemplate(_setState ? SystemMessagesSO.EMessageTemplate.MoonhungerOn : SystemMessagesSO.EMessageTemplate.MoonhungerOff);
     }
 
     /// <summary>

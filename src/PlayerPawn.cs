@@ -1402,7 +1402,7 @@ public class PlayerPawn : UnitPawn {
             if (_rigidbodyMover.isActive == false)
             {
                 Vector2 diff = tilePlayerInteraction.transform.position - transform.position;
-                if (tilePlayerInteraction.InteractionType == TilePlayerInteraction.ETilePlayerInteractionType.Step)
+                if (tilePlayerInteraction.InteractionType == TilePlayerInteraction.ETilePlayerInteractionType.StepUpTile)
                 {
                     // Step-up only happens when the tile is level within 0.05, the player is
                     // running on the ground toward it, and the input matches both the tile's side

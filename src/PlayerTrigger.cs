@@ -1,4 +1,4 @@
-using Constants.PlayerRelated;
+using static Constants.PlayerRelated;
 using System;
 using System.Collections;
 using System.Collections.Generic;

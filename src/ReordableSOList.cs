@@ -36,7 +36,7 @@ public class ReordableSOList : ScriptableObjectNestable
         return _addTypes;
     }
 
-    public void SetAvailableElementTypes(SOListContentType[] addTypes)
+    public void SetAvailableElementTypes(params SOListContentType[] addTypes)
     {
         _addTypes = addTypes;
     }

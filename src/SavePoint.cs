@@ -76,7 +76,7 @@ public class SavePoint : MonoBehaviour
         /// Tutorial
         if(_tutorialSkillTree && Singleton<TutorialController>.Instance.CurrentStage.CompareTo(WorldData.ETutorialStage.FirstSkillTreeSaveGiven) <= 0) {
             Singleton<TutorialController>.Instance.SavePointSpellLearnUsed();
-            Singleton<ScreenUIController>.Instance.ShowCharacterScreenLearnSpells(canEquipAmulets: true);
+            Singleton<ScreenUIController>.Instance.ShowCharacterScreenLearnSpells(isTutorial: true);
         } else if(_tutorialHub && Singleton<TutorialController>.Instance.CurrentStage.CompareTo(WorldData.ETutorialStage.FirstHubSaveSpawned) <= 0) {
             Singleton<TutorialController>.Instance.TriggeredSavePointToHub();
 

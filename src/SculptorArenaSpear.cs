@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using CoreGame;
 
 /// <summary>
 /// A spear that waits through an anticipation delay, then accelerates along its up axis. Each hit

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using CoreGame;
 
 /// <summary>
 /// A spear that keeps pointing at the player and jabs along a curve whenever the player is in range

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using ClockStone;
-using CoreGame;
 
 
 /// <summary>

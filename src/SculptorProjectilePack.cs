@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using CoreGame;
 
 /// <summary>
 /// Spawns a random number of homing projectiles one after another, then destroys itself.

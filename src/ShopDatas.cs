@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Constants;
+using static Constants;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -14,7 +14,7 @@ public class SkillTreeNodeTutorialGlow : MonoBehaviour
     {
         // Destroy takes effect at the end of the frame, so the glow check below still runs on this
         // enable.
-        if (Singleton<TutorialController>.Instance.CurrentStage > TutorialController.EStage.SpellSwap)
+        if (Singleton<TutorialController>.Instance.CurrentStage > SaveSystem.WorldData.ETutorialStage.SpellSwap)
         {
             Destroy(this);
         }
@@ -36,7 +36,7 @@ public class SkillTreeNodeTutorialGlow : MonoBehaviour
     {
         // Only a node that started glowing watches for the stage change; others keep the component
         // but do nothing.
-        if (_glowing && Singleton<TutorialController>.Instance.CurrentStage > TutorialController.EStage.SpellSwap)
+        if (_glowing && Singleton<TutorialController>.Instance.CurrentStage > SaveSystem.WorldData.ETutorialStage.SpellSwap)
         {
             _glowing = false;
             _glow.SetActive(false);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using SaveSystem;
-using Steamworks;
 using Newtonsoft.Json;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using MoonscarsUI;
-using MoonscarsUI.PlayerInventoryUI;
 using SaveSystem;
 using UnityEngine;
 

@@ -8,7 +8,7 @@ static class UISoundPlayer
     /// </summary>
     public static AudioObject PlayUISound(AudioUIDictionarySO.ESoundType type)
     {
-        if (type == AudioUIDictionarySO.ESoundType.NONE)
+        if (type == AudioUIDictionarySO.ESoundType.None)
             return null;
 
         if (SingletonMonoBehaviour<AudioController>.DoesInstanceExist())

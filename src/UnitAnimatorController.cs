@@ -68,9 +68,9 @@ public class UnitAnimatorController : MonoBehaviour
 		}
 	}
 
-	public virtual void SetRunning(bool newState)
+	public virtual void SetRunning(bool isRunning)
 	{
-		_animator.SetBool("isRunning", newState);
+		_animator.SetBool("isRunning", isRunning);
 	}
 
 	public virtual void SetDead(bool newState, int deathAnimationIndex = 0)
@@ -180,7 +180,7 @@ public class UnitAnimatorController : MonoBehaviour
 		});
 	}
 
-	public void SetTrigger(string trigger, bool value)
+	public void SetTrigger(string trigger, bool value = true)
 	{
 		if (value)
 		{

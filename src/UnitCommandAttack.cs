@@ -1,5 +1,5 @@
 using System;
-using Constants;
+using static Constants;
 
 public class UnitCommandAttack : UnitCommandBase
 {

@@ -1,6 +1,6 @@
 using System;
 using BehaviourStateMachine;
-using Constants.Localization;
+using static Constants.Localization;
 using SaveSystem;
 using UnityEngine;
 

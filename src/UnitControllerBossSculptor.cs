@@ -175,7 +175,7 @@ public class UnitControllerBossSculptor : UnitController
     {
         _unitPawnSculptor.SetPaceBreakerFlyTransform(target);
     }
-    public void SetPaceBreakerLandToTransform(Transform target, Action onLanded)
+    public void SetPaceBreakerLandToTransform(Transform target, Action onLanded = null)
     {
         _unitPawnSculptor.SetPaceBreakerLandToTransform(target, onLanded);
     }

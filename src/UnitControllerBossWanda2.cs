@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MoonscarsUI;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class UnitControllerBossWanda2 : UnitController
 {

@@ -13,7 +13,7 @@ public class UnitControllerNPCSculptor : UnitController
 
     public event Action OnEncounterComplete;
 
-    public void StartLevitation(float height, float duration, Action onComplete)
+    public void StartLevitation(float height, float duration, Action onComplete = null)
     {
         _unitPawnSculptor.StartLevitate(height, duration, onComplete);
     }

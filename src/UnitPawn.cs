@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using BehaviourStateMachine;
-using BehaviourStateMachine.EventInput;
+using static BehaviourStateMachine.EventInput;
 
 public class UnitPawn : MonoBehaviour
 {
@@ -171,11 +171,11 @@ public class UnitPawn : MonoBehaviour
         _unitAnimatorController.SetRunning(_targetRunPos != Vector2.zero);
     }
 
-    public virtual bool SetFlipLeft(bool newState, bool ignoreCheck = false)
+    public virtual bool SetFlipLeft(bool newState, bool force = false)
     {
-        // Flipping is refused during jump, attack or stun phases unless ignoreCheck is set. The
+        // Flipping is refused during jump, attack or stun phases unless force is set. The
         // return value reports whether the flip was allowed, not whether facing changed.
-        if (!ignoreCheck && !GetIsFlipAvailable())
+        if (!force && !GetIsFlipAvailable())
         {
             return false;
         }
@@ -343,7 +343,7 @@ public class UnitPawn : MonoBehaviour
         _rigidBody2d.velocity = Vector2.zero;
     }
 
-    public virtual void ApplyShading(ShadingSettingsSO.EShadingChoice type, float duration)
+    public virtual void ApplyShading(ShadingSettingsSO.EShadingChoice type, float duration = 0f)
     {
         _spawnerInjectedShading = type;
         _shaderController.FadeTo(AssetDatabaseSO.Instance.SceneShadingSettings.GetPlayerShaderSettings(type), duration, true);

@@ -64,9 +64,9 @@ public class UnitShaderController : MonoBehaviour
 
     public UnitShaderSettings TargetSettings => _targetSettings;
 
-    public void SetRedness(bool enabled)
+    public void SetRedness(bool value)
     {
-        _renderer.material.SetFloat("_Redness", enabled ? 1f : 0f);
+        _renderer.material.SetFloat("_Redness", value ? 1f : 0f);
     }
 
     public void FadeTo(UnitShaderSettings target, float duration, bool setAsTarget = true)

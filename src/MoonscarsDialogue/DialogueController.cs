@@ -93,8 +93,8 @@ namespace MoonscarsDialogue
 
             playerShoulderTransform = targetUnit.DialoguePositionTransform;
 
-            // Units with UNIT_NONE show no name.
-            string npcName = targetUnit.NpcName == EUnitName.UNIT_NONE ?
+            // Units with ENpcNames.None show no name.
+            string npcName = targetUnit.NpcName == Constants.Localization.ENpcNames.None ?
                              string.Empty : Constants.Localization.NpcNameTerms[targetUnit.NpcName].ToLocalized();
 
 

@@ -110,11 +110,11 @@ namespace MoonscarsDialogue
         {
             if (typeof(T) == typeof(DialogueNode))
             {
-                return CreateNestedInstance<T>(this, "Base Node");
+                return ScriptableObjectNestable.CreateNestedInstance<T>(this, "Base Node");
             }
             else if (typeof(T) == typeof(DialogueNodeLine))
             {
-                return CreateNestedInstance<T>(this, "Dialogue Line");
+                return ScriptableObjectNestable.CreateNestedInstance<T>(this, "Dialogue Line");
             }
 
             Debug.LogError($"Invalid type input for node creation.");
@@ -123,7 +123,7 @@ namespace MoonscarsDialogue
 
         protected override NodeTree.LinkBase CreateLinkInstance()
         {
-            return CreateNestedInstance<DialogueTransition>(this, "Transition");
+            return ScriptableObjectNestable.CreateNestedInstance<DialogueTransition>(this, "Transition");
         }
     }
 

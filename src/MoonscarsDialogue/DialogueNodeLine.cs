@@ -36,7 +36,7 @@ namespace MoonscarsDialogue
             _running = true;
 
             DialogueController.Instance.ShowDialogue(_targetUnitGUID, _targetingPlayer, GetOutputTextLocalized(), OnDialogueViewClosed);
-            if (_gruntSound != DialogueGruntsSO.EGruntType.GRUNT_TYPE_NONE)
+            if (_gruntSound != DialogueGruntsSO.EGruntType.None)
             {
                 string gruntSoundID = AssetDatabaseSO.Instance.DialogueGrunts.GetSoundID(_gruntSound);
 

@@ -45,11 +45,10 @@ namespace MoonscarsSkillTree
                 }
             }
 
-            var connections = GetConnectedLinks(nodeInfo);
+            var connections = GetConnectedLinks(nodeInfo, -1);
             for (int i = 0; i < connections.Count; i++)
             {
-                // Only the link's start ID is read, so this assumes the spell node sits on the
-                // link's end side.
+                // Only incoming links are taken, so the link's start is the neighbouring node.
                 var pairedNodeInfo = GetNodeInfo(connections[i].NodeStartID);
                 var pairedStartNode = pairedNodeInfo.Node as SkillTreeStartNode;
 
@@ -125,12 +124,12 @@ namespace MoonscarsSkillTree
         {
             if (typeof(T) == typeof(SkillTreeNode))
             {
-                var nodeInstance = CreateNestedInstance<T>(this, "Spell Node");
+                var nodeInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, "Spell Node");
                 return nodeInstance;
             }
             else if (typeof(T) == typeof(SkillTreeStartNode))
             {
-                var nodeInstance = CreateNestedInstance<T>(this, "Start Node");
+                var nodeInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, "Start Node");
                 return nodeInstance;
             }
             else

@@ -48,7 +48,10 @@ namespace MoonscarsUI
 
             DarkMirrorUnlocked,
 
-            MoonThreatOn
+            MoonThreatOn,
+
+            BraveryLevelUpUpdate,
+            MoonblessingLevelUpUpdate
         }
 
         [System.Serializable]

@@ -21,6 +21,10 @@ namespace MoonscarsUI
         // static field because we need it to reuse while recrating the object from scenes change
         private static float _pastAlpha = 0;
 
+        // Held while a fade started with loadingLock runs: UI input stays disabled until that fade
+        // ends or a new fade replaces it.
+        private bool _loadingLock;
+
         public static void ResetPastAlpha()
         {
             _pastAlpha = 0f;
@@ -36,11 +40,13 @@ namespace MoonscarsUI
             _image.enabled = alpha > 0;
         }
 
+        public Coroutine FadeIn(float durationIn) => FadeIn(durationIn, Color.black);
+
         /// <summary>
         /// Stops both a running in/out cycle and a single fade first, so only one fade ever writes
         /// alpha; the new fade starts from the current alpha, not from zero.
         /// </summary>
-        public Coroutine FadeIn(float durationIn, Color color, bool additive, Action onFullSolid = null, bool useUnscaledTime = false)
+        public Coroutine FadeIn(float durationIn, Color color, bool additive = false, Action onFullSolid = null, bool useUnscaledTime = false, bool loadingLock = false)
         {
             SetColor(color);
             SetMaterialAdditive(additive);
@@ -58,12 +64,13 @@ namespace MoonscarsUI
                 _coroutineFade = null;
             }
 
+            SetLoadingLock(loadingLock);
             _coroutineFade = StartCoroutine(CFade(1f, durationIn, onFullSolid, useUnscaledTime));
 
             return _coroutineFade;
         }
 
-        public Coroutine FadeOut(float durationOut, Action onFullClear = null, bool useUnscaledTime = false)
+        public Coroutine FadeOut(float durationOut = 1f, Action onFullClear = null, bool useUnscaledTime = false, bool loadingLock = false)
         {
             if (_coroutineCycle != null)
             {
@@ -76,13 +83,14 @@ namespace MoonscarsUI
                 _coroutineFade = null;
             }
 
+            SetLoadingLock(loadingLock);
             _coroutineFade = StartCoroutine(CFade(0f, durationOut, onFullClear, useUnscaledTime));
 
             return _coroutineFade;
         }
 
-        public Coroutine FadeInOut(float durationIn, float fadeOutDelay, float durationOut, Color color, bool additive,
-            Action onFullSolid = null, Action onFullClear = null, bool useUnscaledTime = false)
+        public Coroutine FadeInOut(float durationIn, float fadeOutDelay, float durationOut, Color color, bool additive = false,
+            Action onPeakReached = null, Action onComplete = null, bool useUnscaledTime = false)
         {
             SetColor(color);
             SetMaterialAdditive(additive);
@@ -91,15 +99,29 @@ namespace MoonscarsUI
             if (_coroutineCycle != null)
                 StopCoroutine(_coroutineCycle);
 
-            _coroutineCycle = StartCoroutine(CFullFade(durationIn, fadeOutDelay, durationOut, onFullSolid, onFullClear, useUnscaledTime));
+            _coroutineCycle = StartCoroutine(CFullFade(durationIn, fadeOutDelay, durationOut, onPeakReached, onComplete, useUnscaledTime));
 
             return _coroutineCycle;
         }
 
-        public void FadeOutWhenLoadingStops(float durationOut, Action onFullClear = null, bool useUnscaledTime = false, float checkInterval = 0.25f)
+        public void FadeOutWhenLoadingStops(float durationOut, Action onFullClear = null, bool useUnscaledTime = false, float checkInterval = 0.25f, bool loadingLock = false)
         {
+            // The lock is taken now, so it also covers the wait for loading to stop.
+            if (loadingLock)
+                SetLoadingLock(true);
             // The checkInterval argument is not forwarded; polling always uses half a second.
-            StartCoroutine(CFadeOutWhenLoadingStops(durationOut, onFullClear, useUnscaledTime, 0.5f));
+            StartCoroutine(CFadeOutWhenLoadingStops(durationOut, onFullClear, useUnscaledTime, 0.5f, loadingLock));
+        }
+
+        private void SetLoadingLock(bool value)
+        {
+            if (_loadingLock == value)
+                return;
+            _loadingLock = value;
+            if (value)
+                ScreenUIController.Instance.DisableInputRetain();
+            else
+                ScreenUIController.Instance.DisableInputRelease();
         }
 
         private void SetColor(Color color)
@@ -114,7 +136,7 @@ namespace MoonscarsUI
             _image.material = value ? _materialAdditive : _materialDefault;
         }
 
-        private IEnumerator CFadeOutWhenLoadingStops(float durationOut, Action onFullClear = null, bool useUnscaledTime = false, float checkInterval = 0.5f)
+        private IEnumerator CFadeOutWhenLoadingStops(float durationOut, Action onFullClear = null, bool useUnscaledTime = false, float checkInterval = 0.5f, bool loadingLock = false)
         {
             // Waits at least one interval before the first check, using real time so a paused time
             // scale cannot stall the poll.
@@ -124,7 +146,7 @@ namespace MoonscarsUI
             }
             while (Singleton<SceneStreamerController>.Instance.LoadingInProgress);
 
-            FadeOut(durationOut, onFullClear, useUnscaledTime);
+            FadeOut(durationOut, onFullClear, useUnscaledTime, loadingLock);
         }
 
         private IEnumerator CFullFade(float durationIn, float fadeOutDelay, float durationOut, Action onFullSolid, Action onFullClear, bool useUnscaledTime = false)
@@ -188,6 +210,7 @@ namespace MoonscarsUI
 
             // Cleared before the callback so a callback that starts a new fade is not overwritten.
             _coroutineFade = null;
+            SetLoadingLock(false);
             onComplete?.Invoke();
         }
 

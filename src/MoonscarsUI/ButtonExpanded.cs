@@ -66,7 +66,7 @@ namespace MoonscarsUI
             // while the button stays selected.
             _holdInfo = Singleton<InputButtonHoldController>.Instance.RegisterHold(_holdDuration);
 
-            while (_holdInfo.Status == InputButtonHoldController.HoldInfo.EStatus.Started ||
+            while (_holdInfo.Status == InputButtonHoldController.HoldInfo.EStatus.Preparing ||
                 _holdInfo.Status == InputButtonHoldController.HoldInfo.EStatus.Waiting)
             {
                 SetFillImageProgress(_holdInfo.Progress);

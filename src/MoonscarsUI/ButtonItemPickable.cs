@@ -45,7 +45,7 @@ namespace MoonscarsUI
             get { return _buttonComponent; }
         }
 
-        public virtual void Init(PlayerItemBaseSO item, bool pickable, bool clickable, bool showCount)
+        public virtual void Init(PlayerItemBaseSO item, bool pickable = false, bool clickable = false, bool showCount = false)
         {
             _item = item;
             _itemIconImage.sprite = item != null ? item.Icon : null;

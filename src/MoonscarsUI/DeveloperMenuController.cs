@@ -32,7 +32,7 @@ namespace MoonscarsUI
                 _active = true;
                 Populate();
 
-                _view.Show(instantly: false);
+                _view.Show(instant: false);
                 // Each show takes one controls lock and each hide releases one; the _active flag
                 // keeps the two paired.
                 Singleton<PlayerInputFacade>.Instance.RetainLockControls();
@@ -50,7 +50,7 @@ namespace MoonscarsUI
             if (_active)
             {
                 _active = false;
-                _view.Hide(instantly: false);
+                _view.Hide(instant: false);
                 Depopulate();
                 
                 Singleton<PlayerInputFacade>.Instance.ReleaseLockControls();

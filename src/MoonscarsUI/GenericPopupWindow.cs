@@ -1,4 +1,3 @@
-using Constants.Audio;
 using System;
 using System.Collections;
 using I2.Loc;

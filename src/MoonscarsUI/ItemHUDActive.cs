@@ -1,4 +1,3 @@
-using Constants.Audio;
 using UnityEngine;
 using UnityEngine.UI;
 

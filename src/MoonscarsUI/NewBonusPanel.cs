@@ -1,4 +1,4 @@
-using Constants.Progression;
+using static Constants.Progression;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.InputSystem.UI;
 using UnityEngine.SceneManagement;
 
 namespace MoonscarsUI
@@ -34,7 +33,7 @@ namespace MoonscarsUI
         [SerializeField] private bool _showButtonMainMenu = false;
         [Space]
         [SerializeField] private AudioUIDictionarySO.ESoundType _sliderUpdateSound = default;
-        [SerializeField] private GamepadVibrationSO.VibrationCurve _vibrationCheck = null;
+        [SerializeField] private GamepadVibrationSO.VibrationCurve _vibrationCheck = default;
         [Space]
         [SerializeField] private GenericPopupWindow _controlsPanelPrefab = null;
         [SerializeField] private GenericPopupWindow _creditsPanelPrefab = null;

@@ -236,7 +236,7 @@ namespace MoonscarsUI
 			}
 			// The save data is updated and written to disk before the scene teleport starts.
 			SaveSystem.SavesHandler.ActiveSave.WorldData.UnlockSavePoint(savePointInfo.GUID);
-			SaveSystem.SavesHandler.ActiveSave.SaveToDisk(manualSave: false);
+			SaveSystem.SavesHandler.ActiveSave.SaveToDisk(isNewSave: false);
 			
 			Singleton<SceneController>.Instance.TeleportPlayerToSavePoint(savePointInfo);
 		}

@@ -1,4 +1,3 @@
-using Opsive.UltimateInventorySystem.UI.Interactions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

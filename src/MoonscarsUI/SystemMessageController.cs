@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Constants;
+using static Constants;
 
 namespace MoonscarsUI
 {
@@ -24,7 +24,7 @@ namespace MoonscarsUI
         /// <summary>
         /// Show the message with given already filled in template as a user info.
         /// </summary>
-        public void ShowMessageTemplate(SystemMessagesSO.EMessageTemplate template, Sprite icon, params object[] arguments)
+        public void ShowMessageTemplate(SystemMessagesSO.EMessageTemplate template, Sprite icon = null, params object[] arguments)
         {
             // Arguments go straight to the formatter, so their count and order must match the
             // placeholders of the chosen template.

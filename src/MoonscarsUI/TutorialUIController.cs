@@ -38,7 +38,7 @@ namespace MoonscarsUI
         /// <summary>
         /// Only this step offers a choice; onCancel runs when the player declines the sacrifice.
         /// </summary>
-        public void ShowPopupFirstSacrifice(Action onDone, Action onCancel)
+        public void ShowPopupFirstSacrifice(Action onDone, Action onCancel = null)
         {
             _popupFirstSacrifice.ShowYesNo(null, null, onDone, onCancel);
         }
@@ -53,12 +53,12 @@ namespace MoonscarsUI
             _popupSavePoint.ShowSimple(null, null, onDone);
         }
 
-        public void ShowPopupGraves(Action onDone)
+        public void ShowPopupGraves(Action onDone = null)
         {
             _popupGraves.ShowSimple(null, null, onDone);
         }
 
-        public void ShowPopupMoonhunger(Action onDone)
+        public void ShowPopupMoonhunger(Action onDone = null)
         {
             _popupMoonhunger.ShowSimple(null, null, onDone);
         }

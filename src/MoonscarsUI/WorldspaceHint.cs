@@ -1,7 +1,7 @@
 using UnityEngine;
 using ScriptedEvents;
 using SaveSystem;
-using Constants;
+using static Constants;
 
 namespace MoonscarsUI
 {

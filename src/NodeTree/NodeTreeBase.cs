@@ -184,7 +184,7 @@ namespace NodeTree
         /// Negative direction returns incoming links, positive returns outgoing, zero returns both;
         /// a self-link is listed once.
         /// </summary>
-        public List<LinkBase> GetConnectedLinks(NodeInfo nodeInfo, int direction)
+        public List<LinkBase> GetConnectedLinks(NodeInfo nodeInfo, int direction = 1)
         {
             List<LinkBase> outputList = new List<LinkBase>();
             for (int i = 0; i < _links.Count; ++i)

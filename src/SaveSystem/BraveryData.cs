@@ -1,4 +1,4 @@
-using Constants;
+using static Constants;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -199,7 +199,7 @@ namespace SaveSystem
             }
         }
 
-        public void ResetBravery(bool dueToDeath)
+        public void ResetBravery(bool dueToDeath = true)
         {
             BraveryPoints = 0;
             if (!dueToDeath)

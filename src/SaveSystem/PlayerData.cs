@@ -1,4 +1,4 @@
-using Constants;
+using static Constants;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

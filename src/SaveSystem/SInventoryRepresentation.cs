@@ -1,5 +1,5 @@
 using System;
-using Constants;
+using static Constants;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

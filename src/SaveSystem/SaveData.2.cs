@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Constants.PlayerRelated;
+using static Constants.PlayerRelated;
 using UnityEngine;
 
 namespace SaveSystem
@@ -244,7 +244,7 @@ namespace SaveSystem
         /// The guards below leave moonhunger unchanged before the clone machine has been used or
         /// the graves tutorial has been shown.
         /// </summary>
-        public void SetMoonhungerActive(bool active)
+        public void SetMoonhungerActive(bool value)
         {
             //do not care if phase is not unlocked in the first place
             {
@@ -263,7 +263,7 @@ namespace SaveSystem
             {
                 // While the blood moon is up moonhunger cannot be switched off, and once the moon
                 // is Defeated it cannot be switched on.
-                if(!active)
+                if(!value)
                 {
                     if (MoonStatus == EMoonStatus.BloodMoon)
                     {
@@ -271,7 +271,7 @@ namespace SaveSystem
                     }
                 }
                 
-                if( active)
+                if( value)
                 {
                     if (MoonStatus == EMoonStatus.Defeated)
                     {
@@ -279,7 +279,7 @@ namespace SaveSystem
                     }
                 }
 
-                if (!active)
+                if (!value)
                 {
                     PlayerController player = Singleton<SceneController>.Instance.Player;
                     if (player != null)
@@ -298,10 +298,10 @@ namespace SaveSystem
             }
             
             // The event fires only on a real change, with old and new values.
-            if (MoonhungerActive != active)
+            if (MoonhungerActive != value)
             {
                 var oldValue = MoonhungerActive;
-                MoonhungerActive = active;
+                MoonhungerActive = value;
                 Debug.Log($"Moonhunger active: {MoonhungerActive}");
                 OnMoonhungerStateChanged?.Invoke(oldValue, MoonhungerActive);
             }
@@ -468,16 +468,23 @@ namespace SaveSystem
         public enum ETutorialStage
         {
             Start,          //Starting Bloody Chasms
+            // The members set equal to another one are thresholds that the stage never takes
+            // itself: they name the last stage in which a tutorial object keeps its role.
+            FirstSkillTreeSaveGiven = Start, //the first save point opens the tutorial skill tree
             SpellLearning,  //Acquired Power
+            SpellSwap,      //2: the skill tree glow goes off once the stage moves past it
             /// <summary>
-            /// Explicit 3 leaves 2 unused; the members after it follow on from 3, so values stored
-            /// in saves depend on this order.
+            /// Explicit 3 keeps the values stored in saves: the members after it follow on from 3,
+            /// so they depend on this order.
             /// </summary>
             SpellUse = 3,
             WaitForBravery, //simulating the time during which player encounters first explorer, acquires black golden and leaves the teleport area
+            Echoes = WaitForBravery, //the bravery tutorial trigger is kept up to here
             HubStart,       //just Arrived in the hub area (the room is locked)
+            FirstHubSaveSpawned = HubStart, //the tutorial save point still sends the player to the hub
             HubInside,       //Explorer killed and room unlocked
             HubCloneCreated,
+            CanClone = HubCloneCreated, //the first clone trigger is removed from here on
             /// <summary>
             /// 999 keeps END above every stage, so comparisons against END still hold when stages
             /// are added.

@@ -1,0 +1,42 @@
+// Stand-in for Unity's UnityEngine.ContactFilter2D: which colliders a 2D query or contact list keeps (by layer mask, and whether triggers count).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct ContactFilter2D
+    {
+        public bool useTriggers;
+        public bool useLayerMask;
+        public LayerMask layerMask;
+
+        // A filter that keeps everything, triggers included.
+        public ContactFilter2D NoFilter()
+        {
+            useTriggers = true;
+            useLayerMask = false;
+            layerMask = Physics2D.AllLayers;
+            return this;
+        }
+
+        public void SetLayerMask(LayerMask layerMask)
+        {
+            this.layerMask = layerMask;
+            useLayerMask = true;
+        }
+
+        // Whether a collider passes this filter.
+        internal bool Keeps(Collider2D collider)
+        {
+            if (!useTriggers && collider.isTrigger)
+            {
+                return false;
+            }
+            if (useLayerMask && (layerMask.value & (1 << collider.gameObject.layer)) == 0)
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}
