@@ -38,6 +38,22 @@ namespace Host
         private const string SwitchMap = "PlayerActionsGamepadSwitch";
         private const string PsMap = "PlayerActionsGamepadPS4";
 
+        /// <summary>
+        /// The text fonts that the language data names for each language (its "LOC_FONT" term), as
+        /// resources loaded by that name.
+        /// </summary>
+        public static readonly string[] Fonts = { "Fonts/Latin SDF", "Fonts/Cyrillic SDF", "Fonts/Japanese SDF", "Fonts/Chinese SDF" };
+
+        public static void RegisterFonts()
+        {
+            foreach (string font in Fonts)
+            {
+                TMP_FontAsset asset = ScriptableObject.CreateInstance<TMP_FontAsset>();
+                asset.name = font;
+                Engine.RegisterResource(font, asset);
+            }
+        }
+
         public static AssetDatabaseSO Create()
         {
             AssetDatabaseSO database = ScriptableObject.CreateInstance<AssetDatabaseSO>();

@@ -5,9 +5,9 @@ using UnityEngine.StandIn;
 namespace Host
 {
     /// <summary>
-    /// The scenes that the code loads, in build order, and the "AssetDatabase" resource. Each
-    /// builder creates what the scene file holds for the code: the objects, their components and
-    /// the serialized references between them.
+    /// The scenes that the code loads, in build order, the "AssetDatabase" resource and the fonts
+    /// that the language data names. Each builder creates what the scene file holds for the code:
+    /// the objects, their components and the serialized references between them.
     /// </summary>
     public static class GameScenes
     {
@@ -19,6 +19,7 @@ namespace Host
         public static void RegisterAll()
         {
             Engine.RegisterResource("AssetDatabase", GameAssets.Create());
+            GameAssets.RegisterFonts();
             Engine.RegisterScene(TitleScreen, BuildTitleScreen);
             Engine.RegisterScene(MainMenu, new MainMenuScene().Build);
             Engine.RegisterScene(RootScene, BuildRootScene);

@@ -34,6 +34,8 @@ namespace Host
             Engine.Reset();
             Engine.FrameDelta = 1f / FramesPerSecond;
             GameScenes.RegisterAll();
+            // The player's log line for each scene that loads.
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("Loaded scene " + scene.name);
             SceneManager.LoadScene(0);
             reader.Start();
 

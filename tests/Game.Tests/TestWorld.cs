@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MoonscarsUI;
+using MoonscarsUI.MainMenu;
 using UnityEngine.StandIn;
 
 namespace Game.Tests
@@ -46,6 +48,18 @@ namespace Game.Tests
             }
             // Plain-class singletons that cache what they read from disk.
             typeof(OptionsController).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // Statics that a running program carries from scene to scene; a new start begins without them.
+            SaveSystem.SavesHandler.SaveName = "DevSave";
+            SetStatic(typeof(InputPlatformSpecificController), "_currentPlatform", Constants.DefaultPlatform);
+            SetStatic(typeof(GenericPopupWindow), "_activeCount", 0);
+            SetStatic(typeof(MainMenuController), "_showCreditsOnAwake", false);
+            SetStatic(typeof(PlayerInputNewUniversal), "_instance", null);
+            SetStatic(typeof(PlayerInputNewUniversal), "_playerActionsAsset", null);
+        }
+
+        private static void SetStatic(Type type, string field, object value)
+        {
+            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
         }
 
         public void Dispose()

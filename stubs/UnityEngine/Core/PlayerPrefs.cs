@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.PlayerPrefs: key/value settings kept in a file in the save folder.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -11,7 +10,7 @@ namespace UnityEngine
     {
         private const string FileName = "playerprefs.json";
 
-        // Values as "i:", "f:" or "s:" followed by the text of the value.
+        // The game only clears and saves them; the getters and setters are not called.
         private static Dictionary<string, string> s_Values;
 
         private static Dictionary<string, string> Values
@@ -41,63 +40,6 @@ namespace UnityEngine
         private static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, FileName); }
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture);
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            string stored;
-            int value;
-            if (Values.TryGetValue(key, out stored) && stored.StartsWith("i:") && int.TryParse(stored.Substring(2), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-            {
-                return value;
-            }
-            return defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string stored;
-            float value;
-            if (Values.TryGetValue(key, out stored) && stored.StartsWith("f:") && float.TryParse(stored.Substring(2), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-            {
-                return value;
-            }
-            return defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Values[key] = "s:" + value;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            string stored;
-            if (Values.TryGetValue(key, out stored) && stored.StartsWith("s:"))
-            {
-                return stored.Substring(2);
-            }
-            return defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
         }
 
         public static void DeleteAll()
