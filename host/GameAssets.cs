@@ -9,8 +9,9 @@ namespace Host
     /// <summary>
     /// The "AssetDatabase" resource with the databases and settings that the start and the menus
     /// read: the key prompts (with the input action references of the player's controls), the save
-    /// points named by a new save, the gamepad vibration settings, the key-name label prefab and
-    /// the cloning system settings that a new save starts from.
+    /// points named by a new save, the gamepad vibration settings, the key-name label prefab, the
+    /// cloning system settings that a new save starts from, and what entering the world reads: the
+    /// player prefab, the camera, unit, shading, item and (empty) chunk scene settings.
     /// </summary>
     public static class GameAssets
     {
@@ -63,6 +64,12 @@ namespace Host
             database.SavePointsDatabase = CreateSavePoints();
             database.GamepadVibrations = CreateGamepadVibrations();
             database.CloningSystemSettings = ScriptableObject.CreateInstance<CloningSystemSettingSO>();
+            database.CameraSettings = CreateCameraSettings();
+            database.GenericSettings = CreateGenericSettings();
+            database.SceneDatabase = CreateSceneDatabase();
+            database.ItemList = CreateItemList();
+            database.SceneShadingSettings = CreateShadingSettings();
+            database.PlayerPrefab = CreatePlayerPrefab();
             return database;
         }
 
@@ -154,6 +161,180 @@ namespace Host
             Engine.SetField(savePoints, "_savePointGroupInfos", new List<SavePointsDatabaseSO.SavePointGroupInfo>());
             Engine.SetField(savePoints, "_hubID", "savePoint_hub");
             return savePoints;
+        }
+
+        /// <summary>
+        /// The player: its unit parts on the root (controller, pawn, body, health, modifiers,
+        /// animator, sounds), the sprite with its shader, the ground trigger, the hurt box and the
+        /// light-charged attack's damager. Each child is parented before its components are added,
+        /// so it belongs to the prefab.
+        /// </summary>
+        private static PlayerController CreatePlayerPrefab()
+        {
+            GameObject player = Engine.CreatePrefab("Player");
+            player.tag = "Player";
+            player.layer = LayerMask.NameToLayer("Player");
+
+            GameObject sprite = PrefabChild("Sprite", player.transform, Vector3.zero);
+            GameObject raycastTarget = PrefabChild("RaycastTarget", player.transform, new Vector3(0f, 0.8f, 0f));
+            GameObject groundTrigger = PrefabChild("GroundTrigger", player.transform, Vector3.zero);
+            GameObject hurtBox = PrefabChild("HurtBox", player.transform, new Vector3(0f, 0.8f, 0f));
+            hurtBox.layer = LayerMask.NameToLayer("HealthSystem");
+            GameObject attacks = PrefabChild("Attacks", player.transform, Vector3.zero);
+            GameObject lightCharged = PrefabChild("AttackLightCharged", attacks.transform, new Vector3(0.8f, 0.8f, 0f));
+
+            player.AddComponent<Rigidbody2D>();
+            BoxCollider2D physicsCollider = player.AddComponent<BoxCollider2D>();
+            physicsCollider.size = new Vector2(0.6f, 1.6f);
+            physicsCollider.offset = new Vector2(0f, 0.8f);
+            BoxCollider2D groundCollider = groundTrigger.AddComponent<BoxCollider2D>();
+            groundCollider.isTrigger = true;
+            groundCollider.size = new Vector2(0.5f, 0.1f);
+            BoxCollider2D hurtCollider = hurtBox.AddComponent<BoxCollider2D>();
+            hurtCollider.isTrigger = true;
+            hurtCollider.size = new Vector2(0.6f, 1.6f);
+            BoxCollider2D lightChargedCollider = lightCharged.AddComponent<BoxCollider2D>();
+            lightChargedCollider.isTrigger = true;
+            lightChargedCollider.size = new Vector2(1.2f, 1f);
+            lightCharged.SetActive(false);
+
+            SpriteRenderer renderer = sprite.AddComponent<SpriteRenderer>();
+            renderer.sprite = SceneKit.Placeholder("player");
+            UnitShaderController shader = sprite.AddComponent<UnitShaderController>();
+            Engine.SetField(shader, "_renderer", renderer);
+            Engine.SetField(shader, "_defaultSettings", new UnitShaderSettings());
+
+            player.AddComponent<Animator>();
+            PlayerAnimatorController animator = player.AddComponent<PlayerAnimatorController>();
+            Engine.SetField(animator, "_cameraShakes", new CameraShakeProperties[0]);
+            Engine.SetField(animator, "_slowMoProperties", new UnitAnimatorController.SlowMoProperties[0]);
+            SoundHelper sounds = player.AddComponent<SoundHelper>();
+            Engine.SetField(sounds, "_soundCollection", new SoundHelper.SoundCollection[0]);
+            Engine.SetField(sounds, "_animatorController", animator);
+            player.AddComponent<RigidbodySimpleLerp>();
+            player.AddComponent<UnitEffectsSpawner>();
+
+            PlayerModifierController modifiers = player.AddComponent<PlayerModifierController>();
+            HealthEntityPlayer health = player.AddComponent<HealthEntityPlayer>();
+            DamageReceiverPlayer receiver = hurtBox.AddComponent<DamageReceiverPlayer>();
+            DamagingTriggerGroupPlayer damagers = attacks.AddComponent<DamagingTriggerGroupPlayer>();
+            DamagingTriggerPlayer lightChargedDamager = lightCharged.AddComponent<DamagingTriggerPlayer>();
+
+            Engine.SetField(modifiers, "_damageReceiver", receiver);
+            Engine.SetField(modifiers, "_damagingTriggerGroupPlayer", damagers);
+            Engine.SetField(modifiers, "_specialRenegerationBonuses", new UnitModifierBase[0]);
+
+            Engine.SetField(health, "_maxHP", 100);
+            Engine.SetField(health, "_receivers", new DamageReceiver[] { receiver });
+            Engine.SetField(health, "_playerModifierController", modifiers);
+
+            Engine.SetField(receiver, "_healthEntity", health);
+            Engine.SetField(receiver, "_modifierController", modifiers);
+            Engine.SetField(receiver, "_soundHelper", sounds);
+            Engine.SetField(receiver, "_onHitEffects", new Transform[0]);
+            Engine.SetField(receiver, "_bloodPrefabOmni", new Transform[0]);
+            Engine.SetField(receiver, "_bloodPrefabDirectional", new Transform[0]);
+            Engine.SetField(receiver, "_soundIdsOnHurt", new string[0]);
+
+            Engine.SetField(damagers, "_modifierController", modifiers);
+            Engine.SetField(damagers, "_healthEntity", health);
+            Engine.SetField(damagers, "_lightChargedDamagingTrigger", lightChargedDamager);
+            Engine.SetField(damagers, "_attacksToDamageProjectiles", new DamagingTriggerPlayer[0]);
+            Engine.SetField(lightChargedDamager, "_damagingGroup", damagers);
+
+            PlayerPawn pawn = player.AddComponent<PlayerPawn>();
+            Engine.SetField(pawn, "_spriteRenderer", renderer);
+            Engine.SetField(pawn, "_behaviourRaycastTarget", raycastTarget.transform);
+            Engine.SetField(pawn, "_physicsCollider", physicsCollider);
+            Engine.SetField(pawn, "_groundTrigger", groundCollider);
+            Engine.SetField(pawn, "_flippables", new Transform[] { attacks.transform });
+            Engine.SetField(pawn, "_damageReceiver", receiver);
+            Engine.SetField(pawn, "_damagingTriggerGroup", damagers);
+            Engine.SetField(pawn, "_modifierController", modifiers);
+            Engine.SetField(pawn, "_shaderController", shader);
+            Engine.SetField(pawn, "_staminaMaximum", 100f);
+            Engine.SetField(pawn, "_staminaRegenPerSecond", 50f);
+            Engine.SetField(pawn, "_jumpImpulse", 12f);
+
+            PlayerController controller = player.AddComponent<PlayerController>();
+            Engine.SetField(controller, "_behaviourRaycastTarget", raycastTarget.transform);
+            Engine.SetField(controller, "_damageReceiver", receiver);
+            Engine.SetField(controller, "_damagingTriggerGroup", damagers);
+            Engine.SetField(damagers, "_unitController", controller);
+            return controller;
+        }
+
+        private static GameObject PrefabChild(string name, Transform parent, Vector3 localPosition)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = localPosition;
+            go.layer = parent.gameObject.layer;
+            return go;
+        }
+
+        /// <summary>
+        /// The camera rig's follow settings: the view sits a little above the player.
+        /// </summary>
+        private static CameraSettingsSO CreateCameraSettings()
+        {
+            CameraSettingsSO camera = ScriptableObject.CreateInstance<CameraSettingsSO>();
+            camera.name = "CameraSettings";
+            camera.AddHeight = 1f;
+            camera.LookDownHeight = 2f;
+            camera.LerpSpeed = 5f;
+            camera.ZoomLerpSpeed = 3f;
+            camera.PlayerVelocityMultiplier = 0.2f;
+            camera.PlayerVelocityLerpSpeed = 2f;
+            return camera;
+        }
+
+        /// <summary>
+        /// The units' common settings: a mini-stun after five stacks, units starting with none.
+        /// </summary>
+        private static GenericSettingsSO CreateGenericSettings()
+        {
+            GenericSettingsSO settings = ScriptableObject.CreateInstance<GenericSettingsSO>();
+            settings.name = "GenericSettings";
+            settings.MinistunSettings = new MinistunSettings { StacksToStun = 5, StartingStacksRandom = new Vector2Int(0, 0), StacksResetTime = 3f };
+            return settings;
+        }
+
+        /// <summary>
+        /// The level's chunk scenes: none are built yet.
+        /// </summary>
+        private static SceneDatabaseSO CreateSceneDatabase()
+        {
+            SceneDatabaseSO scenes = ScriptableObject.CreateInstance<SceneDatabaseSO>();
+            scenes.name = "SceneDatabase";
+            Engine.SetField(scenes, "_sceneList", new List<SceneDatabaseSO.SceneInfo>());
+            return scenes;
+        }
+
+        private static ItemListSO CreateItemList()
+        {
+            ItemListSO items = ScriptableObject.CreateInstance<ItemListSO>();
+            items.name = "ItemList";
+            items.ItemRegularList = new List<PlayerItemBaseSO>();
+            return items;
+        }
+
+        /// <summary>
+        /// The player's look and the camera's background for each kind of place.
+        /// </summary>
+        private static ShadingSettingsSO CreateShadingSettings()
+        {
+            ShadingSettingsSO shading = ScriptableObject.CreateInstance<ShadingSettingsSO>();
+            shading.name = "ShadingSettings";
+            shading.HitFlashUnitShading = new UnitShaderSettings { Exposure = 3f };
+            shading.RegularPlayerShading = new UnitShaderSettings { LinkedChoice = ShadingSettingsSO.EShadingChoice.Regular };
+            shading.DepthsPlayerShading = new UnitShaderSettings { Exposure = 0.6f, Saturation = 0.5f, LinkedChoice = ShadingSettingsSO.EShadingChoice.Depths };
+            shading.DepthsLightPlayerShading = new UnitShaderSettings { Exposure = 0.8f, Saturation = 0.7f, LinkedChoice = ShadingSettingsSO.EShadingChoice.DepthsLight };
+            shading.RegularCameraBackgroundColor = new Color(0.1f, 0.1f, 0.12f, 1f);
+            shading.DepthsCameraBackgroundColor = Color.black;
+            shading.DepthsGroundColor = Color.black;
+            shading.ExteriorCameraBackgroundColor = new Color(0.3f, 0.35f, 0.45f, 1f);
+            return shading;
         }
 
         private static GamepadVibrationSO CreateGamepadVibrations()

@@ -22,7 +22,8 @@ namespace Host
             GameAssets.RegisterFonts();
             Engine.RegisterScene(TitleScreen, BuildTitleScreen);
             Engine.RegisterScene(MainMenu, new MainMenuScene().Build);
-            Engine.RegisterScene(RootScene, BuildRootScene);
+            Engine.RegisterScene(RootScene, Host.RootScene.Build);
+            Engine.RegisterScene(ScreenUIScene.Name, ScreenUIScene.Build);
         }
 
         /// <summary>
@@ -48,15 +49,6 @@ namespace Host
             visuals.SetActive(false);
             home.AddComponent<HomeScreen>();
             SceneKit.Set(home.GetComponent<HomeScreen>(), "_visualsFadeIn", visuals);
-        }
-
-        /// <summary>
-        /// The world's root scene, loaded once a save is chosen. Entering the world (its scene
-        /// controller, the player, the camera and the HUD scene) is not built yet: the scene loads
-        /// empty.
-        /// </summary>
-        private static void BuildRootScene(Scene scene)
-        {
         }
     }
 }

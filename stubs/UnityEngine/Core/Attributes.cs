@@ -6,7 +6,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     public sealed class SerializeField : Attribute
@@ -42,11 +41,6 @@ namespace UnityEngine
         public SpaceAttribute()
         {
             height = 8f;
-        }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
         }
     }
 
@@ -85,12 +79,6 @@ namespace UnityEngine
             minLines = 3;
             maxLines = 3;
         }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-            this.minLines = minLines;
-            this.maxLines = maxLines;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
@@ -101,11 +89,6 @@ namespace UnityEngine
         public MultilineAttribute()
         {
             lines = 3;
-        }
-
-        public MultilineAttribute(int lines)
-        {
-            this.lines = lines;
         }
     }
 
@@ -126,8 +109,6 @@ namespace UnityEngine
         public string menuName { get; set; }
 
         public string fileName { get; set; }
-
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -140,12 +121,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
         }
 
         public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -81,36 +80,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
-        }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal enum Wait
@@ -124,8 +93,6 @@ namespace UnityEngine
         }
 
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal Wait m_Wait;
         internal long m_Token;
@@ -142,38 +109,14 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> m_Completed;
         private bool m_AllowSceneActivation = true;
 
         public bool isDone { get; private set; }
-
-        public float progress { get; internal set; }
-
-        public int priority { get; set; }
 
         public bool allowSceneActivation
         {
             get { return m_AllowSceneActivation; }
             set { m_AllowSceneActivation = value; }
-        }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove
-            {
-                m_Completed -= value;
-            }
         }
 
         internal void Finish()
@@ -182,24 +125,7 @@ namespace UnityEngine
             {
                 return;
             }
-            progress = 1f;
             isDone = true;
-            Action<AsyncOperation> handlers = m_Completed;
-            m_Completed = null;
-            if (handlers != null)
-            {
-                foreach (Action<AsyncOperation> handler in handlers.GetInvocationList())
-                {
-                    try
-                    {
-                        handler(this);
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
-                }
-            }
         }
     }
 }
@@ -222,7 +148,7 @@ namespace UnityEngine.StandIn
         private static long s_FixedSteps;
         private static long s_EndOfFramePhases;
 
-        public static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        public static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -236,8 +162,6 @@ namespace UnityEngine.StandIn
             }
             Coroutine co = new Coroutine();
             co.m_Owner = owner;
-            co.m_Routine = routine;
-            co.m_MethodName = methodName;
             co.m_Stack.Push(routine);
             s_Running.Add(co);
             Resume(co);
@@ -434,28 +358,6 @@ namespace UnityEngine.StandIn
             if (routine != null && ReferenceEquals(routine.m_Owner, owner))
             {
                 routine.m_Done = true;
-            }
-        }
-
-        public static void StopRoutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_Running)
-            {
-                if (ReferenceEquals(co.m_Owner, owner) && co.m_Routine == routine)
-                {
-                    co.m_Done = true;
-                }
-            }
-        }
-
-        public static void StopNamed(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine co in s_Running)
-            {
-                if (ReferenceEquals(co.m_Owner, owner) && co.m_MethodName == methodName)
-                {
-                    co.m_Done = true;
-                }
             }
         }
 

@@ -19,11 +19,6 @@ namespace UnityEngine
             Write(LogType.Log, message, "");
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, "");
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             Write(LogType.Log, string.Format(format, args), "");
@@ -34,17 +29,7 @@ namespace UnityEngine
             Write(LogType.Warning, message, "");
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message, "");
-        }
-
         public static void LogError(object message)
-        {
-            Write(LogType.Error, message, "");
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(LogType.Error, message, "");
         }
@@ -52,11 +37,6 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)

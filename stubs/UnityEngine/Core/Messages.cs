@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.StandIn
 {
@@ -133,24 +132,6 @@ namespace UnityEngine.StandIn
             return true;
         }
 
-        // StartCoroutine(string): calls the method by name and hands back what it returns.
-        public static object CallForCoroutine(object target, string name, object value)
-        {
-            foreach (MethodInfo m in Find(target.GetType(), name))
-            {
-                ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 0)
-                {
-                    return InvokeRethrow(m, target, null);
-                }
-                if (ps.Length == 1 && (value == null || ps[0].ParameterType.IsInstanceOfType(value)))
-                {
-                    return InvokeRethrow(m, target, new object[] { value });
-                }
-            }
-            return null;
-        }
-
         private static object Invoke(MethodInfo m, object target, object[] args)
         {
             try
@@ -164,19 +145,6 @@ namespace UnityEngine.StandIn
                     Debug.LogException(e.InnerException ?? e);
                 }
                 return null;
-            }
-        }
-
-        private static object InvokeRethrow(MethodInfo m, object target, object[] args)
-        {
-            try
-            {
-                return m.Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
-                throw;
             }
         }
     }

@@ -98,11 +98,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, parent, false, false, default(Vector3), default(Quaternion));
         }
 
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, default(Vector3), default(Quaternion));
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Cloner.Instantiate(original, null, false, true, position, rotation);
@@ -121,11 +116,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -155,11 +145,6 @@ namespace UnityEngine
             {
                 World.DestroyLater(obj, t);
             }
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            World.DestroyNow(obj);
         }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
@@ -199,11 +184,6 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T), includeInactive);
         }
 
-        public static Object FindObjectOfType(Type type)
-        {
-            return FindObjectOfType(type, false);
-        }
-
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
             List<Object> found = World.FindObjects(type, includeInactive, true);
@@ -224,16 +204,6 @@ namespace UnityEngine
                 result[i] = (T)found[i];
             }
             return result;
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return FindObjectsOfType(type, false);
-        }
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            return World.FindObjects(type, includeInactive, false).ToArray();
         }
     }
 }

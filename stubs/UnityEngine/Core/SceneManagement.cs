@@ -42,11 +42,6 @@ namespace UnityEngine.SceneManagement
             get { return Data != null ? Data.Name : null; }
         }
 
-        public int buildIndex
-        {
-            get { return Data != null ? Data.BuildIndex : -1; }
-        }
-
         public bool isLoaded
         {
             get { return Data != null && Data.Valid && Data.Loaded; }
@@ -83,16 +78,6 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode()
         {
             return m_Handle;
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs.m_Handle == rhs.m_Handle;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs.m_Handle != rhs.m_Handle;
         }
     }
 
@@ -154,26 +139,10 @@ namespace UnityEngine.SceneManagement
             SceneRegistry.RequestLoad(sceneBuildIndex, "#" + sceneBuildIndex, mode, null);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             AsyncOperation operation = new AsyncOperation();
             return SceneRegistry.RequestLoad(SceneRegistry.BuildIndexOf(sceneName), sceneName, mode, operation) ? operation : null;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            AsyncOperation operation = new AsyncOperation();
-            return SceneRegistry.RequestLoad(sceneBuildIndex, "#" + sceneBuildIndex, mode, operation) ? operation : null;
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
@@ -184,11 +153,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             return SceneRegistry.RequestUnload(scene);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options)
-        {
-            return UnloadSceneAsync(sceneName);
         }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options)

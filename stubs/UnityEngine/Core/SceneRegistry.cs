@@ -16,7 +16,6 @@ namespace UnityEngine.StandIn
         {
             public int Handle;
             public string Name;
-            public int BuildIndex;
             public bool Loaded;
             public bool Valid;
         }
@@ -57,7 +56,6 @@ namespace UnityEngine.StandIn
             SceneData data = new SceneData();
             data.Handle = DontDestroyOnLoadHandle;
             data.Name = "DontDestroyOnLoad";
-            data.BuildIndex = -1;
             data.Loaded = true;
             data.Valid = true;
             s_Scenes[data.Handle] = data;
@@ -119,18 +117,17 @@ namespace UnityEngine.StandIn
                 return s_Active;
             }
             // Nothing loaded yet: an untitled scene, as the engine always has one.
-            SceneData untitled = NewScene("", -1);
+            SceneData untitled = NewScene("");
             untitled.Loaded = true;
             s_Active = untitled.Handle;
             return s_Active;
         }
 
-        private static SceneData NewScene(string name, int buildIndex)
+        private static SceneData NewScene(string name)
         {
             SceneData data = new SceneData();
             data.Handle = s_NextHandle++;
             data.Name = name;
-            data.BuildIndex = buildIndex;
             data.Valid = true;
             s_Scenes[data.Handle] = data;
             s_List.Add(data);
@@ -145,14 +142,10 @@ namespace UnityEngine.StandIn
                 return false;
             }
             LoadRequest request = new LoadRequest();
-            request.Scene = NewScene(s_Builders[buildIndex].Key, buildIndex);
+            request.Scene = NewScene(s_Builders[buildIndex].Key);
             request.Mode = mode;
             request.Operation = operation;
             request.Builder = s_Builders[buildIndex].Value;
-            if (operation != null)
-            {
-                operation.progress = 0.9f;
-            }
             s_Loads.Add(request);
             return true;
         }

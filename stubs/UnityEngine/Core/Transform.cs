@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Transform: the hierarchy with local and world position, rotation and scale composed from the parents.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -41,12 +40,6 @@ namespace UnityEngine
             set { m_LocalScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
         // ---- world values ----
 
         public Vector3 position
@@ -82,12 +75,6 @@ namespace UnityEngine
                 }
                 return s;
             }
-        }
-
-        public Vector3 right
-        {
-            get { return QMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); }
-            set { rotation = Quaternion.FromToRotation(new Vector3(1f, 0f, 0f), value); }
         }
 
         public Vector3 up
@@ -141,29 +128,6 @@ namespace UnityEngine
         public void Translate(float x, float y, float z)
         {
             Translate(new Vector3(x, y, z), Space.Self);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = QMath.Multiply(m_LocalRotation, turn);
-            }
-            else
-            {
-                rotation = QMath.Multiply(turn, rotation);
-            }
         }
 
         // ---- hierarchy ----
@@ -238,33 +202,6 @@ namespace UnityEngine
             }
         }
 
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_Parent is not null)
-                {
-                    t = t.m_Parent;
-                }
-                return t;
-            }
-        }
-
-        public int childCount
-        {
-            get { return m_Children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            if (index < 0 || index >= m_Children.Count)
-            {
-                throw new UnityException("Transform child out of bounds");
-            }
-            return m_Children[index];
-        }
-
         public Transform Find(string n)
         {
             Transform current = this;
@@ -292,46 +229,9 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_Parent is not null ? World.IndexOfReference(m_Parent.m_Children, this) : 0;
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent is null)
-            {
-                return;
-            }
-            List<Transform> siblings = m_Parent.m_Children;
-            World.RemoveReference(siblings, this);
-            siblings.Insert(Math.Max(0, Math.Min(index, siblings.Count)), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return m_Children.ToArray().GetEnumerator();
-        }
-    }
-
-    public class UnityException : Exception
-    {
-        public UnityException()
-        {
-        }
-
-        public UnityException(string message) : base(message)
-        {
         }
     }
 }

@@ -324,7 +324,7 @@ namespace UnityEngine.StandIn
                     object result = Messages.Call(c, "Start");
                     if (result is System.Collections.IEnumerator && c is MonoBehaviour)
                     {
-                        CoroutineRunner.Start((MonoBehaviour)c, (System.Collections.IEnumerator)result, null);
+                        CoroutineRunner.Start((MonoBehaviour)c, (System.Collections.IEnumerator)result);
                     }
                 }
             }

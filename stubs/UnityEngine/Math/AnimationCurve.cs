@@ -30,11 +30,6 @@ namespace UnityEngine
             get { return Keys.Length; }
         }
 
-        public Keyframe this[int index]
-        {
-            get { return Keys[index]; }
-        }
-
         // The key array, never null even if a serializer left the field empty.
         private Keyframe[] Keys
         {

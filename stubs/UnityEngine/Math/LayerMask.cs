@@ -69,16 +69,6 @@ namespace UnityEngine
             return -1;
         }
 
-        // "" for a layer number without a name.
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_LayerNames.Length)
-            {
-                return "";
-            }
-            return s_LayerNames[layer] ?? "";
-        }
-
         // The mask of the named layers; unknown names add nothing.
         public static int GetMask(params string[] layerNames)
         {

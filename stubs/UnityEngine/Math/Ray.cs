@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Ray: a 3D ray given by origin and unit direction (camera screen-point rays).
-using System;
 using System.Globalization;
 
 namespace UnityEngine
@@ -19,12 +18,6 @@ namespace UnityEngine
         {
             get { return m_Origin; }
             set { m_Origin = value; }
-        }
-
-        public Vector3 direction
-        {
-            get { return m_Direction; }
-            set { m_Direction = value.normalized; }
         }
 
         public override string ToString()

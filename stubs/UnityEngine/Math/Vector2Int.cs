@@ -28,24 +28,6 @@ namespace UnityEngine
             set { m_Y = value; }
         }
 
-        public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
-        public static Vector2Int one { get { return new Vector2Int(1, 1); } }
-
-        public static Vector2Int operator +(Vector2Int a, Vector2Int b)
-        {
-            return new Vector2Int(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2Int operator -(Vector2Int a, Vector2Int b)
-        {
-            return new Vector2Int(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2Int operator *(Vector2Int a, int b)
-        {
-            return new Vector2Int(a.x * b, a.y * b);
-        }
-
         public static bool operator ==(Vector2Int lhs, Vector2Int rhs)
         {
             return lhs.x == rhs.x && lhs.y == rhs.y;

@@ -32,37 +32,10 @@ namespace UnityEngine
             get { return GetComponentInParent<Rigidbody2D>(); }
         }
 
-        // The world-space box around the collider (z centred on the transform, no depth).
-        public Bounds bounds
-        {
-            get
-            {
-                Shape2D shape;
-                if (!TryGetShape(out shape))
-                {
-                    return new Bounds(transform.position, Vector3.zero);
-                }
-                Vector2 half = shape.half + new Vector2(shape.radius, shape.radius);
-                return new Bounds(new Vector3(shape.center.x, shape.center.y, transform.position.z), new Vector3(half.x * 2f, half.y * 2f, 0f));
-            }
-        }
-
-        // Touching as of the last physics step.
-        public bool IsTouching(Collider2D collider)
-        {
-            return Physics2D.AreTouching(this, collider);
-        }
-
         // Touching any collider on these layers as of the last physics step (triggers included).
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
         {
             return Physics2D.IsTouchingLayers(this, layerMask);
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            Shape2D shape;
-            return TryGetShape(out shape) && shape.Contains(point);
         }
 
         // The contacts of the last physics step that pass the filter; normals point from the
@@ -133,12 +106,6 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         private float m_Radius = 0.5f;
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
 
         internal override bool TryGetShape(out Shape2D shape)
         {

@@ -5,15 +5,11 @@ namespace UnityEngine
     {
         private Vector2 m_Point;
         private Vector2 m_Normal;
-        private Collider2D m_Collider;
-        private Collider2D m_OtherCollider;
 
-        internal ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider, Collider2D otherCollider)
+        internal ContactPoint2D(Vector2 point, Vector2 normal)
         {
             m_Point = point;
             m_Normal = normal;
-            m_Collider = collider;
-            m_OtherCollider = otherCollider;
         }
 
         public Vector2 point
@@ -21,35 +17,21 @@ namespace UnityEngine
             get { return m_Point; }
         }
 
-        // Points from collider (the incoming one) towards otherCollider.
+        // Points from the incoming collider towards the receiving one.
         public Vector2 normal
         {
             get { return m_Normal; }
-        }
-
-        // The incoming collider: the one touched.
-        public Collider2D collider
-        {
-            get { return m_Collider; }
-        }
-
-        // The collider whose contact this is.
-        public Collider2D otherCollider
-        {
-            get { return m_OtherCollider; }
         }
     }
 
     public class Collision2D
     {
         private readonly Collider2D m_Collider;
-        private readonly Collider2D m_OtherCollider;
         private readonly ContactPoint2D[] m_Contacts;
 
-        internal Collision2D(Collider2D collider, Collider2D otherCollider, ContactPoint2D[] contacts)
+        internal Collision2D(Collider2D collider, ContactPoint2D[] contacts)
         {
             m_Collider = collider;
-            m_OtherCollider = otherCollider;
             m_Contacts = contacts ?? new ContactPoint2D[0];
         }
 
@@ -57,12 +39,6 @@ namespace UnityEngine
         public Collider2D collider
         {
             get { return m_Collider; }
-        }
-
-        // The receiving object's own collider.
-        public Collider2D otherCollider
-        {
-            get { return m_OtherCollider; }
         }
 
         public Rigidbody2D rigidbody
@@ -80,15 +56,6 @@ namespace UnityEngine
                     return body.gameObject;
                 }
                 return m_Collider != null ? m_Collider.gameObject : null;
-            }
-        }
-
-        public Transform transform
-        {
-            get
-            {
-                GameObject go = gameObject;
-                return go != null ? go.transform : null;
             }
         }
 

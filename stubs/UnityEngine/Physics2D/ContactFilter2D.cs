@@ -10,21 +10,6 @@ namespace UnityEngine
         public bool useLayerMask;
         public LayerMask layerMask;
 
-        // A filter that keeps everything, triggers included.
-        public ContactFilter2D NoFilter()
-        {
-            useTriggers = true;
-            useLayerMask = false;
-            layerMask = Physics2D.AllLayers;
-            return this;
-        }
-
-        public void SetLayerMask(LayerMask layerMask)
-        {
-            this.layerMask = layerMask;
-            useLayerMask = true;
-        }
-
         // Whether a collider passes this filter.
         internal bool Keeps(Collider2D collider)
         {

@@ -54,13 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            CheckLayer(layer1, "layer1");
-            CheckLayer(layer2, "layer2");
-            return (s_IgnoredLayers[layer1] & (1 << layer2)) != 0;
-        }
-
         private static void CheckLayer(int layer, string name)
         {
             if (layer < 0 || layer > 31)
@@ -139,8 +132,7 @@ namespace UnityEngine
                 Vector2 normal;
                 if (shape.Cast(origin, dir, distance, castHalf, castRadius, out travelled, out point, out normal))
                 {
-                    float fraction = float.IsPositiveInfinity(distance) || distance <= 0f ? 0f : travelled / distance;
-                    hits.Add(new RaycastHit2D(collider, point, normal, travelled, fraction));
+                    hits.Add(new RaycastHit2D(collider, point, normal, travelled));
                 }
             }
             // Nearest first; equal distances keep the colliders' order.
@@ -160,17 +152,6 @@ namespace UnityEngine
                 results[i] = ordered[i];
             }
             return count;
-        }
-
-        // ---- contacts of the last step, for the colliders ----
-
-        internal static bool AreTouching(Collider2D a, Collider2D b)
-        {
-            if (a == null || b == null)
-            {
-                return false;
-            }
-            return a.IsLive && b.IsLive && s_PairsByKey.ContainsKey(PairKey(a, b));
         }
 
         internal static bool IsTouchingLayers(Collider2D collider, int layerMask)
@@ -378,8 +359,8 @@ namespace UnityEngine
             else
             {
                 string message = "OnCollision" + phase + "2D";
-                Deliver(pair.a, message, new Collision2D(pair.b, pair.a, new ContactPoint2D[] { pair.ContactFor(pair.a) }));
-                Deliver(pair.b, message, new Collision2D(pair.a, pair.b, new ContactPoint2D[] { pair.ContactFor(pair.b) }));
+                Deliver(pair.a, message, new Collision2D(pair.b, new ContactPoint2D[] { pair.ContactFor(pair.a) }));
+                Deliver(pair.b, message, new Collision2D(pair.a, new ContactPoint2D[] { pair.ContactFor(pair.b) }));
             }
         }
 
@@ -470,9 +451,9 @@ namespace UnityEngine
             {
                 if (ReferenceEquals(self, a))
                 {
-                    return new ContactPoint2D(m_Point, m_NormalTowardsA, b, a);
+                    return new ContactPoint2D(m_Point, m_NormalTowardsA);
                 }
-                return new ContactPoint2D(m_Point, -m_NormalTowardsA, a, b);
+                return new ContactPoint2D(m_Point, -m_NormalTowardsA);
             }
         }
     }

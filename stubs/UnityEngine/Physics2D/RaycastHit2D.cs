@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.RaycastHit2D: what a 2D ray or shape cast found (collider, point, surface normal, distance); false when it found nothing.
+// Stand-in for Unity's UnityEngine.RaycastHit2D: what a 2D ray or shape cast found (the body hit, point, surface normal, distance); false when it found nothing.
 namespace UnityEngine
 {
     public struct RaycastHit2D
@@ -7,38 +7,18 @@ namespace UnityEngine
         private Vector2 m_Point;
         private Vector2 m_Normal;
         private float m_Distance;
-        private float m_Fraction;
 
-        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction)
+        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance)
         {
             m_Collider = collider;
             m_Point = point;
             m_Normal = normal;
             m_Distance = distance;
-            m_Fraction = fraction;
-        }
-
-        public Collider2D collider
-        {
-            get { return m_Collider; }
         }
 
         public Rigidbody2D rigidbody
         {
             get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
-        }
-
-        public Transform transform
-        {
-            get
-            {
-                Rigidbody2D body = rigidbody;
-                if (body != null)
-                {
-                    return body.transform;
-                }
-                return m_Collider != null ? m_Collider.transform : null;
-            }
         }
 
         public Vector2 point
@@ -57,12 +37,6 @@ namespace UnityEngine
         {
             get { return m_Distance; }
             set { m_Distance = value; }
-        }
-
-        public float fraction
-        {
-            get { return m_Fraction; }
-            set { m_Fraction = value; }
         }
 
         public static implicit operator bool(RaycastHit2D hit)

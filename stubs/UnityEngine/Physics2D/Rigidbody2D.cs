@@ -44,12 +44,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isKinematic
-        {
-            get { return m_BodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
         // A body out of the simulation does not move, and its colliders take no part in contacts or queries.
         public bool simulated
         {
@@ -186,11 +180,6 @@ namespace UnityEngine
         {
             m_Sleeping = false;
             m_RestTime = 0f;
-        }
-
-        public void Sleep()
-        {
-            m_Sleeping = true;
         }
 
         // One fixed step of motion (called by Physics2D for live, simulated bodies).

@@ -30,14 +30,6 @@ namespace UnityEngine.StandIn
             return s;
         }
 
-        // The point of the inner box nearest to p.
-        private Vector2 ClampToCore(Vector2 p)
-        {
-            return new Vector2(
-                Math.Max(center.x - half.x, Math.Min(center.x + half.x, p.x)),
-                Math.Max(center.y - half.y, Math.Min(center.y + half.y, p.y)));
-        }
-
         // Negative inside, zero on the outline, positive outside.
         public float SignedDistance(Vector2 p)
         {

@@ -1,54 +1,13 @@
-// Stand-in for Unity's UnityEngine.AudioSource, AudioClip and AudioListener: playback state and settings kept as data; nothing is heard.
+// Stand-in for Unity's UnityEngine.AudioSource, AudioClip and AudioListener: settings and the playback position kept as data; nothing is heard.
 using System;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        [SerializeField] private int _samples;
-        [SerializeField] private int _channels;
-        [SerializeField] private int _frequency;
-
         private AudioClip()
         {
         }
-
-        /// <summary>
-        /// A silent clip of the given length in samples at the given rate.
-        /// </summary>
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            if (lengthSamples < 0)
-            {
-                throw new ArgumentException("Length of created clip must be at least 0 samples", nameof(lengthSamples));
-            }
-            if (channels <= 0)
-            {
-                throw new ArgumentException("Number of channels in created clip must be greater than 0", nameof(channels));
-            }
-            if (frequency <= 0)
-            {
-                throw new ArgumentException("Frequency in created clip must be greater than 0", nameof(frequency));
-            }
-            AudioClip clip = new AudioClip();
-            clip.name = name;
-            clip._samples = lengthSamples;
-            clip._channels = channels;
-            clip._frequency = frequency;
-            return clip;
-        }
-
-        /// <summary>
-        /// Seconds: samples over frequency.
-        /// </summary>
-        public float length => _frequency > 0 ? (float)_samples / _frequency : 0f;
-
-        public int samples => _samples;
-
-        public int channels => _channels;
-
-        public int frequency => _frequency;
     }
 
     public sealed class AudioSource : Behaviour
@@ -58,10 +17,8 @@ namespace UnityEngine
         [SerializeField] private float _pitch = 1f;
         [SerializeField] private bool _loop;
 
-        // Playback state belongs to this object only; a copy starts stopped.
+        // The playback position belongs to this object only; a copy starts at 0.
         [NonSerialized] private float _time;
-        [NonSerialized] private bool _playing;
-        [NonSerialized] private bool _paused;
 
         public AudioClip clip
         {
@@ -100,79 +57,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// True after Play with a clip, until Stop or Pause.
-        /// </summary>
-        public bool isPlaying => _playing && !_paused && _clip != null;
-
-        /// <summary>
-        /// Starts from the beginning, or resumes where a Pause left off.
+        /// Starts from the beginning.
         /// </summary>
         public void Play()
         {
-            if (!_playing || !_paused)
-            {
-                _time = 0f;
-            }
-            _playing = true;
-            _paused = false;
-        }
-
-        public void Stop()
-        {
-            _playing = false;
-            _paused = false;
             _time = 0f;
-        }
-
-        public void Pause()
-        {
-            if (_playing)
-            {
-                _paused = true;
-            }
-        }
-
-        /// <summary>
-        /// A one-shot plays beside the clip and changes nothing that can be read back.
-        /// </summary>
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null)
-            {
-                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-            }
         }
     }
 
     public sealed class AudioListener : Behaviour
     {
-        private static float s_volume = 1f;
-        private static bool s_pause;
-
-        static AudioListener()
-        {
-            Engine.Resetting += () =>
-            {
-                s_volume = 1f;
-                s_pause = false;
-            };
-        }
-
-        public static float volume
-        {
-            get { return s_volume; }
-            set { s_volume = value; }
-        }
-
-        public static bool pause
-        {
-            get { return s_pause; }
-            set { s_pause = value; }
-        }
     }
 }

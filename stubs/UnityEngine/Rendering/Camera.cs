@@ -9,11 +9,8 @@ namespace UnityEngine
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _fieldOfView = 60f;
         [SerializeField] private float _nearClipPlane = 0.3f;
-        [SerializeField] private float _farClipPlane = 1000f;
         [SerializeField] private Color _backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.019607844f);
         [SerializeField] private RenderTexture _targetTexture;
-        [SerializeField] private int _cullingMask = -1;
-        [SerializeField] private float _depth;
 
         [NonSerialized] private bool _aspectSet;
         [NonSerialized] private float _aspect;
@@ -57,24 +54,6 @@ namespace UnityEngine
             set { _orthographicSize = value; }
         }
 
-        public float fieldOfView
-        {
-            get { return _fieldOfView; }
-            set { _fieldOfView = value; }
-        }
-
-        public float nearClipPlane
-        {
-            get { return _nearClipPlane; }
-            set { _nearClipPlane = value; }
-        }
-
-        public float farClipPlane
-        {
-            get { return _farClipPlane; }
-            set { _farClipPlane = value; }
-        }
-
         public Color backgroundColor
         {
             get { return _backgroundColor; }
@@ -85,18 +64,6 @@ namespace UnityEngine
         {
             get { return _targetTexture; }
             set { _targetTexture = value; }
-        }
-
-        public int cullingMask
-        {
-            get { return _cullingMask; }
-            set { _cullingMask = value; }
-        }
-
-        public float depth
-        {
-            get { return _depth; }
-            set { _depth = value; }
         }
 
         /// <summary>
@@ -127,11 +94,6 @@ namespace UnityEngine
             }
         }
 
-        public void ResetAspect()
-        {
-            _aspectSet = false;
-        }
-
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = transform.InverseTransformPoint(position);
@@ -146,17 +108,6 @@ namespace UnityEngine
             float halfWidth = halfHeight * aspect;
             Vector3 local = new Vector3((position.x - 0.5f) * 2f * halfWidth, (position.y - 0.5f) * 2f * halfHeight, position.z);
             return transform.TransformPoint(local);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 viewport = WorldToViewportPoint(position);
-            return new Vector3(viewport.x * pixelWidth, viewport.y * pixelHeight, viewport.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewport(position));
         }
 
         /// <summary>

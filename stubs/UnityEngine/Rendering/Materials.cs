@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 namespace UnityEngine
 {
     /// <summary>
-    /// Holds the float, vector (and colour) and texture values of a material or property block.
+    /// Holds the float, vector and texture values of a material or property block.
     /// Kept in serialized lists, so a field-by-field copy of the owner copies the values too.
     /// </summary>
     [Serializable]
@@ -41,8 +41,6 @@ namespace UnityEngine
         private List<VectorEntry> Vectors => _vectors ?? (_vectors = new List<VectorEntry>());
         private List<TextureEntry> Textures => _textures ?? (_textures = new List<TextureEntry>());
 
-        public bool IsEmpty => Floats.Count == 0 && Vectors.Count == 0 && Textures.Count == 0;
-
         public void SetFloat(int id, float value)
         {
             List<FloatEntry> list = Floats;
@@ -56,13 +54,6 @@ namespace UnityEngine
             {
                 list.Add(entry);
             }
-        }
-
-        public bool TryGetFloat(int id, out float value)
-        {
-            int index = Floats.FindIndex(e => e.id == id);
-            value = index >= 0 ? Floats[index].value : 0f;
-            return index >= 0;
         }
 
         public void SetVector(int id, Vector4 value)
@@ -102,18 +93,6 @@ namespace UnityEngine
             }
         }
 
-        public bool TryGetTexture(int id, out Texture value)
-        {
-            int index = Textures.FindIndex(e => e.id == id);
-            value = index >= 0 ? Textures[index].value : null;
-            return index >= 0;
-        }
-
-        public bool Has(int id)
-        {
-            return Floats.Exists(e => e.id == id) || Vectors.Exists(e => e.id == id) || Textures.Exists(e => e.id == id);
-        }
-
         public void Clear()
         {
             Floats.Clear();
@@ -131,16 +110,6 @@ namespace UnityEngine
             Floats.AddRange(other.Floats);
             Vectors.AddRange(other.Vectors);
             Textures.AddRange(other.Textures);
-        }
-
-        public static Vector4 ToVector(Color color)
-        {
-            return new Vector4(color.r, color.g, color.b, color.a);
-        }
-
-        public static Color ToColor(Vector4 vector)
-        {
-            return new Color(vector.x, vector.y, vector.z, vector.w);
         }
     }
 
@@ -211,12 +180,8 @@ namespace UnityEngine
     {
         [SerializeField] private Shader _shader;
         [SerializeField] private StandInPropertySheet _properties = new StandInPropertySheet();
-        [SerializeField] private List<string> _keywords = new List<string>();
-
-        private static readonly int s_colorId = Shader.PropertyToID("_Color");
 
         private StandInPropertySheet Properties => _properties ?? (_properties = new StandInPropertySheet());
-        private List<string> Keywords => _keywords ?? (_keywords = new List<string>());
 
         // For reflection-based copies only; code builds materials from a shader or a material.
         private Material()
@@ -237,20 +202,7 @@ namespace UnityEngine
             }
             _shader = source._shader;
             Properties.CopyFrom(source.Properties);
-            Keywords.AddRange(source.Keywords);
             name = source.name;
-        }
-
-        public Shader shader
-        {
-            get { return _shader; }
-            set { _shader = value; }
-        }
-
-        public Color color
-        {
-            get { return GetColor(s_colorId); }
-            set { SetColor(s_colorId, value); }
         }
 
         public void SetFloat(string name, float value)
@@ -263,38 +215,6 @@ namespace UnityEngine
             Properties.SetFloat(nameID, value);
         }
 
-        public float GetFloat(string name)
-        {
-            return GetFloat(Shader.PropertyToID(name));
-        }
-
-        public float GetFloat(int nameID)
-        {
-            float value;
-            Properties.TryGetFloat(nameID, out value);
-            return value;
-        }
-
-        public void SetInt(string name, int value)
-        {
-            SetFloat(Shader.PropertyToID(name), value);
-        }
-
-        public void SetInt(int nameID, int value)
-        {
-            SetFloat(nameID, value);
-        }
-
-        public int GetInt(string name)
-        {
-            return (int)GetFloat(Shader.PropertyToID(name));
-        }
-
-        public int GetInt(int nameID)
-        {
-            return (int)GetFloat(nameID);
-        }
-
         public void SetVector(string name, Vector4 value)
         {
             SetVector(Shader.PropertyToID(name), value);
@@ -303,38 +223,6 @@ namespace UnityEngine
         public void SetVector(int nameID, Vector4 value)
         {
             Properties.SetVector(nameID, value);
-        }
-
-        public Vector4 GetVector(string name)
-        {
-            return GetVector(Shader.PropertyToID(name));
-        }
-
-        public Vector4 GetVector(int nameID)
-        {
-            Vector4 value;
-            Properties.TryGetVector(nameID, out value);
-            return value;
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            SetColor(Shader.PropertyToID(name), value);
-        }
-
-        public void SetColor(int nameID, Color value)
-        {
-            Properties.SetVector(nameID, StandInPropertySheet.ToVector(value));
-        }
-
-        public Color GetColor(string name)
-        {
-            return GetColor(Shader.PropertyToID(name));
-        }
-
-        public Color GetColor(int nameID)
-        {
-            return StandInPropertySheet.ToColor(GetVector(nameID));
         }
 
         public void SetTexture(string name, Texture value)
@@ -346,49 +234,6 @@ namespace UnityEngine
         {
             Properties.SetTexture(nameID, value);
         }
-
-        public Texture GetTexture(string name)
-        {
-            return GetTexture(Shader.PropertyToID(name));
-        }
-
-        public Texture GetTexture(int nameID)
-        {
-            Texture value;
-            Properties.TryGetTexture(nameID, out value);
-            return value;
-        }
-
-        /// <summary>
-        /// Without shader sources the known properties are those that have been set.
-        /// </summary>
-        public bool HasProperty(string name)
-        {
-            return HasProperty(Shader.PropertyToID(name));
-        }
-
-        public bool HasProperty(int nameID)
-        {
-            return Properties.Has(nameID);
-        }
-
-        public void EnableKeyword(string keyword)
-        {
-            if (!Keywords.Contains(keyword))
-            {
-                Keywords.Add(keyword);
-            }
-        }
-
-        public void DisableKeyword(string keyword)
-        {
-            Keywords.Remove(keyword);
-        }
-
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return Keywords.Contains(keyword);
-        }
     }
 
     public sealed class MaterialPropertyBlock
@@ -397,53 +242,9 @@ namespace UnityEngine
 
         internal StandInPropertySheet Properties => _properties;
 
-        public bool isEmpty => _properties.IsEmpty;
-
-        public void Clear()
-        {
-            _properties.Clear();
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(Shader.PropertyToID(name), value);
-        }
-
         public void SetFloat(int nameID, float value)
         {
             _properties.SetFloat(nameID, value);
-        }
-
-        public float GetFloat(string name)
-        {
-            return GetFloat(Shader.PropertyToID(name));
-        }
-
-        public float GetFloat(int nameID)
-        {
-            float value;
-            _properties.TryGetFloat(nameID, out value);
-            return value;
-        }
-
-        public void SetInt(string name, int value)
-        {
-            SetFloat(Shader.PropertyToID(name), value);
-        }
-
-        public void SetInt(int nameID, int value)
-        {
-            SetFloat(nameID, value);
-        }
-
-        public int GetInt(string name)
-        {
-            return (int)GetFloat(Shader.PropertyToID(name));
-        }
-
-        public int GetInt(int nameID)
-        {
-            return (int)GetFloat(nameID);
         }
 
         public void SetVector(string name, Vector4 value)
@@ -456,57 +257,10 @@ namespace UnityEngine
             _properties.SetVector(nameID, value);
         }
 
-        public Vector4 GetVector(string name)
-        {
-            return GetVector(Shader.PropertyToID(name));
-        }
-
         public Vector4 GetVector(int nameID)
         {
             Vector4 value;
             _properties.TryGetVector(nameID, out value);
-            return value;
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            SetColor(Shader.PropertyToID(name), value);
-        }
-
-        public void SetColor(int nameID, Color value)
-        {
-            _properties.SetVector(nameID, StandInPropertySheet.ToVector(value));
-        }
-
-        public Color GetColor(string name)
-        {
-            return GetColor(Shader.PropertyToID(name));
-        }
-
-        public Color GetColor(int nameID)
-        {
-            return StandInPropertySheet.ToColor(GetVector(nameID));
-        }
-
-        public void SetTexture(string name, Texture value)
-        {
-            SetTexture(Shader.PropertyToID(name), value);
-        }
-
-        public void SetTexture(int nameID, Texture value)
-        {
-            _properties.SetTexture(nameID, value);
-        }
-
-        public Texture GetTexture(string name)
-        {
-            return GetTexture(Shader.PropertyToID(name));
-        }
-
-        public Texture GetTexture(int nameID)
-        {
-            Texture value;
-            _properties.TryGetTexture(nameID, out value);
             return value;
         }
     }

@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple = 0,
-        Sliced = 1,
         Tiled = 2,
     }
 
@@ -15,19 +14,12 @@ namespace UnityEngine
     {
         None = 0,
         VisibleInsideMask = 1,
-        VisibleOutsideMask = 2,
     }
 
     public class Renderer : Component
     {
-        private static readonly object s_layerLock = new object();
-        private static readonly Dictionary<string, int> s_layerIds = new Dictionary<string, int> { { "Default", 0 } };
-        private static readonly Dictionary<int, string> s_layerNames = new Dictionary<int, string> { { 0, "Default" } };
-
         [SerializeField] private bool _enabled = true;
         [SerializeField] private Material[] _sharedMaterials = new Material[0];
-        [SerializeField] private int _sortingOrder;
-        [SerializeField] private int _sortingLayerID;
 
         // Materials this renderer made (or was given through .material), which it does not copy
         // again. Not serialized: a clone copies on its first .material read, as the engine does.
@@ -38,57 +30,6 @@ namespace UnityEngine
         {
             get { return _enabled; }
             set { _enabled = value; }
-        }
-
-        /// <summary>
-        /// Nothing is drawn; a renderer counts as visible while it would be drawn.
-        /// </summary>
-        public bool isVisible => _enabled && gameObject != null && gameObject.activeInHierarchy;
-
-        public int sortingOrder
-        {
-            get { return _sortingOrder; }
-            set { _sortingOrder = value; }
-        }
-
-        public int sortingLayerID
-        {
-            get { return _sortingLayerID; }
-            set { _sortingLayerID = value; }
-        }
-
-        /// <summary>
-        /// Sorting layers have no project table here: a new name gets the next free id.
-        /// </summary>
-        public string sortingLayerName
-        {
-            get
-            {
-                lock (s_layerLock)
-                {
-                    string layerName;
-                    return s_layerNames.TryGetValue(_sortingLayerID, out layerName) ? layerName : string.Empty;
-                }
-            }
-            set
-            {
-                string layerName = value ?? "Default";
-                lock (s_layerLock)
-                {
-                    int id;
-                    if (!s_layerIds.TryGetValue(layerName, out id))
-                    {
-                        id = s_layerIds.Count;
-                        while (s_layerNames.ContainsKey(id))
-                        {
-                            id++;
-                        }
-                        s_layerIds[layerName] = id;
-                        s_layerNames[id] = layerName;
-                    }
-                    _sortingLayerID = id;
-                }
-            }
         }
 
         public Material sharedMaterial
@@ -102,12 +43,6 @@ namespace UnityEngine
                 }
                 _sharedMaterials[0] = value;
             }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return _sharedMaterials != null ? (Material[])_sharedMaterials.Clone() : new Material[0]; }
-            set { _sharedMaterials = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
         /// <summary>
@@ -131,36 +66,6 @@ namespace UnityEngine
                 if (value != null)
                 {
                     OwnMaterials.Add(value);
-                }
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                if (_sharedMaterials == null)
-                {
-                    _sharedMaterials = new Material[0];
-                }
-                for (int i = 0; i < _sharedMaterials.Length; i++)
-                {
-                    _sharedMaterials[i] = OwnCopy(_sharedMaterials[i]);
-                }
-                return (Material[])_sharedMaterials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
-                if (value != null)
-                {
-                    foreach (Material m in value)
-                    {
-                        if (m != null)
-                        {
-                            OwnMaterials.Add(m);
-                        }
-                    }
                 }
             }
         }
@@ -210,11 +115,6 @@ namespace UnityEngine
                 _propertyBlock = new MaterialPropertyBlock();
             }
             _propertyBlock.Properties.CopyFrom(properties.Properties);
-        }
-
-        public bool HasPropertyBlock()
-        {
-            return _propertyBlock != null;
         }
 
         /// <summary>
@@ -354,28 +254,9 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3[] _positions = { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 1f) };
         [SerializeField] private Gradient _colorGradient = new Gradient();
-        [SerializeField] private Color _startColor = Color.white;
         [SerializeField] private Color _endColor = Color.white;
-        [SerializeField] private float _startWidth = 1f;
-        [SerializeField] private float _endWidth = 1f;
-        [SerializeField] private float _widthMultiplier = 1f;
-        [SerializeField] private bool _useWorldSpace = true;
 
         private Vector3[] Positions => _positions ?? (_positions = new Vector3[0]);
-
-        /// <summary>
-        /// Resizing keeps the existing points; new ones start at zero.
-        /// </summary>
-        public int positionCount
-        {
-            get { return Positions.Length; }
-            set
-            {
-                Vector3[] resized = new Vector3[Math.Max(0, value)];
-                Array.Copy(Positions, resized, Math.Min(resized.Length, Positions.Length));
-                _positions = resized;
-            }
-        }
 
         public void SetPosition(int index, Vector3 position)
         {
@@ -387,49 +268,10 @@ namespace UnityEngine
             Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= Positions.Length)
-            {
-                Debug.LogError("LineRenderer.GetPosition index out of bounds!");
-                return Vector3.zero;
-            }
-            return Positions[index];
-        }
-
-        /// <summary>
-        /// Sets as many points as both the array and positionCount allow; the count is unchanged.
-        /// </summary>
-        public void SetPositions(Vector3[] positions)
-        {
-            if (positions == null)
-            {
-                throw new ArgumentNullException(nameof(positions));
-            }
-            Array.Copy(positions, Positions, Math.Min(positions.Length, Positions.Length));
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            if (positions == null)
-            {
-                throw new ArgumentNullException(nameof(positions));
-            }
-            int count = Math.Min(positions.Length, Positions.Length);
-            Array.Copy(Positions, positions, count);
-            return count;
-        }
-
         public Gradient colorGradient
         {
             get { return _colorGradient; }
             set { _colorGradient = value; }
-        }
-
-        public Color startColor
-        {
-            get { return _startColor; }
-            set { _startColor = value; }
         }
 
         public Color endColor
@@ -437,67 +279,15 @@ namespace UnityEngine
             get { return _endColor; }
             set { _endColor = value; }
         }
-
-        public float startWidth
-        {
-            get { return _startWidth; }
-            set { _startWidth = value; }
-        }
-
-        public float endWidth
-        {
-            get { return _endWidth; }
-            set { _endWidth = value; }
-        }
-
-        public float widthMultiplier
-        {
-            get { return _widthMultiplier; }
-            set { _widthMultiplier = value; }
-        }
-
-        public bool useWorldSpace
-        {
-            get { return _useWorldSpace; }
-            set { _useWorldSpace = value; }
-        }
     }
 
     public sealed class TrailRenderer : Renderer
     {
-        [SerializeField] private bool _emitting = true;
-        [SerializeField] private float _time = 5f;
-
-        public bool emitting
-        {
-            get { return _emitting; }
-            set { _emitting = value; }
-        }
-
-        public float time
-        {
-            get { return _time; }
-            set { _time = value; }
-        }
-
-        /// <summary>
-        /// No trail points are kept, so there is nothing to remove.
-        /// </summary>
-        public void Clear()
-        {
-        }
     }
 
     public sealed class TextMesh : Component
     {
-        [SerializeField] private string _text = string.Empty;
         [SerializeField] private Color _color = Color.white;
-
-        public string text
-        {
-            get { return _text; }
-            set { _text = value; }
-        }
 
         public Color color
         {

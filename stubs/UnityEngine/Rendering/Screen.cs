@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         ExclusiveFullScreen = 0,
         FullScreenWindow = 1,
-        MaximizedWindow = 2,
         Windowed = 3,
     }
 
@@ -82,22 +81,11 @@ namespace UnityEngine
             set { s_fullScreenMode = value; }
         }
 
-        public static bool fullScreen
-        {
-            get { return s_fullScreenMode != FullScreenMode.Windowed; }
-            set { s_fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
-
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
             s_width = width;
             s_height = height;
             s_fullScreenMode = fullscreenMode;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
         }
     }
 
@@ -140,11 +128,6 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename)
-        {
-            CaptureScreenshot(filename, 1);
-        }
-
         /// <summary>
         /// Nothing is drawn, so the file is a black image of the screen's size times superSize
         /// (a relative path is taken from the working folder).

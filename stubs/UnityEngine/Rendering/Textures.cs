@@ -1,19 +1,16 @@
 // Stand-in for Unity's UnityEngine.Texture, Texture2D, RenderTexture and Sprite: sizes and rectangles only, no pixels.
-using System;
 
 namespace UnityEngine
 {
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
-        Default = 7,
     }
 
     public enum RenderTextureReadWrite
     {
         Default = 0,
         Linear = 1,
-        sRGB = 2,
     }
 
     public class Texture : Object
@@ -51,10 +48,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        [SerializeField] private int _depth;
-        [SerializeField] private RenderTextureFormat _format;
-        [SerializeField] private RenderTextureReadWrite _readWrite;
-
         // For reflection-based copies only.
         private RenderTexture()
         {
@@ -63,16 +56,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
             StandInSetSize(width, height);
-            _depth = depth;
-            _format = format;
-            _readWrite = readWrite;
         }
-
-        public int depth => _depth;
-
-        public RenderTextureFormat format => _format;
-
-        internal RenderTextureReadWrite readWrite => _readWrite;
     }
 
     public sealed class Sprite : Object
@@ -98,23 +82,6 @@ namespace UnityEngine
             _pivot = pivotInTexels;
             _pixelsPerUnit = pixelsPerUnit;
             name = string.Empty;
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f);
-        }
-
-        /// <summary>
-        /// pivot is given relative to the rect (0..1); the sprite keeps it in texels.
-        /// </summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            if (texture == null)
-            {
-                throw new ArgumentNullException(nameof(texture));
-            }
-            return new Sprite(texture, rect, new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit);
         }
 
         public Texture2D texture => _texture;
