@@ -70,6 +70,13 @@ namespace Host
             database.ItemList = CreateItemList();
             database.SceneShadingSettings = CreateShadingSettings();
             database.PlayerPrefab = CreatePlayerPrefab();
+            JobsPlayerContent.AddAssets(database);
+            database.AudioUIDictionary = WorldJobsContent.CreateAudioUIDictionary();
+            WorldJobsContent.AddHurtVibration(database);
+            CombatContent.AddAssets(database);
+            HudContent.AddAssets(database);
+            ItemsContent.AddAssets(database);
+            StoryContent.AddAssets(database);
             return database;
         }
 
@@ -261,6 +268,8 @@ namespace Host
             Engine.SetField(controller, "_damageReceiver", receiver);
             Engine.SetField(controller, "_damagingTriggerGroup", damagers);
             Engine.SetField(damagers, "_unitController", controller);
+            JobsPlayerContent.FillPlayer(player, controller);
+            StoryContent.AddDialogueAnchor(player, controller);
             return controller;
         }
 

@@ -24,6 +24,7 @@ namespace Host
             Engine.RegisterScene(MainMenu, new MainMenuScene().Build);
             Engine.RegisterScene(RootScene, Host.RootScene.Build);
             Engine.RegisterScene(ScreenUIScene.Name, ScreenUIScene.Build);
+            StoryContent.RegisterScenes();
         }
 
         /// <summary>
@@ -32,6 +33,7 @@ namespace Host
         /// </summary>
         private static void BuildTitleScreen(Scene scene)
         {
+            WorldJobsContent.BuildAudio();
             new GameObject("OptionsLoader",
                 typeof(OptionsLoaderAudio),
                 typeof(OptionsLoaderFramerateCap),

@@ -172,7 +172,7 @@ namespace Host
 
         // ---- options ----
 
-        private OptionsView BuildOptions(Transform parent)
+        internal OptionsView BuildOptions(Transform parent)
         {
             GameObject view = SceneKit.Ui("Options", parent, 0f, 0f);
             Transform t = view.transform;

@@ -30,13 +30,17 @@ namespace Host
             cameraController.AudioListener = listener;
 
             // The player's controls: the input source and the facade that forwards it to the player.
+            HudContent.BuildRootMenuInput();
             GameObject input = new GameObject("PlayerInput", typeof(PlayerInputNewUniversal));
             PlayerInputFacade facade = input.AddComponent<PlayerInputFacade>();
             SceneKit.Set(facade, "_inputs", new PlayerInputBase[] { input.GetComponent<PlayerInputNewUniversal>() });
 
             new GameObject("UnitsHandler", typeof(UnitsHandler));
             new GameObject("TutorialController", typeof(TutorialController));
+            StoryContent.BuildRoot(scene);
+            HudContent.BuildRoot(scene);
             new GameObject("PlayStationActivityManager", typeof(PlayStationActivityManager));
+            WorldJobsContent.BuildRoot(scene);
 
             GameObject spawn = new GameObject("PlayerDefaultSpawn");
             spawn.transform.position = DefaultSpawn;
@@ -45,6 +49,8 @@ namespace Host
             SceneKit.Set(sceneController, "_playerDefaultSpawnPos", spawn.transform);
             SceneKit.Set(sceneController, "_flagsRequiredForMoonhunger", new string[0]);
             SceneKit.Set(sceneController, "_hubCloningRoomDoorsID", new string[0]);
+            JobsPlayerContent.BuildRoot(scene);
+            CombatContent.BuildRoot(scene);
         }
 
         private static GameObject Child(string name, Transform parent)

@@ -34,6 +34,11 @@ namespace Host
             SceneKit.Set(controller, "_braveryBonusPickPanel", Panel<BraveryBonusPickPanel>("BraveryBonusPickPanel", root.transform));
             SceneKit.Set(controller, "_savePointPanel", Panel<SavePointPanel>("SavePointPanel", root.transform));
             SceneKit.Set(controller, "_braveryStatus", BuildBraveryStatus(root.transform));
+            JobsPlayerContent.BuildScreenUI(controller, root.transform);
+            WorldJobsContent.BuildScreenUI(controller, root.transform);
+            StoryContent.BuildScreenUI(controller, root.transform);
+            HudContent.BuildScreenUI(controller, root.transform);
+            ItemsContent.BuildScreenUI(controller, root.transform);
         }
 
         /// <summary>

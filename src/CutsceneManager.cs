@@ -62,8 +62,8 @@ public class CutsceneManager : Singleton<CutsceneManager>
     {
         SceneManager.UnloadSceneAsync(_cutsceneController.gameObject.scene, UnloadSceneOptions.UnloadAllEmbeddedSceneObjects);
 
-        // timeScale stays 0 through the fade-out and is not restored here.
-        Time.timeScale = 0;
+        // The world runs again while the black screen fades out.
+        Time.timeScale = 1;
 
         if (_doFade)
         {

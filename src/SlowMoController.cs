@@ -113,6 +113,5 @@ public class SlowMoController : Singleton<SlowMoController>
         {
             Time.timeScale = 1f;
         }
-        ResetInstance();
     }
 }

@@ -60,6 +60,12 @@ public class SpikesHidden : MonoBehaviour
         {
             yield return new WaitForSeconds(time);
         }
+        else
+        {
+            // A zero wait still yields once, so the handle that StartCoroutine returns is stored
+            // before it is cleared below.
+            yield return null;
+        }
         // Cleared before the move starts so CheckActivity can schedule the next wait.
         _waitCoroutine = null;
 

@@ -25,12 +25,12 @@ namespace MoonscarsDialogue
         {
             DialogueDataSO dialogueInstance = DialogueDataSO.DeepCloneInstance(dialogue);
             // Subscribe before Run. A tree made only of gate nodes completes inside Run, and its
-            // completion would otherwise be missed.
+            // completion would otherwise be missed; such a tree returns null, as it is already over.
             dialogueInstance.OnDialogueTreeCompleted                   += OnDialogueTreeCompleted;
+            _runningDialogue = dialogueInstance;
             dialogueInstance.Run                                         (this);
 
-            _runningDialogue = dialogueInstance;
-            return dialogueInstance;
+            return _runningDialogue;
         }
 
         /// <summary>

@@ -108,8 +108,17 @@ namespace MoonscarsUI
             RegisterSingleton(this);
         }
 
+        private void Start()
+        {
+            Singleton<PlayerInputNewUI>.Instance.OnDeveloperMenuPressed += OnInput;
+        }
+
         private void OnDestroy()
         {
+            if (Singleton<PlayerInputNewUI>.Instance != null)
+            {
+                Singleton<PlayerInputNewUI>.Instance.OnDeveloperMenuPressed -= OnInput;
+            }
             ResetInstance();
         }
     }

@@ -38,7 +38,7 @@ namespace MoonscarsUI
                     var instance = Instantiate(_buttonItemPrefab, Vector3.zero, Quaternion.identity, _contentParent);
 
                     var isMagical = item is PlayerItemSpell || item is PlayerItemWeapon || item is PlayerItemAmulet;
-                    var isConsumable = item.Category == PlayerItemBaseSO.EPlayerItemCategory.Consumable;
+                    var isConsumable = item is PlayerItemConsumable;
                     instance.Init(item, isMagical, isConsumable, true);
                     
                     _buttons.Add(instance);

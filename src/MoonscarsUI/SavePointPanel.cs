@@ -98,7 +98,7 @@ namespace MoonscarsUI
         public void HideWithFade()
         {
             Hide();
-            ScreenUIController.Instance.BlackScreenController.FadeOut(_fadeOutDuration, loadingLock: true);
+            ScreenUIController.Instance.BlackScreenController.FadeOut(_fadeOutDuration, useUnscaledTime: true, loadingLock: true);
         }
 
 

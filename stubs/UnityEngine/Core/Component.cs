@@ -109,7 +109,8 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled
         {
-            get { return m_Enabled && m_GameObject is not null && m_GameObject.activeInHierarchy; }
+            // As the engine: false until OnEnable has been called on the behaviour.
+            get { return m_Enabled && m_OnEnableCalled && m_GameObject is not null && m_GameObject.activeInHierarchy; }
         }
 
         internal override bool IsSwitchedOn
