@@ -14,6 +14,11 @@ namespace UnityEngine
             Physics2D.RegisterCollider(this);
         }
 
+        private void OnDisable()
+        {
+            Physics2D.StandInColliderDisabled(this);
+        }
+
         public bool isTrigger
         {
             get { return m_IsTrigger; }

@@ -24,6 +24,8 @@ namespace UnityEngine
         // The touching pairs found by the last step, in the order found.
         private static List<ContactPair> s_Pairs = new List<ContactPair>();
         private static Dictionary<long, ContactPair> s_PairsByKey = new Dictionary<long, ContactPair>();
+        private static bool s_SendingContacts;
+        private static readonly List<Collider2D> s_DisabledWhileSending = new List<Collider2D>();
 
         static Physics2D()
         {
@@ -247,7 +249,21 @@ namespace UnityEngine
         internal static void StandInStep(float dt)
         {
             MoveBodies(dt);
-            UpdateContacts();
+            s_SendingContacts = true;
+            try
+            {
+                UpdateContacts();
+            }
+            finally
+            {
+                s_SendingContacts = false;
+            }
+            // Colliders switched off by the messages of this step end their contacts now.
+            foreach (Collider2D collider in s_DisabledWhileSending.ToArray())
+            {
+                StandInColliderDisabled(collider);
+            }
+            s_DisabledWhileSending.Clear();
         }
 
         private static void MoveBodies(float dt)
@@ -341,6 +357,26 @@ namespace UnityEngine
             {
                 if (!currentByKey.ContainsKey(pair.Key))
                 {
+                    Send(pair, "Exit");
+                }
+            }
+        }
+
+        // Switching a collider off (or its object) ends its contacts at once, as the engine does,
+        // so that switching it on again makes them begin anew.
+        internal static void StandInColliderDisabled(Collider2D collider)
+        {
+            if (s_SendingContacts)
+            {
+                s_DisabledWhileSending.Add(collider);
+                return;
+            }
+            foreach (ContactPair pair in s_Pairs.ToArray())
+            {
+                if (pair.OtherThan(collider) != null)
+                {
+                    s_Pairs.Remove(pair);
+                    s_PairsByKey.Remove(pair.Key);
                     Send(pair, "Exit");
                 }
             }
