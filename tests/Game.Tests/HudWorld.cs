@@ -11,37 +11,6 @@ namespace Game.Tests
     /// </summary>
     public abstract class HudWorld : MenuWorld
     {
-        protected readonly List<string> Errors = new List<string>();
-
-        protected HudWorld()
-        {
-            Application.logMessageReceived += OnLog;
-        }
-
-        private void OnLog(string message, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception || type == LogType.Error)
-            {
-                Errors.Add(message + "\n" + stackTrace);
-            }
-        }
-
-        /// <summary>New game in the first slot; runs until the player and the HUD are up.</summary>
-        protected static PlayerController EnterWorld()
-        {
-            StartInMainMenu("enter", "enter");
-            Engine.Tap("enter");
-            PlayerController player = null;
-            for (int frame = 0; frame < 60 && player == null; frame++)
-            {
-                Engine.Step();
-                player = Find<PlayerController>();
-            }
-            Float(player);
-            Engine.Step(5);
-            return player;
-        }
-
         protected static void Float(PlayerController player)
         {
             Rigidbody2D body = player.GetComponent<Rigidbody2D>();

@@ -11,39 +11,6 @@ namespace Game.Tests
     /// </summary>
     public abstract class ItemsWorld : MenuWorld
     {
-        protected readonly List<string> Errors = new List<string>();
-
-        protected ItemsWorld()
-        {
-            Application.logMessageReceived += OnLog;
-        }
-
-        private void OnLog(string message, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception || type == LogType.Error)
-            {
-                Errors.Add(message + "\n" + stackTrace);
-            }
-        }
-
-        /// <summary>New game in the first slot; runs until the player and the HUD are up.</summary>
-        protected static PlayerController EnterWorld()
-        {
-            StartInMainMenu("enter", "enter");
-            Engine.Tap("enter");
-            PlayerController player = null;
-            for (int frame = 0; frame < 60 && player == null; frame++)
-            {
-                Engine.Step();
-                player = Find<PlayerController>();
-            }
-            Rigidbody2D body = player.GetComponent<Rigidbody2D>();
-            body.gravityScale = 0f;
-            body.velocity = Vector2.zero;
-            Engine.Step(5);
-            return player;
-        }
-
         /// <summary>
         /// A use-trigger the size of the player where it stands, as a pickup or save point is laid
         /// out in a level, with the component that listens to it: its serialized fields are set

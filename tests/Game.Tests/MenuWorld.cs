@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Host;
 using UnityEngine;
@@ -14,6 +15,22 @@ namespace Game.Tests
     {
         // As the host: half a second of frames between two keys.
         private const int FramesBetweenKeys = 30;
+
+        /// <summary>The errors and exceptions logged while the test runs.</summary>
+        protected readonly List<string> Errors = new List<string>();
+
+        protected MenuWorld()
+        {
+            Application.logMessageReceived += OnLog;
+        }
+
+        private void OnLog(string message, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+            {
+                Errors.Add(message + "\n" + stackTrace);
+            }
+        }
 
         protected static void StartProgram()
         {
@@ -45,6 +62,27 @@ namespace Game.Tests
         {
             "enter", "down", "enter", "down", "down", "down", "down", "down", "down", "down", "down", "down", "down", "down", "enter",
         };
+
+        /// <summary>
+        /// New game in the first slot; runs until the player and the HUD are up, the player held
+        /// in place (there is no level under it).
+        /// </summary>
+        protected static PlayerController EnterWorld()
+        {
+            StartInMainMenu("enter", "enter");
+            Engine.Tap("enter");
+            PlayerController player = null;
+            for (int frame = 0; frame < 60 && player == null; frame++)
+            {
+                Engine.Step();
+                player = Find<PlayerController>();
+            }
+            Rigidbody2D body = player.GetComponent<Rigidbody2D>();
+            body.gravityScale = 0f;
+            body.velocity = Vector2.zero;
+            Engine.Step(5);
+            return player;
+        }
 
         protected static string ActiveScene => SceneManager.GetActiveScene().name;
 

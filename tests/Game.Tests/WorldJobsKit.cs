@@ -13,39 +13,6 @@ namespace Game.Tests
     /// </summary>
     public abstract class WorldJobsKit : MenuWorld
     {
-        protected readonly List<string> Errors = new List<string>();
-
-        protected WorldJobsKit()
-        {
-            Application.logMessageReceived += OnLog;
-        }
-
-        private void OnLog(string message, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception || type == LogType.Error)
-            {
-                Errors.Add(message + "\n" + stackTrace);
-            }
-        }
-
-        /// <summary>New game in the first slot; runs until the player and the HUD are up, the player held in place.</summary>
-        protected static PlayerController EnterWorld()
-        {
-            StartInMainMenu("enter", "enter");
-            Engine.Tap("enter");
-            PlayerController player = null;
-            for (int frame = 0; frame < 60 && player == null; frame++)
-            {
-                Engine.Step();
-                player = Find<PlayerController>();
-            }
-            Rigidbody2D body = player.GetComponent<Rigidbody2D>();
-            body.gravityScale = 0f;
-            body.velocity = Vector2.zero;
-            Engine.Step(5);
-            return player;
-        }
-
         /// <summary>Moves the held player somewhere else and lets the physics notice.</summary>
         protected static void MovePlayer(PlayerController player, Vector3 position)
         {
