@@ -188,6 +188,7 @@ public class BossSculptorArenaController : MonoBehaviour
 
     private IEnumerator CStageTransfer()
     {
+        _stage = 1;
         _musicController.TransitionToNext();
 
         // Cleanup: First one anim, player invincibility
@@ -499,7 +500,7 @@ public class BossSculptorArenaController : MonoBehaviour
         {
             bool isAnyAvailable = false;
             for (int i = 0; i < _spearsLateral.Length; i++)
-                isAnyAvailable |= _spearsLateral[i];
+                isAnyAvailable |= _spearsLateral[i].IsAvailable;
 
             if (isAnyAvailable)
             {
@@ -511,7 +512,7 @@ public class BossSculptorArenaController : MonoBehaviour
         {
             bool isAnyAvailable = false;
             for (int i = 0; i < _spearsBoomerang.Length; i++)
-                isAnyAvailable |= _spearsBoomerang[i];
+                isAnyAvailable |= _spearsBoomerang[i].IsAvailable;
 
             if (isAnyAvailable)
             {

@@ -47,7 +47,7 @@ public static class EventMessenger
     {
         if (_subscriptions.TryGetValue(typeof(T), out var callbacks))
         {
-            callbacks(msg);
+            callbacks?.Invoke(msg);
         }
     }
 
@@ -66,8 +66,7 @@ public static class EventMessenger
 	}
 
 	/// <summary>
-	/// Removing the last callback leaves a null value under the key, which Broadcast would then
-	/// call.
+	/// Removing the last callback leaves a null value under the key, which Broadcast skips.
 	/// </summary>
 	public static void Unsubscribe<T>(Action<EventMessage> callback) where T : EventMessage
 	{

@@ -182,7 +182,7 @@ public class UnitControllerBossIrma1 : UnitController
     /// </summary>
     public void SetMoonArmor(bool value, HealthEntity armorHealthEntity)
     {
-        _moonArmorTimestamp.Value = Time.time;
+        _behaviourInstance.SetFlag(_moonArmorTimestamp.Key, Time.time);
         _unitPawnIrma1.SetMoonArmor(value, armorHealthEntity);
         // While the armour is up Update will not offer MoonArmor again, even after its cooldown.
         _moonArmorActive = value;

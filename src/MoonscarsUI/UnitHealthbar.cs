@@ -149,6 +149,9 @@ namespace MoonscarsUI
 
         private void OnHealthChanged(float current, int max, float delta, HealthEntity.EHealthChangeType type, bool isCrit)
         {
+            // A death raised inside the same health change has already cleared this bar.
+            if (_healthEntity == null)
+                return;
             // Fill is the health fraction. For example 30 of 120 gives 0.25.
             float newFill = current / max;
             _healthBar.fillAmount = newFill;

@@ -55,6 +55,7 @@ namespace Game.Tests
             SetStatic(typeof(MainMenuController), "_showCreditsOnAwake", false);
             SetStatic(typeof(PlayerInputNewUniversal), "_instance", null);
             SetStatic(typeof(PlayerInputNewUniversal), "_playerActionsAsset", null);
+            SetStatic(typeof(EventMessenger), "_subscriptions", new System.Collections.Generic.Dictionary<Type, Action<EventMessage>>());
         }
 
         private static void SetStatic(Type type, string field, object value)
