@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using MoonscarsUI;
 using SaveSystem;
-using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -15,6 +13,8 @@ namespace Game.Tests
     /// </summary>
     public class BossInfantTests : EnemiesWorld
     {
+        private BossInfantKit.Arena _arena;
+
         [Fact]
         public void J21_InfantArenaSpawnsBossWhoseProjectilesHitAndWhoseDeathOpensTheArena()
         {
@@ -79,9 +79,17 @@ namespace Game.Tests
             Assert.Equal(arena.CamBoundsLB_Stage1.position, arena.CamBoundsLB.position);
             Assert.True(Playing(arena.Music, "infant_loop1"));
 
+            // Below 10% it enters stage 2: the music's extra layer, started silent, comes in.
+            Assert.Equal(0f, Audio(arena.Music, "infant_layer1").volume);
+            Hit(boss, 35);
+            Assert.Equal(2f, Flag(boss, "stage"));
+            Assert.Equal(1f, Audio(arena.Music, "infant_layer1").volume);
+
             // It dies: the win is saved, the death event runs, moonhunger goes off, the door opens,
             // the side damagers stop, the camera is let go, the music ends and the player is
             // briefly out of harm's way; a statue stays where its body was.
+            SavesHandler.ActiveSave.WorldData.SetMoonhungerActive(true);
+            Assert.Null(SavesHandler.ActiveSave.GlobalFlags.GetFlagValue<bool>(BossInfantKit.DefeatedFlag));
             Hit(boss, 100);
             Assert.True(boss.IsDead);
             Engine.Step(2);
@@ -99,6 +107,7 @@ namespace Game.Tests
             Assert.True(boss == null);
             Assert.NotNull(GameObject.Find("InfantStatue(Clone)"));
             Assert.False(player.HealthEntity.IsIgnoringDamage);
+            EventMessenger.Unsubscribe<EventBossDefeated>(defeated.Add);
             Assert.Empty(_errors);
         }
 
@@ -120,8 +129,6 @@ namespace Game.Tests
             Engine.Step(200);
             return boss;
         }
-
-        private BossInfantKit.Arena _arena;
 
         [Fact]
         public void J21_DamageWithinItsRetentionQueuesAScreamAndSpikesHurtLessAndMoveTheBoss()
@@ -150,12 +157,13 @@ namespace Game.Tests
             // spot; the spike receiver is off until it gets there.
             GameObject spikeReceiver = boss.transform.Find("SpikeReceiver").gameObject;
             Assert.True(StepUntil(() => spikeReceiver.activeSelf, 240), "the boss never settled");
-            Vector3 from = boss.transform.position;
+            Transform from = EnemiesKit.Get<Transform>(boss, "_occupiedPosition");
             CombatKit.Swing(CombatKit.Hitbox(spikeReceiver.transform.position, EDamageReceiverLayer.Spike, new DamageTriggerProperties { Damage = 10 }));
             Assert.Equal(55f, boss.HealthEntity.CurrentHP);
             Assert.False(spikeReceiver.activeSelf);
+            Transform to = EnemiesKit.Get<Transform>(boss, "_occupiedPosition");
+            Assert.InRange(Vector2.Distance(from.position, to.position), 2f, 9f);
             Assert.True(StepUntil(() => spikeReceiver.activeSelf, 240), "the spike receiver never came back");
-            Assert.InRange(Mathf.Abs(boss.transform.position.x - from.x), 2f, 9f);
             Assert.Empty(_errors);
         }
 
@@ -300,14 +308,13 @@ namespace Game.Tests
 
         private static bool Playing(MusicPlayHorizontal music, string id)
         {
-            foreach (ClockStone.AudioObject audio in music.GetComponentsInChildren<ClockStone.AudioObject>())
-            {
-                if (audio.audioItem.Name == id && audio.IsPlaying())
-                {
-                    return true;
-                }
-            }
-            return false;
+            ClockStone.AudioObject audio = Audio(music, id);
+            return audio != null && audio.IsPlaying();
+        }
+
+        private static ClockStone.AudioObject Audio(MusicPlayHorizontal music, string id)
+        {
+            return System.Array.Find(music.GetComponentsInChildren<ClockStone.AudioObject>(), a => a.audioItem.Name == id);
         }
 
         private static GameObject Hud(string path)
