@@ -37,8 +37,6 @@ namespace Game.Tests
         public void J24_SculptorArenaFromEncounterThroughFirstOneAndSpearsToDeathAndOutro()
         {
             PlayerController player = EnterWorld(0f);
-            System.Collections.Generic.List<string> dbg = new System.Collections.Generic.List<string>();
-            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) dbg.Add(m + " @ " + st); };
             HealthEntity playerHealth = HittablePlayer(player);
             foreach (string loop in new[] { "Sculptor_Stage1", "Sculptor_Stage2", "Sculptor_End" })
             {
@@ -129,7 +127,7 @@ namespace Game.Tests
             Engine.Release("enter");
             Engine.Step(2);
             Assert.True(Object.FindObjectOfType<MoonscarsUI.MainMenu.CreditsView>(true).gameObject.activeInHierarchy);
-            Assert.True(_errors.Count == 0, string.Join("\n", dbg));
+            Assert.Empty(_errors);
         }
 
         /// <summary>The arena built and entered: the encounter has run and the boss is there.</summary>
