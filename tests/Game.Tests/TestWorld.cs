@@ -23,6 +23,8 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
             Engine.Reset();
             ClearGameStatics();
+            // The same random draws on every run, so that a test does not pass or fail by chance.
+            UnityEngine.Random.InitState(1);
         }
 
         /// <summary>

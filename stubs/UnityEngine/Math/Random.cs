@@ -7,6 +7,11 @@ namespace UnityEngine
     {
         private static System.Random s_Generator = new System.Random();
 
+        public static void InitState(int seed)
+        {
+            s_Generator = new System.Random(seed);
+        }
+
         // In [0, 1], both ends included.
         public static float value
         {
