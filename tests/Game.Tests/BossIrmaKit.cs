@@ -234,60 +234,7 @@ namespace Game.Tests
             where TReceiver : DamageReceiver
             where TAnimator : UnitAnimatorController
         {
-            GameObject unit = Engine.CreatePrefab(name);
-            unit.layer = LayerMask.NameToLayer("Enemy");
-            GameObject sprite = EnemiesKit.Child("Sprite", unit, Vector3.zero);
-            GameObject raycastTarget = EnemiesKit.Child("RaycastTarget", unit, new Vector3(0f, 0.8f, 0f));
-            GameObject groundTrigger = EnemiesKit.Child("GroundTrigger", unit, Vector3.zero);
-            GameObject hurtBox = EnemiesKit.Child("HurtBox", unit, new Vector3(0f, 0.8f, 0f));
-            hurtBox.layer = LayerMask.NameToLayer("HealthSystem");
-            GameObject attacks = EnemiesKit.Child("Attacks", unit, Vector3.zero);
-            GameObject ravenous = EnemiesKit.Child("RavenousParticles", unit, Vector3.zero);
-            ParticleSystem ravenousParticles = ravenous.AddComponent<ParticleSystem>();
-            ravenous.SetActive(false);
-
-            Rigidbody2D body = unit.AddComponent<Rigidbody2D>();
-            body.gravityScale = 0f;
-            BoxCollider2D physics = unit.AddComponent<BoxCollider2D>();
-            physics.size = new Vector2(0.6f, 1.4f);
-            physics.offset = new Vector2(0f, 0.75f);
-            BoxCollider2D ground = groundTrigger.AddComponent<BoxCollider2D>();
-            ground.isTrigger = true;
-            ground.size = new Vector2(0.5f, 0.1f);
-            BoxCollider2D hurt = hurtBox.AddComponent<BoxCollider2D>();
-            hurt.isTrigger = true;
-            hurt.size = new Vector2(0.6f, 1.4f);
-
-            SpriteRenderer renderer = sprite.AddComponent<SpriteRenderer>();
-            UnitShaderController shader = sprite.AddComponent<UnitShaderController>();
-            EnemiesKit.Fill(shader, "_renderer", renderer, "_defaultSettings", new UnitShaderSettings());
-            unit.AddComponent<Animator>();
-            TAnimator animator = unit.AddComponent<TAnimator>();
-            EnemiesKit.Fill(animator, "_cameraShakes", new CameraShakeProperties[0], "_slowMoProperties", new UnitAnimatorController.SlowMoProperties[0]);
-            unit.AddComponent<RigidbodySimpleLerp>();
-            unit.AddComponent<UnitEffectsSpawner>();
-            UnitModifierController modifiers = unit.AddComponent<UnitModifierController>();
-            THealth health = unit.AddComponent<THealth>();
-            TReceiver receiver = hurtBox.AddComponent<TReceiver>();
-            DamagingTriggerGroup damagers = attacks.AddComponent<DamagingTriggerGroup>();
-
-            EnemiesKit.Fill(modifiers, "_damageReceiver", receiver);
-            EnemiesKit.Fill(health, "_maxHP", maxHP, "_receivers", new DamageReceiver[] { receiver });
-            receiver.MaskDamageType = EnemiesKit.EnemyLayer;
-            EnemiesKit.Fill(receiver, "_healthEntity", health, "_modifierController", modifiers, "_onHitEffects", new Transform[0],
-                "_bloodPrefabOmni", new Transform[0], "_bloodPrefabDirectional", new Transform[0]);
-            EnemiesKit.Fill(damagers, "_modifierController", modifiers, "_healthEntity", health);
-
-            TPawn pawn = unit.AddComponent<TPawn>();
-            EnemiesKit.Fill(pawn, "_spriteRenderer", renderer, "_behaviourRaycastTarget", raycastTarget.transform, "_physicsCollider", physics,
-                "_groundTrigger", ground, "_flippables", new[] { attacks.transform }, "_damageReceiver", receiver,
-                "_damagingTriggerGroup", damagers, "_modifierController", modifiers, "_shaderController", shader);
-            EnemiesKit.Fill(receiver, "_unitPawn", pawn);
-
-            TController controller = unit.AddComponent<TController>();
-            EnemiesKit.Fill(controller, "_behaviourRaycastTarget", raycastTarget.transform, "_behaviourTemplate", behaviour, "_ravenousParticles", ravenousParticles);
-            EnemiesKit.Fill(damagers, "_unitController", controller);
-            return controller;
+            return EnemiesKit.EnemyPrefab<TController, TPawn, THealth, TReceiver, TAnimator>(name, behaviour, maxHP);
         }
 
         /// <summary>A one-state graph holding the given flags (and the airborne units' own) at 0.</summary>
