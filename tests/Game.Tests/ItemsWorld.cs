@@ -42,8 +42,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A save point where the player stands: its sprite, its idle animation and its locked
-        /// text, as the save point prefab holds them.
+        /// A save point where the player stands: its sprite, its idle animation, its locked
+        /// text and its grave spawn position, as the save point prefab holds them.
         /// </summary>
         protected static SavePoint PlaceSavePoint(PlayerController player, string guid)
         {
@@ -55,9 +55,12 @@ namespace Game.Tests
             sheet.enabled = false;
             GameObject locked = new GameObject("LockedText");
             locked.SetActive(false);
+            GameObject graveSpawn = new GameObject("ForceGraveSpawnPos");
+            graveSpawn.transform.position = player.transform.position;
             return PlaceAtPlayer<SavePoint>(player, "SavePoint",
                 ("_savePointGUID", guid), ("_startsCorrupted", false), ("_spriteRenderer", sprite),
-                ("_spritesheetController", sheet), ("_lockedText", locked), ("_spriteRegular", new Sprite()));
+                ("_spritesheetController", sheet), ("_lockedText", locked), ("_spriteRegular", new Sprite()),
+                ("_forceGraveSpawnPos", graveSpawn.transform));
         }
 
         /// <summary>Holds the use key long enough for a hold-to-use trigger, then lets go.</summary>
