@@ -167,7 +167,6 @@ public partial class @UIActionsAsset : IInputActionCollection2, IDisposable
 
     // UI
     private readonly InputActionMap m_UI;
-    private IUIActions m_UIActionsCallbackInterface;
     private readonly InputAction m_UI_Move;
     private readonly InputAction m_UI_MoveMap;
     private readonly InputAction m_UI_Submit;
@@ -198,115 +197,6 @@ public partial class @UIActionsAsset : IInputActionCollection2, IDisposable
         public InputAction @Inventory => m_Wrapper.m_UI_Inventory;
         public InputAction @Map => m_Wrapper.m_UI_Map;
         public InputAction @DeveloperMenu => m_Wrapper.m_UI_DeveloperMenu;
-        public InputActionMap Get() { return m_Wrapper.m_UI; }
-        public void Enable() { Get().Enable(); }
-        public void Disable() { Get().Disable(); }
-        public bool enabled => Get().enabled;
-        public static implicit operator InputActionMap(UIActions set) { return set.Get(); }
-        public void SetCallbacks(IUIActions instance)
-        {
-            if (m_Wrapper.m_UIActionsCallbackInterface != null)
-            {
-                @Move.started -= m_Wrapper.m_UIActionsCallbackInterface.OnMove;
-                @Move.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnMove;
-                @Move.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnMove;
-                @MoveMap.started -= m_Wrapper.m_UIActionsCallbackInterface.OnMoveMap;
-                @MoveMap.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnMoveMap;
-                @MoveMap.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnMoveMap;
-                @Submit.started -= m_Wrapper.m_UIActionsCallbackInterface.OnSubmit;
-                @Submit.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnSubmit;
-                @Submit.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnSubmit;
-                @SubmitHold.started -= m_Wrapper.m_UIActionsCallbackInterface.OnSubmitHold;
-                @SubmitHold.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnSubmitHold;
-                @SubmitHold.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnSubmitHold;
-                @Cancel.started -= m_Wrapper.m_UIActionsCallbackInterface.OnCancel;
-                @Cancel.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnCancel;
-                @Cancel.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnCancel;
-                @Alternate.started -= m_Wrapper.m_UIActionsCallbackInterface.OnAlternate;
-                @Alternate.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnAlternate;
-                @Alternate.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnAlternate;
-                @CategoryLeft.started -= m_Wrapper.m_UIActionsCallbackInterface.OnCategoryLeft;
-                @CategoryLeft.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnCategoryLeft;
-                @CategoryLeft.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnCategoryLeft;
-                @CategoryRight.started -= m_Wrapper.m_UIActionsCallbackInterface.OnCategoryRight;
-                @CategoryRight.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnCategoryRight;
-                @CategoryRight.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnCategoryRight;
-                @SubCategoryLeft.started -= m_Wrapper.m_UIActionsCallbackInterface.OnSubCategoryLeft;
-                @SubCategoryLeft.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnSubCategoryLeft;
-                @SubCategoryLeft.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnSubCategoryLeft;
-                @SubCategoryRight.started -= m_Wrapper.m_UIActionsCallbackInterface.OnSubCategoryRight;
-                @SubCategoryRight.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnSubCategoryRight;
-                @SubCategoryRight.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnSubCategoryRight;
-                @Inventory.started -= m_Wrapper.m_UIActionsCallbackInterface.OnInventory;
-                @Inventory.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnInventory;
-                @Inventory.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnInventory;
-                @Map.started -= m_Wrapper.m_UIActionsCallbackInterface.OnMap;
-                @Map.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnMap;
-                @Map.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnMap;
-                @DeveloperMenu.started -= m_Wrapper.m_UIActionsCallbackInterface.OnDeveloperMenu;
-                @DeveloperMenu.performed -= m_Wrapper.m_UIActionsCallbackInterface.OnDeveloperMenu;
-                @DeveloperMenu.canceled -= m_Wrapper.m_UIActionsCallbackInterface.OnDeveloperMenu;
-            }
-            m_Wrapper.m_UIActionsCallbackInterface = instance;
-            if (instance != null)
-            {
-                @Move.started += instance.OnMove;
-                @Move.performed += instance.OnMove;
-                @Move.canceled += instance.OnMove;
-                @MoveMap.started += instance.OnMoveMap;
-                @MoveMap.performed += instance.OnMoveMap;
-                @MoveMap.canceled += instance.OnMoveMap;
-                @Submit.started += instance.OnSubmit;
-                @Submit.performed += instance.OnSubmit;
-                @Submit.canceled += instance.OnSubmit;
-                @SubmitHold.started += instance.OnSubmitHold;
-                @SubmitHold.performed += instance.OnSubmitHold;
-                @SubmitHold.canceled += instance.OnSubmitHold;
-                @Cancel.started += instance.OnCancel;
-                @Cancel.performed += instance.OnCancel;
-                @Cancel.canceled += instance.OnCancel;
-                @Alternate.started += instance.OnAlternate;
-                @Alternate.performed += instance.OnAlternate;
-                @Alternate.canceled += instance.OnAlternate;
-                @CategoryLeft.started += instance.OnCategoryLeft;
-                @CategoryLeft.performed += instance.OnCategoryLeft;
-                @CategoryLeft.canceled += instance.OnCategoryLeft;
-                @CategoryRight.started += instance.OnCategoryRight;
-                @CategoryRight.performed += instance.OnCategoryRight;
-                @CategoryRight.canceled += instance.OnCategoryRight;
-                @SubCategoryLeft.started += instance.OnSubCategoryLeft;
-                @SubCategoryLeft.performed += instance.OnSubCategoryLeft;
-                @SubCategoryLeft.canceled += instance.OnSubCategoryLeft;
-                @SubCategoryRight.started += instance.OnSubCategoryRight;
-                @SubCategoryRight.performed += instance.OnSubCategoryRight;
-                @SubCategoryRight.canceled += instance.OnSubCategoryRight;
-                @Inventory.started += instance.OnInventory;
-                @Inventory.performed += instance.OnInventory;
-                @Inventory.canceled += instance.OnInventory;
-                @Map.started += instance.OnMap;
-                @Map.performed += instance.OnMap;
-                @Map.canceled += instance.OnMap;
-                @DeveloperMenu.started += instance.OnDeveloperMenu;
-                @DeveloperMenu.performed += instance.OnDeveloperMenu;
-                @DeveloperMenu.canceled += instance.OnDeveloperMenu;
-            }
-        }
     }
     public UIActions @UI => new UIActions(this);
-    public interface IUIActions
-    {
-        void OnMove(InputAction.CallbackContext context);
-        void OnMoveMap(InputAction.CallbackContext context);
-        void OnSubmit(InputAction.CallbackContext context);
-        void OnSubmitHold(InputAction.CallbackContext context);
-        void OnCancel(InputAction.CallbackContext context);
-        void OnAlternate(InputAction.CallbackContext context);
-        void OnCategoryLeft(InputAction.CallbackContext context);
-        void OnCategoryRight(InputAction.CallbackContext context);
-        void OnSubCategoryLeft(InputAction.CallbackContext context);
-        void OnSubCategoryRight(InputAction.CallbackContext context);
-        void OnInventory(InputAction.CallbackContext context);
-        void OnMap(InputAction.CallbackContext context);
-        void OnDeveloperMenu(InputAction.CallbackContext context);
-    }
 }

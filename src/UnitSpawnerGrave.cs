@@ -73,14 +73,6 @@ public class UnitSpawnerGrave : UnitSpawner
         Destroy(gameObject);
     }
 
-    /// <summary>
-    /// A rest removes a raised unit that is still alive; nothing is raised again.
-    /// </summary>
-    public override void DeSpawn()
-    {
-        RemoveSpawnedUnit();
-    }
-
     #region MonoBehaviour
 
     /// <summary>

@@ -10,13 +10,5 @@ namespace MoonscarsUI
     public class OnGUIController : MonoBehaviour
     {
         public static event Action<bool> OnDevMenuToggled;
-
-        private bool _devMenuActive;
-
-        public void ToggleDevMenu()
-        {
-            _devMenuActive = !_devMenuActive;
-            OnDevMenuToggled?.Invoke(_devMenuActive);
-        }
     }
 }

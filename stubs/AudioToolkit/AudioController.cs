@@ -136,15 +136,6 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
         _categoryVolumes[name ?? string.Empty] = volume;
     }
 
-    /// <summary>
-    /// The volume last set for the category; 1 for a category never set.
-    /// </summary>
-    public static float GetCategoryVolume(string name)
-    {
-        float volume;
-        return _categoryVolumes.TryGetValue(name ?? string.Empty, out volume) ? volume : 1f;
-    }
-
     public static void SetGlobalVolume(float volume)
     {
         _globalVolume = volume;

@@ -40,11 +40,6 @@ namespace Galaxy.Api
             _value = value;
         }
 
-        public ulong ToUint64()
-        {
-            return _value;
-        }
-
         public override string ToString()
         {
             return _value.ToString();

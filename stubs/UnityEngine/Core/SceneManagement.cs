@@ -85,8 +85,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static event UnityAction<Scene> sceneUnloaded;
-
         public static int sceneCount
         {
             get { return SceneRegistry.SceneList.Count; }
@@ -197,30 +195,9 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void RaiseUnloaded(Scene scene)
-        {
-            UnityAction<Scene> handlers = sceneUnloaded;
-            if (handlers == null)
-            {
-                return;
-            }
-            foreach (UnityAction<Scene> handler in handlers.GetInvocationList())
-            {
-                try
-                {
-                    handler(scene);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-        }
-
         internal static void ClearHandlers()
         {
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
     }
 }

@@ -219,7 +219,6 @@ namespace UnityEngine.StandIn
             {
                 World.DestroyNow(root);
             }
-            SceneManager.RaiseUnloaded(new Scene(data.Handle));
         }
 
         private static void Drop(SceneData data)
@@ -274,7 +273,6 @@ namespace UnityEngine.StandIn
             s_Unloads.Clear();
             foreach (UnloadRequest request in batch)
             {
-                SceneManager.RaiseUnloaded(new Scene(request.Scene.Handle));
                 request.Operation.Finish();
             }
         }

@@ -73,8 +73,6 @@ namespace UnityEngine.InputSystem
 
         public InputActionPhase phase => m_Phase;
 
-        public InputControl activeControl => m_ActiveControl;
-
         /// <summary>True during the frame in which the action was performed.</summary>
         public bool triggered => m_Enabled && m_LastPerformedFrame == InputSystem.s_Frame;
 

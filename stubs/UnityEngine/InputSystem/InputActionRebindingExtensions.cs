@@ -204,15 +204,11 @@ namespace UnityEngine.InputSystem
             private Action<RebindingOperation> m_OnComplete;
             private Action<RebindingOperation> m_OnCancel;
             private Action<RebindingOperation, string> m_OnApplyBinding;
-            private InputControl m_SelectedControl;
             private bool m_Started;
             private bool m_Completed;
             private bool m_Canceled;
 
             public InputAction action => m_Action;
-
-            /// <summary>The control that was pressed and taken, once the operation completed.</summary>
-            public InputControl selectedControl => m_SelectedControl;
 
             public bool started => m_Started;
 
@@ -288,7 +284,6 @@ namespace UnityEngine.InputSystem
                 m_Started = true;
                 m_Completed = false;
                 m_Canceled = false;
-                m_SelectedControl = null;
                 InputSystem.s_Rebinds.Add(this);
                 return this;
             }
@@ -339,7 +334,6 @@ namespace UnityEngine.InputSystem
                     return;
                 }
                 StopListening();
-                m_SelectedControl = control;
                 m_Completed = true;
                 var path = control.layoutPath;
                 if (m_OnApplyBinding != null)

@@ -12,8 +12,6 @@ namespace UnityEngine.InputSystem
         /// <summary>The control's name, e.g. "space" or "buttonSouth"; a device's name for a device.</summary>
         public string name => m_Name;
 
-        public string displayName => InputControlPath.ToHumanReadableString(m_Name);
-
         public InputDevice device => m_Device;
 
         /// <summary>Full path, e.g. "/Keyboard/space".</summary>

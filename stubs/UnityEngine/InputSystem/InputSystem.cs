@@ -27,7 +27,6 @@ namespace UnityEngine.InputSystem
         private static readonly HashSet<string> s_HeldKeys = new HashSet<string>();
         private static readonly Dictionary<string, int> s_KeyDownFrame = new Dictionary<string, int>();
         private static readonly Dictionary<string, int> s_KeyUpFrame = new Dictionary<string, int>();
-        private static int s_NextDeviceId;
 
         /// <summary>Counts frames; the per-frame pressed/released flags compare against it.</summary>
         internal static int s_Frame;
@@ -219,7 +218,6 @@ namespace UnityEngine.InputSystem
             }
             device.m_Name = deviceName;
             device.m_RelativePath = string.Empty;
-            device.m_DeviceId = ++s_NextDeviceId;
             s_Devices.Add(device);
             if (device is Gamepad gamepad)
             {
@@ -258,7 +256,6 @@ namespace UnityEngine.InputSystem
             s_KeyDownFrame.Clear();
             s_KeyUpFrame.Clear();
             s_Frame = 0;
-            s_NextDeviceId = 0;
             onDeviceChange = null;
             Input.s_MousePosition = new Vector3(0f, 0f, 0f);
             // The keyboard is there from the start, as on a desktop.

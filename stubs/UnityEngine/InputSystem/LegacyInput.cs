@@ -67,11 +67,6 @@ namespace UnityEngine
             return (AnyHeld(axis.Positive) ? 1f : 0f) - (AnyHeld(axis.Negative) ? 1f : 0f);
         }
 
-        public static bool GetButton(string buttonName)
-        {
-            return AnyHeld(Find(buttonName, "Button").Positive);
-        }
-
         public static bool GetButtonDown(string buttonName)
         {
             foreach (var key in Find(buttonName, "Button").Positive)

@@ -6,12 +6,9 @@ namespace UnityEngine.InputSystem.Controls
     public class ButtonControl : InputControl
     {
         internal bool m_Pressed;
-        internal int m_PressFrame = -1;
         internal int m_ReleaseFrame = -1;
 
         public bool isPressed => m_Pressed;
-
-        public bool wasPressedThisFrame => m_PressFrame == InputSystem.s_Frame;
 
         public bool wasReleasedThisFrame => m_ReleaseFrame == InputSystem.s_Frame;
 
@@ -22,11 +19,7 @@ namespace UnityEngine.InputSystem.Controls
                 return;
             }
             m_Pressed = pressed;
-            if (pressed)
-            {
-                m_PressFrame = InputSystem.s_Frame;
-            }
-            else
+            if (!pressed)
             {
                 m_ReleaseFrame = InputSystem.s_Frame;
             }

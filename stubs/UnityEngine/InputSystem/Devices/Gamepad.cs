@@ -40,12 +40,6 @@ namespace UnityEngine.InputSystem
             m_HighFrequencyMotorSpeed = highFrequency;
         }
 
-        public virtual void ResetHaptics()
-        {
-            m_LowFrequencyMotorSpeed = 0f;
-            m_HighFrequencyMotorSpeed = 0f;
-        }
-
         internal void MakeCurrent()
         {
             s_Current = this;

@@ -7,7 +7,6 @@ namespace UnityEngine.InputSystem
 {
     public class InputDevice : InputControl
     {
-        internal int m_DeviceId;
         internal bool m_Enabled = true;
         internal readonly Dictionary<string, InputControl> m_Controls = new Dictionary<string, InputControl>(StringComparer.OrdinalIgnoreCase);
 
@@ -16,11 +15,7 @@ namespace UnityEngine.InputSystem
             m_Device = this;
         }
 
-        public int deviceId => m_DeviceId;
-
         public bool enabled => m_Enabled;
-
-        public new string displayName => InputControlPath.LayoutDisplayName(GetType().Name);
 
         /// <summary>The layout that introduced the standard controls (Keyboard, Gamepad, ...), used for generated paths.</summary>
         internal virtual string baseLayout => GetType().Name;

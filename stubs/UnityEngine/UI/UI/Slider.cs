@@ -104,11 +104,6 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
         private float StepSize
         {
             get { return m_WholeNumbers ? 1f : (maxValue - minValue) * 0.1f; }
