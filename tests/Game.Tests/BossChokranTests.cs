@@ -42,7 +42,6 @@ namespace Game.Tests
         {
             PlayerController player = EnterWorld(BossChokranKit.ArenaX);
             HealthEntity playerHealth = HittablePlayer(player);
-            SavesHandler.ActiveSave.WorldData.SetMoonhungerActive(true);
             List<EventBossDefeated.EBossType> defeated = new List<EventBossDefeated.EBossType>();
             Action<EventMessage> onDefeated = message => defeated.Add(((EventBossDefeated)message).BossType);
             EventMessenger.Subscribe<EventBossDefeated>(onDefeated);
@@ -81,6 +80,7 @@ namespace Game.Tests
 
                 // Killed: the defeat is told, flags and the death event set, moon hunger goes off,
                 // the player is briefly safe; the camera is released seven seconds later.
+                MoonhungerOn();
                 CombatKit.Swing(blow);
                 Assert.True(boss.IsDead);
                 Assert.Equal(new[] { EventBossDefeated.EBossType.Chokran }, defeated);

@@ -88,7 +88,7 @@ namespace Game.Tests
             // It dies: the win is saved, the death event runs, moonhunger goes off, the door opens,
             // the side damagers stop, the camera is let go, the music ends and the player is
             // briefly out of harm's way; a statue stays where its body was.
-            SavesHandler.ActiveSave.WorldData.SetMoonhungerActive(true);
+            MoonhungerOn();
             Assert.Null(SavesHandler.ActiveSave.GlobalFlags.GetFlagValue<bool>(BossInfantKit.DefeatedFlag));
             Hit(boss, 100);
             Assert.True(boss.IsDead);

@@ -83,6 +83,7 @@ namespace Game.Tests
 
             // The killing blow on a palm: the boss dies, the kill flag is saved, moonhunger goes
             // off, the music ends, and two seconds later the camera leaves the arena.
+            MoonhungerOn();
             LaiosArena.Hit(palms[0].transform.position + new Vector3(0f, 0.8f, 0f), LaiosArena.BossHP);
             Assert.True(a.BossHealth.IsDead);
             Assert.Equal(1, defeated);

@@ -119,7 +119,7 @@ namespace Game.Tests
             // The player beats stage two: the defeat is saved, moonhunger lifts, the arena opens,
             // the camera and the music let go, the closing scene runs and the player is spared
             // for a while.
-            SavesHandler.ActiveSave.WorldData.SetMoonhungerActive(true);
+            MoonhungerOn();
             for (int i = 0; i < 8 && !wanda2.IsDead; i++)
             {
                 WandaArena.PlayerStrikes(player);
