@@ -413,6 +413,10 @@ namespace Host
 
             GameObject grid = SceneKit.Ui("Grid", go.transform, 0f, 0f, typeof(ButtonItemPickableGroup));
             RectTransform content = (RectTransform)SceneKit.Ui("Content", grid.transform, 0f, 0f).transform;
+            GridLayoutGroup cells = content.gameObject.AddComponent<GridLayoutGroup>();
+            cells.cellSize = new Vector2(50f, 50f);
+            cells.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            cells.constraintCount = 6;
             Scrollbar scrollbar = SceneKit.Ui("Scrollbar", grid.transform, 200f, 0f, typeof(Image), typeof(Scrollbar)).GetComponent<Scrollbar>();
             InventoryGridController gridController = grid.AddComponent<InventoryGridController>();
             SceneKit.Set(gridController, "_buttonGroup", grid.GetComponent<ButtonItemPickableGroup>());
@@ -431,7 +435,7 @@ namespace Host
             SceneKit.Set(weaponSlot, "_buttonGroup", weapon.GetComponent<ButtonItemPickableGroup>());
             SceneKit.Set(weaponSlot, "_weaponSlot", ItemButtons("Weapon", weapon.transform, 1)[0]);
 
-            GameObject amulets = SceneKit.Ui("AmuletSlots", go.transform, 400f, 0f, typeof(ButtonItemPickableGroup));
+            GameObject amulets = SceneKit.Ui("AmuletSlots", go.transform, 400f, 0f, typeof(ButtonItemPickableGroup), typeof(HorizontalLayoutGroup));
             InventoryAmuletSlotsController amuletSlots = amulets.AddComponent<InventoryAmuletSlotsController>();
             SceneKit.Set(amuletSlots, "_buttonGroup", amulets.GetComponent<ButtonItemPickableGroup>());
             SceneKit.Set(amuletSlots, "_amuletButtons", ItemButtons("Amulet", amulets.transform, PlayerInventory.AmuletsEquipped.Length));

@@ -109,7 +109,7 @@ namespace Host
             GameObject view = SceneKit.Ui("View", menu.transform, 0f, 0f);
             view.SetActive(false);
             UIView uiView = view.AddComponent<UIView>();
-            RectTransform content = (RectTransform)SceneKit.Ui("Content", view.transform, 0f, 0f).transform;
+            RectTransform content = (RectTransform)SceneKit.Ui("Content", view.transform, 0f, 0f, typeof(UnityEngine.UI.VerticalLayoutGroup)).transform;
 
             menu.AddComponent<DeveloperMenuData>();
             DeveloperMenuController developerMenu = menu.AddComponent<DeveloperMenuController>();

@@ -126,20 +126,25 @@ namespace Game.Tests
             PlayerItemAmulet amulet = (PlayerItemAmulet)AssetDatabaseSO.Instance.ItemList.Find(ItemsContent.AmuletGuid);
             PlayerInventory.AddItemToInventory(spell);
             PlayerInventory.AddItemToInventory(amulet);
+            PlayerInventory.AddItemToInventory(AssetDatabaseSO.Instance.ItemList.Find(ItemsContent.BuffGuid));
 
             Type("tab");
             Engine.Step(40);
             Type("enter");
             InventoryItemDetailView details = Object.FindObjectOfType<InventoryItemDetailView>();
             Assert.Equal("Bolt", details.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            // The grid lays its items out in rows: right reaches the next one.
+            Type("right");
+            Assert.Equal("Ward", details.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
 
             // Pick the spell in the grid, then the slot it goes to.
-            Type("enter", "enter");
+            Type("left", "enter", "enter");
             Assert.Same(spell, PlayerInventory.SpellsEquipped[0]);
 
-            // The amulets tab: the same two steps, then the alternate input takes it off again.
-            Type("c", "enter", "enter");
-            Assert.True(PlayerInventory.IsAmuletEquipped(amulet));
+            // The amulets tab: the same two steps, to the third slot of the row, then the
+            // alternate input takes it off again.
+            Type("c", "enter", "right", "right", "enter");
+            Assert.Same(amulet, PlayerInventory.AmuletsEquipped[2]);
             Type("x");
             Assert.False(PlayerInventory.IsAmuletEquipped(amulet));
             Assert.Empty(Errors);

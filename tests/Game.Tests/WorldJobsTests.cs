@@ -782,6 +782,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "Refill", "God mode", "Teleport" }, System.Array.ConvertAll(buttons, b => b.Label));
             Assert.False(PlayerInputFacade.Instance.GameInputEnabled);
             Assert.Same(buttons[1].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            // They stand in a column: down reaches the last, up the middle again.
+            Engine.Tap("down");
+            Engine.Step(2);
+            Assert.Same(buttons[2].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            Engine.Tap("up");
+            Engine.Step(2);
 
             // Submitting runs the action and shows its answer on the button.
             Engine.Tap("enter");
