@@ -31,7 +31,8 @@ namespace Host
 
             // The player's controls: the input source and the facade that forwards it to the player.
             HudContent.BuildRootMenuInput();
-            GameObject input = new GameObject("PlayerInput", typeof(PlayerInputNewUniversal));
+            GameObject input = new GameObject("PlayerInput", typeof(PlayerInputNewUniversal), typeof(InputPlatformSpecificController));
+            SceneKit.Set(input.GetComponent<InputPlatformSpecificController>(), "_inputNewUniversal", input.GetComponent<PlayerInputNewUniversal>());
             PlayerInputFacade facade = input.AddComponent<PlayerInputFacade>();
             SceneKit.Set(facade, "_inputs", new PlayerInputBase[] { input.GetComponent<PlayerInputNewUniversal>() });
 

@@ -622,8 +622,8 @@ namespace Game.Tests
 
         // ---- J45 ----
 
-        /// <summary>A pad whose rumble the test reads back, as a device test would.</summary>
-        public class RumblePad : Gamepad
+        /// <summary>An Xbox pad whose rumble the test reads back, as a device test would.</summary>
+        public class RumblePad : UnityEngine.InputSystem.XInput.XInputController
         {
             public float Low;
             public float High;
@@ -649,6 +649,13 @@ namespace Game.Tests
             GameObject slam = Obj("SlamAnimation", Vector3.zero);
             slam.AddComponent<VibrationsPlayer>();
             slam.SetActive(true);
+
+            // A keyboard player's pad stays still; once the player uses the pad, it rumbles.
+            slam.SendMessage("RunVibration", 0);
+            Engine.Step();
+            Assert.Equal(0f, pad.Low);
+            Engine.Tap("gamepad/rightstick/right");
+            Engine.Step(2);
 
             // The options' strength scales the rumble; the right motor follows its own curve.
             GamepadVibrationController.Instance.Strength = 0.5f;
