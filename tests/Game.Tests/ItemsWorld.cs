@@ -45,7 +45,7 @@ namespace Game.Tests
         /// A save point where the player stands: its sprite, its idle animation, its locked
         /// text and its grave spawn position, as the save point prefab holds them.
         /// </summary>
-        protected static SavePoint PlaceSavePoint(PlayerController player, string guid)
+        protected internal static SavePoint PlaceSavePoint(PlayerController player, string guid)
         {
             GameObject art = new GameObject("SavePointArt");
             SpriteRenderer sprite = art.AddComponent<SpriteRenderer>();
@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         /// <summary>Holds the use key long enough for a hold-to-use trigger, then lets go.</summary>
-        protected static void HoldUse(float seconds = 1f)
+        protected internal static void HoldUse(float seconds = 1f)
         {
             Engine.Press("e");
             Engine.Step((int)System.Math.Ceiling(seconds * 60f) + 2);

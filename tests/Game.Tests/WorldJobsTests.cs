@@ -697,10 +697,19 @@ namespace Game.Tests
 
         // ---- J46 ----
 
+        /// <summary>A level's enemy, the nth, spawned beside the player and struck down.</summary>
+        private static void Kill(PlayerController player, int n)
+        {
+            Vector2 at = (Vector2)player.transform.position + new Vector2(6f + 3f * n, 0f);
+            CombatKit.Spawner(CombatKit.EnemyPrefab("Ghoul", 10), at, "ghoul_" + n);
+            Engine.Step(2);
+            CombatKit.Swing(CombatKit.Hitbox(at, CombatKit.EnemyLayer, new DamageTriggerProperties { Damage = 50 }));
+        }
+
         [Fact]
         public void J46_ActivityCountsKillsOnTheHudAndEndsOnTargetOrSavePoint()
         {
-            EnterWorld();
+            PlayerController player = EnterWorld();
             PlayStationActivityManager activity = PlayStationActivityManager.Instance;
             Engine.SetField(activity, "_targetKillCount", 3);
             bool? result = null;
@@ -715,12 +724,12 @@ namespace Game.Tests
             Assert.Equal("0/3", label.text);
 
             // Each hostile death counts (UnitController reports it); the third ends it as a success.
-            activity.UnitDied();
-            activity.UnitDied();
+            Kill(player, 0);
+            Kill(player, 1);
             Engine.Step();
             Assert.Equal("2/3", label.text);
             Assert.Equal(2, activity.CurrentKillCount);
-            activity.UnitDied();
+            Kill(player, 2);
             Engine.Step();
             Assert.True(result);
             Assert.False(panel.gameObject.activeSelf);
@@ -730,12 +739,12 @@ namespace Game.Tests
             Engine.Step();
             Assert.True(panel.gameObject.activeSelf);
             Assert.Equal("0/3", label.text);
-            activity.UnitDied();
-            activity.SavePointUsed();
-            Engine.Step();
+            Kill(player, 3);
+            ItemsWorld.PlaceSavePoint(player, Host.ItemsContent.HubSavePoint);
+            ItemsWorld.HoldUse();
             Assert.False(result);
             Assert.False(panel.gameObject.activeSelf);
-            activity.UnitDied();
+            Kill(player, 4);
             Assert.Equal(0, activity.CurrentKillCount);
             Assert.Empty(Errors);
         }
