@@ -622,8 +622,8 @@ namespace Game.Tests
 
         // ---- J45 ----
 
-        /// <summary>A pad whose rumble the test reads back, as a device test would.</summary>
-        public class RumblePad : Gamepad
+        /// <summary>An Xbox pad whose rumble the test reads back, as a device test would.</summary>
+        public class RumblePad : UnityEngine.InputSystem.XInput.XInputController
         {
             public float Low;
             public float High;
@@ -649,6 +649,13 @@ namespace Game.Tests
             GameObject slam = Obj("SlamAnimation", Vector3.zero);
             slam.AddComponent<VibrationsPlayer>();
             slam.SetActive(true);
+
+            // A keyboard player's pad stays still; once the player uses the pad, it rumbles.
+            slam.SendMessage("RunVibration", 0);
+            Engine.Step();
+            Assert.Equal(0f, pad.Low);
+            Engine.Tap("gamepad/rightstick/right");
+            Engine.Step(2);
 
             // The options' strength scales the rumble; the right motor follows its own curve.
             GamepadVibrationController.Instance.Strength = 0.5f;
@@ -690,10 +697,19 @@ namespace Game.Tests
 
         // ---- J46 ----
 
+        /// <summary>A level's enemy, the nth, spawned beside the player and struck down.</summary>
+        private static void Kill(PlayerController player, int n)
+        {
+            Vector2 at = (Vector2)player.transform.position + new Vector2(6f + 3f * n, 0f);
+            CombatKit.Spawner(CombatKit.EnemyPrefab("Ghoul", 10), at, "ghoul_" + n);
+            Engine.Step(2);
+            CombatKit.Swing(CombatKit.Hitbox(at, CombatKit.EnemyLayer, new DamageTriggerProperties { Damage = 50 }));
+        }
+
         [Fact]
         public void J46_ActivityCountsKillsOnTheHudAndEndsOnTargetOrSavePoint()
         {
-            EnterWorld();
+            PlayerController player = EnterWorld();
             PlayStationActivityManager activity = PlayStationActivityManager.Instance;
             Engine.SetField(activity, "_targetKillCount", 3);
             bool? result = null;
@@ -708,12 +724,12 @@ namespace Game.Tests
             Assert.Equal("0/3", label.text);
 
             // Each hostile death counts (UnitController reports it); the third ends it as a success.
-            activity.UnitDied();
-            activity.UnitDied();
+            Kill(player, 0);
+            Kill(player, 1);
             Engine.Step();
             Assert.Equal("2/3", label.text);
             Assert.Equal(2, activity.CurrentKillCount);
-            activity.UnitDied();
+            Kill(player, 2);
             Engine.Step();
             Assert.True(result);
             Assert.False(panel.gameObject.activeSelf);
@@ -723,12 +739,12 @@ namespace Game.Tests
             Engine.Step();
             Assert.True(panel.gameObject.activeSelf);
             Assert.Equal("0/3", label.text);
-            activity.UnitDied();
-            activity.SavePointUsed();
-            Engine.Step();
+            Kill(player, 3);
+            ItemsWorld.PlaceSavePoint(player, Host.ItemsContent.HubSavePoint);
+            ItemsWorld.HoldUse();
             Assert.False(result);
             Assert.False(panel.gameObject.activeSelf);
-            activity.UnitDied();
+            Kill(player, 4);
             Assert.Equal(0, activity.CurrentKillCount);
             Assert.Empty(Errors);
         }
@@ -782,6 +798,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "Refill", "God mode", "Teleport" }, System.Array.ConvertAll(buttons, b => b.Label));
             Assert.False(PlayerInputFacade.Instance.GameInputEnabled);
             Assert.Same(buttons[1].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            // They stand in a column: down reaches the last, up the middle again.
+            Engine.Tap("down");
+            Engine.Step(2);
+            Assert.Same(buttons[2].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            Engine.Tap("up");
+            Engine.Step(2);
 
             // Submitting runs the action and shows its answer on the button.
             Engine.Tap("enter");
