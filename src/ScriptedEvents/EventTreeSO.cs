@@ -26,10 +26,9 @@ namespace ScriptedEvents
         private EventTreeFacade _runner;
 
         private List<EventBase> _runningEvents;
-        private Queue<EventBase> _queuedEvents;
 
         private bool _starting;
-        private bool _startingQueuedEvents;
+        private int _eventsStarting;
         private bool _finished;
 
 
@@ -37,7 +36,6 @@ namespace ScriptedEvents
         {
             _runner = runner;
             _runningEvents = new List<EventBase>();
-            _queuedEvents = new Queue<EventBase>();
             _finished = false;
 
             _starting = true;
@@ -51,8 +49,8 @@ namespace ScriptedEvents
             }
             else
             {
-                QueueEvent(startingEvent);
-                StartQueuedEvents();
+                StartEvent(startingEvent);
+                FinishEventTreeIfDone();
             }
 
             _starting = false;
@@ -60,17 +58,18 @@ namespace ScriptedEvents
 
 
         /// <summary>
-        /// An event already running or waiting to start is not started twice; a completed one runs
-        /// again only when it is repeatable.
+        /// Starts the event at once, so a successor starts before the next sibling does. An event
+        /// already running is not started twice; a completed one runs again only when it is
+        /// repeatable.
         /// </summary>
-        private void QueueEvent(EventBase eventNode)
+        private void StartEvent(EventBase eventNode)
         {
             if (eventNode == null)
             {
                 return;
             }
 
-            if (_runningEvents.Contains(eventNode) || _queuedEvents.Contains(eventNode))
+            if (_runningEvents.Contains(eventNode))
             {
                 return;
             }
@@ -80,33 +79,21 @@ namespace ScriptedEvents
                 return;
             }
 
-            _queuedEvents.Enqueue(eventNode);
+            _runningEvents.Add(eventNode);
+            // Subscribed before Run, since an event may complete inside it.
+            eventNode.OnCompleted += OnEventCompleted;
+            _eventsStarting++;
+            eventNode.Run(this, _runner);
+            _eventsStarting--;
         }
 
         /// <summary>
-        /// Events that complete inside their own Run only queue their successors here; the outer
-        /// call starts them, so the tree cannot look finished while a sibling still waits to start.
+        /// Only the outermost call checks, so the tree cannot look finished while a sibling still
+        /// waits to start.
         /// </summary>
-        private void StartQueuedEvents()
+        private void FinishEventTreeIfDone()
         {
-            if (_startingQueuedEvents)
-            {
-                return;
-            }
-
-            _startingQueuedEvents = true;
-            while (_queuedEvents.Count > 0 && !_finished)
-            {
-                EventBase eventNode = _queuedEvents.Dequeue();
-
-                _runningEvents.Add(eventNode);
-                // Subscribed before Run, since an event may complete inside it.
-                eventNode.OnCompleted += OnEventCompleted;
-                eventNode.Run(this, _runner);
-            }
-            _startingQueuedEvents = false;
-
-            if (!_finished && _runningEvents.Count == 0)
+            if (_eventsStarting == 0 && !_finished && _runningEvents.Count == 0)
             {
                 FinishEventTree(true);
             }
@@ -132,18 +119,18 @@ namespace ScriptedEvents
                 // The picker chooses one of the valid targets; with none there is nothing to pick.
                 if (nextEvents.Count > 0)
                 {
-                    QueueEvent(picker.GetCustomNextEvent(nextEvents));
+                    StartEvent(picker.GetCustomNextEvent(nextEvents));
                 }
             }
             else
             {
                 for (int i = 0; i < nextEvents.Count; i++)
                 {
-                    QueueEvent(nextEvents[i]);
+                    StartEvent(nextEvents[i]);
                 }
             }
 
-            StartQueuedEvents();
+            FinishEventTreeIfDone();
         }
 
         /// <summary>

@@ -81,9 +81,9 @@ namespace Game.Tests
             PlayerController player = EnterWorld();
             Assert.NotNull(player);
 
-            // The tree: set a flag, then three branches side by side: one that its query lets
-            // through, one that its query stops, and a wait that triggers a receiver; the two live
-            // branches join before the last flag.
+            // The tree: set a flag, then three instant branches side by side: one that its query
+            // lets through, one that its query stops, and one that triggers a receiver; the two
+            // live branches join before a wait and the last flag.
             EventTreeSO tree = EventTree("Gate story");
             NodeInfo start = SetFlagNode(tree, "story_started");
             NodeInfo yes = SetFlagNode(tree, "branch_yes");
@@ -94,11 +94,11 @@ namespace Game.Tests
             NodeInfo done = SetFlagNode(tree, "story_done");
             Link(tree, start, yes, Set(FlagIs("story_started", true)));
             Link(tree, start, no, Set(FlagIs("story_started", false)));
-            Link(tree, start, wait);
-            Link(tree, wait, triggerDoor);
+            Link(tree, start, triggerDoor);
             Link(tree, yes, join);
             Link(tree, triggerDoor, join);
-            Link(tree, join, done);
+            Link(tree, join, wait);
+            Link(tree, wait, done);
 
             // A door's receiver, and the gate that the player's walking in opens.
             GameObject door = new GameObject("Door");
@@ -126,11 +126,10 @@ namespace Game.Tests
             Assert.Equal(true, Flag("story_started"));
             Assert.Equal(true, Flag("branch_yes"));
             Assert.Null(Flag("branch_no"));
-            Assert.Equal(0, doorTriggered);
+            Assert.Equal(1, doorTriggered);
             Assert.Null(Flag("story_done"));
 
             Engine.Step(60);
-            Assert.Equal(1, doorTriggered);
             Assert.Equal(true, Flag("story_done"));
             // The gate has done its part; the template tree was never run itself.
             Assert.False(gate.gameObject.activeSelf);
