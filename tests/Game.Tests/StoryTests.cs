@@ -191,7 +191,8 @@ namespace Game.Tests
         [Fact]
         public void J40_TutorialStagesAdvanceAndShowTheirHints()
         {
-            EnterWorld();
+            // The player held in place, to stand at the save point.
+            PlayerController player = MenuWorld.EnterWorld();
             TutorialController tutorial = TutorialController.Instance;
             PlayerItemSpell burst = ScriptableObject.CreateInstance<PlayerItemSpell>();
             burst.name = "Burst";
@@ -199,18 +200,41 @@ namespace Game.Tests
             Assert.Equal(WorldData.ETutorialStage.Start, tutorial.CurrentStage);
             Assert.False(tutorial.BraverySystemActive);
 
-            // The tutorial save point teaches the burst; picking it up equips it and tells so.
-            tutorial.SavePointSpellLearnUsed();
+            // The tutorial wall beside the player, which any hit breaks while the burst is taught.
+            GameObject wall = new GameObject("TutorialWall");
+            wall.SetActive(false);
+            wall.transform.position = player.transform.position + new Vector3(3f, 0.8f, 0f);
+            wall.AddComponent<BoxCollider2D>().isTrigger = true;
+            DamageReceiver wallReceiver = CombatKit.Fill(wall.AddComponent<DamageReceiver>(), "_onHitEffects", new Transform[0],
+                "_bloodPrefabOmni", new Transform[0], "_bloodPrefabDirectional", new Transform[0], "_showDamageText", false);
+            wallReceiver.MaskDamageType = CombatKit.EnemyLayer;
+            CombatKit.Fill(wall.AddComponent<DestructableTutorial>(), "_damageReceiver", wallReceiver);
+            wall.SetActive(true);
+
+            // Holding the tutorial save point opens the skill tree to teach the burst, with a hint
+            // that submit closes (the player has opened the inventory before); picking the burst up
+            // equips it and tells so, and cancel then closes the menu.
+            SavePoint savePoint = PlaceSavePoint(player, Host.ItemsContent.ChasmsSavePoint);
+            Engine.SetField(savePoint, "_tutorialSkillTree", true);
+            tutorial.InventoryFirstTimeOpened = true;
+            HoldUse();
             Assert.Equal(WorldData.ETutorialStage.SpellLearning, tutorial.CurrentStage);
+            Engine.Step(40);
+            Type("enter");
             PlayerInventory.AddItemToInventory(burst);
             Assert.Equal(WorldData.ETutorialStage.SpellUse, tutorial.CurrentStage);
             Assert.Same(burst, PlayerInventory.SpellsEquipped[0]);
             Engine.Step(2);
             Assert.True(GameObject.Find("PopupSpellLearned").activeInHierarchy);
+            Engine.Step(40);
+            Type("enter", "escape");
 
             // Breaking the tutorial wall with it moves on to the bravery wait; walking into the
             // bravery trigger with no enemy engaged shows the bravery bar a little later.
-            tutorial.SpellDestructableDestroyed();
+            DamagingTrigger burstHit = CombatKit.Hitbox(wall.transform.position, CombatKit.EnemyLayer, new DamageTriggerProperties { Damage = 5 });
+            burstHit.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            CombatKit.Swing(burstHit);
+            Assert.True(wall == null);
             Assert.Equal(WorldData.ETutorialStage.WaitForBravery, tutorial.CurrentStage);
             PlayerTrigger braveryArea = TriggerArea("BraveryTutorial", typeof(TriggerTutorialBravery));
             Engine.SetField(braveryArea.GetComponent<TriggerTutorialBravery>(), "_trigger", braveryArea);
