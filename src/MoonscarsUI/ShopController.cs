@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace MoonscarsUI
 {
@@ -223,9 +224,11 @@ namespace MoonscarsUI
 
             Init();
 
-            // The bought item may be gone from its slot, so the selection moves to the first one.
+            // The bought item may be gone from its slot, so the selection moves to the first one,
+            // cleared first so that selecting the same slot shows its details again.
             if (_overrideSelectable != null)
             {
+                EventSystem.current.SetSelectedGameObject(null);
                 _slots[0].SelectButton();
             }
         }

@@ -162,8 +162,11 @@ namespace Game.Tests
             ShopController shop = Object.FindObjectOfType<ShopController>();
             Assert.NotNull(shop);
 
-            // Two potions in stock: buy one, then the other, then none is left to buy.
-            Type("enter", "enter", "enter");
+            // Two potions in stock: buy one (its price still shows), then the other, then none is
+            // left to buy.
+            Type("enter");
+            Assert.StartsWith("30 ", GameObject.Find("Price").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Type("enter", "enter");
             Assert.Equal(gold - 60, PlayerInventory.GoldCurrent);
             Assert.Equal(2, PlayerInventory.GetItemAmount(health));
             ShopDatas.ShopDataRaw stock = SavesHandler.ActiveSave.ShopsData.GetShopDataRaw(ItemsContent.ShopId).Value;
