@@ -148,16 +148,21 @@ namespace Game.Tests
         [Fact]
         public void J32_ShopSellsForItsCurrencyAndKeepsStock()
         {
-            EnterWorld();
+            PlayerController player = EnterWorld();
             PlayerItemBaseSO health = AssetDatabaseSO.Instance.ItemList.Find(ItemsContent.HealthPotionGuid);
             PlayerItemBaseSO mana = AssetDatabaseSO.Instance.ItemList.Find(ItemsContent.ManaPotionGuid);
             PlayerInventory.AddGoldCurrentInstance(100);
             int gold = PlayerInventory.GoldCurrent;
 
-            // A shopkeeper's event node opens the shop and completes when it closes.
-            ScriptedEvents.Event_General_OpenShop open = ScriptableObject.CreateInstance<ScriptedEvents.Event_General_OpenShop>();
-            Engine.SetField(open, "_shop", AssetDatabaseSO.Instance.ShopSetups.GetShopDataDefault(ItemsContent.ShopId));
-            open.Run(null, null);
+            // Using the shopkeeper runs its event tree, whose node opens the shop and completes
+            // when it closes.
+            ScriptedEvents.EventTreeSO tree = ScriptableObject.CreateInstance<ScriptedEvents.EventTreeSO>();
+            NodeTree.NodeInfo open = tree.CreateNewNode<ScriptedEvents.Event_General_OpenShop>(Vector2.zero);
+            Engine.SetField(open.Node, "_shop", AssetDatabaseSO.Instance.ShopSetups.GetShopDataDefault(ItemsContent.ShopId));
+            tree.SetStartingNode(open);
+            ScriptedEvents.EventTreeTrigger shopkeeper = PlaceAtPlayer<ScriptedEvents.EventTreeTrigger>(player, "Shopkeeper",
+                ("_eventTree", tree), ("_triggerActionType", ScriptedEvents.EventTreeTrigger.ETriggerActionType.OnUse));
+            HoldUse();
             Engine.Step(40);
             ShopController shop = Object.FindObjectOfType<ShopController>();
             Assert.NotNull(shop);
@@ -178,7 +183,7 @@ namespace Game.Tests
 
             Type("escape");
             Assert.False(shop.gameObject.activeSelf);
-            Assert.True(open.Completed);
+            Assert.False(shopkeeper.EventTreeInstance);
             Assert.Empty(Errors);
         }
 
