@@ -135,8 +135,9 @@ namespace Host
         }
 
         /// <summary>
-        /// The in-game HUD: the health and mana bars, the currency counters, the three spell slots
-        /// and the clone's weapon, over the bravery bar that the HUD scene already holds.
+        /// The in-game HUD: the health bar with its fill and the mana bar with a fill a mana block,
+        /// the currency counters, the three spell slots and the clone's weapon, over the bravery bar
+        /// that the HUD scene already holds.
         /// </summary>
         private static ItemsHUDController BuildItemsHud(Transform root)
         {
@@ -144,12 +145,20 @@ namespace Host
 
             GameObject status = SceneKit.Ui("PlayerStatus", hud.transform, -600f, 400f);
             GameObject healthBar = SceneKit.Ui("HealthBar", status.transform, 0f, 0f, typeof(Image));
+            Image healthFill = SceneKit.Ui("Fill", healthBar.transform, 0f, 0f, typeof(Image)).GetComponent<Image>();
             GameObject manaBar = SceneKit.Ui("ManaBar", status.transform, 0f, -30f, typeof(Image));
+            Image[] manaFills = new Image[AssetDatabaseSO.Instance.CloningSystemSettings.ManaBlocksAvailableMax];
+            for (int i = 0; i < manaFills.Length; i++)
+            {
+                manaFills[i] = SceneKit.Ui("Fill" + i, manaBar.transform, i * 30f, 0f, typeof(Image)).GetComponent<Image>();
+            }
             GameObject manaHighlight = SceneKit.Ui("ManaHighlight", manaBar.transform, 0f, 0f, typeof(Image));
             PlayerStatus playerStatus = status.AddComponent<PlayerStatus>();
             SceneKit.Set(playerStatus, "_healthBar", healthBar.transform);
             SceneKit.Set(playerStatus, "_manaBar", manaBar.transform);
             SceneKit.Set(playerStatus, "_manaHighlight", manaHighlight);
+            SceneKit.Set(playerStatus, "_healthFill", healthFill);
+            SceneKit.Set(playerStatus, "_manaFills", manaFills);
 
             GameObject currency = SceneKit.Ui("Currency", hud.transform, -600f, 340f);
             GameObject bonePowder = SceneKit.Ui("BonePowder", currency.transform, 0f, 0f);

@@ -225,7 +225,7 @@ namespace Game.Tests
         [Fact]
         public void J11_HudShowsCurrencyMessagesAnnouncementsFadesAndHealthBars()
         {
-            EnterWorld();
+            PlayerController player = EnterWorld();
             ScreenUIController hud = ScreenUIController.Instance;
 
             // The currency counter follows the player's gold.
@@ -309,6 +309,26 @@ namespace Game.Tests
             Assert.False(Hud<RectTransform>("HUD/Spells").gameObject.activeSelf);
             hud.HudController.HideForInventory(false);
             Assert.True(Hud<RectTransform>("HUD/Spells").gameObject.activeSelf);
+
+            // The player's bars: a hit lowers and shakes the health bar; each available mana bar
+            // holds its block's share of the mana (two blocks of 125 are available).
+            RectTransform healthBar = Hud<RectTransform>("HUD/PlayerStatus/HealthBar");
+            CombatKit.Swing(CombatKit.Hitbox(player.transform.Find("HurtBox").position, Host.CombatContent.PlayerLayer, new DamageTriggerProperties { Damage = 25 }));
+            Assert.Equal(0.75f, healthBar.Find("Fill").GetComponent<Image>().fillAmount, 3);
+            Assert.NotEqual(0f, healthBar.localPosition.x, 1);
+            PlayerInventory.ModifyMana(-50);
+            Assert.Equal(1f, Hud<Image>("HUD/PlayerStatus/ManaBar/Fill0").fillAmount, 3);
+            Assert.Equal(0.6f, Hud<Image>("HUD/PlayerStatus/ManaBar/Fill1").fillAmount, 3);
+            Assert.False(Hud<Image>("HUD/PlayerStatus/ManaBar/Fill2").gameObject.activeSelf);
+
+            // After a respawn the new HUD shows the refilled mana and the new player's hits.
+            SceneController.Instance.RespawnPlayer(false, false);
+            Engine.Step(2);
+            Assert.Equal(1f, Hud<Image>("HUD/PlayerStatus/ManaBar/Fill1").fillAmount, 3);
+            Assert.False(Hud<Image>("HUD/PlayerStatus/ManaBar/Fill2").gameObject.activeSelf);
+            player = SceneController.Instance.Player;
+            CombatKit.Swing(CombatKit.Hitbox(player.transform.Find("HurtBox").position, Host.CombatContent.PlayerLayer, new DamageTriggerProperties { Damage = 50 }));
+            Assert.Equal(0.5f, Hud<Image>("HUD/PlayerStatus/HealthBar/Fill").fillAmount, 3);
             Assert.Empty(Errors);
         }
     
