@@ -14,7 +14,8 @@ public class SceneStreamerController : Singleton<SceneStreamerController>
     private PlayerController _player;
 
     /// <summary>
-    /// True while any chunk is loading or unloading.
+    /// True while any chunk is loading or unloading, or a loaded chunk's functional scene is still
+    /// loading.
     /// </summary>
     public bool LoadingInProgress
     {
@@ -22,7 +23,8 @@ public class SceneStreamerController : Singleton<SceneStreamerController>
         {
             for (int i = 0; i < _scenes.Count; i++)
             {
-                if (_scenes[i].State == EAdditiveSceneState.Loading || _scenes[i].State == EAdditiveSceneState.Unloading)
+                if (_scenes[i].State == EAdditiveSceneState.Loading || _scenes[i].State == EAdditiveSceneState.Unloading
+                    || IsLoaded(_scenes[i]) && _scenes[i].SceneController != null && !_scenes[i].SceneController.FunctionalSceneLoaded)
                 {
                     return true;
                 }

@@ -101,8 +101,14 @@ namespace Game.Tests
             Assert.True(Loaded("Chunk_East"));
             Assert.True(RootActive("Chunk_East"));
 
-            // Back at the spawn its chunk streams in again, functional scene and all.
-            MovePlayer(player, Spawn, 20);
+            // Back at the spawn its chunk streams in again, functional scene and all; streaming
+            // reports loading until the functional scene is in.
+            player.PlayerPawn.Teleport(Spawn);
+            for (int frame = 0; frame < 20; frame++)
+            {
+                Engine.Step();
+                Assert.True(SceneStreamerController.Instance.LoadingInProgress || Loaded("Chunk_Spawn_Functional"), "frame " + frame);
+            }
             Assert.False(Loaded("Chunk_East"));
             Assert.True(RootActive("Chunk_Spawn"));
             Assert.True(RootActive("Chunk_Spawn_Functional"));
