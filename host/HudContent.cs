@@ -542,9 +542,9 @@ namespace Host
         }
 
         /// <summary>
-        /// The map tab: the content that pans under the crosshair, the player's indicator, the
-        /// areas that the save reveals, the marker prefabs, the markers count and the button that
-        /// takes the player back to the last save point.
+        /// The map tab: the content that pans under the crosshair at 400 pixels a second, the
+        /// player's indicator, the areas that the save reveals, the marker prefabs, the markers
+        /// count and the button that takes the player back to the last save point.
         /// </summary>
         private static MapController BuildMap(Transform parent)
         {
@@ -584,6 +584,7 @@ namespace Host
             MapController map = go.AddComponent<MapController>();
             SceneKit.Set(map, "_contentTransform", content);
             SceneKit.Set(map, "_playerIndicator", playerIndicator);
+            SceneKit.Set(map, "_scrollSpeed", 400f);
             SceneKit.Set(map, "_saveIndicatorPrefab", MapElementPrefab<MapSaveIndicator>("MapSaveIndicator", true));
             SceneKit.Set(map, "_customMarkPrefab", MapElementPrefab<MapCustomMark>("MapCustomMark", false));
             SceneKit.Set(map, "_graveIndicatorPrefab", MapElementPrefab<MapGraveIndicator>("MapGraveIndicator", false));

@@ -515,11 +515,20 @@ namespace Game.Tests
             Assert.Empty(world.MapCustomMarks);
             Assert.Empty(Object.FindObjectsOfType<MapCustomMark>());
 
+            // Scrolled off the marker with the keys, the crosshair places a second one.
+            Type("c");
+            Engine.Press("right");
+            Seconds(0.5f);
+            Engine.Release("right");
+            Type("c");
+            Assert.Equal(2, world.MapCustomMarks.Count);
+            Assert.True(world.MapCustomMarks[1].PositionWorldSpace.x > player.transform.position.x + 20f);
+
             // Closing the map clears its markers; they are rebuilt from the save next time.
-            Type("c", "escape");
+            Type("escape");
             Assert.Empty(Object.FindObjectsOfType<MapSaveIndicator>());
             Type("m");
-            Assert.Single(Object.FindObjectsOfType<MapCustomMark>());
+            Assert.Equal(2, Object.FindObjectsOfType<MapCustomMark>().Length);
             Assert.Empty(Errors);
         }
 
