@@ -41,7 +41,7 @@ public class RigidbodySimpleLerp : MonoBehaviour
         _startTransform = startTransform;
         _endTransform = endTransform;
         _endDeviation = endDeviation ?? Vector2.zero;
-        _startPosition = startTransform.position;
+        _startPosition = startTransform != null ? (Vector2)startTransform.position : _rigidbody.position;
         _endPosition = (Vector2)endTransform.position + _endDeviation;
         Begin(duration, onComplete);
     }

@@ -46,6 +46,21 @@ namespace Game.Tests
             Assert.True(pawn.InAir);
             Assert.True(player.transform.position.y > start.y + 0.5f);
 
+            // On a moving jumpable platform the drop-through sinks the player too, and it collides again after it.
+            Vector3 onMovable = start + new Vector3(30f, 0f, 0f);
+            Land(player, onMovable);
+            BoxCollider2D movable = Box("Movable", "GroundMovableJumpable", new Vector2(onMovable.x, onMovable.y - 0.2f), new Vector2(2f, 0.4f));
+            movable.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Engine.Step(2);
+            Engine.Press("down");
+            Engine.Step(1);
+            Engine.Tap("space");
+            Engine.Step(20);
+            Engine.Release("down");
+            Assert.Equal(onMovable.y - 0.59f, player.transform.position.y, 2);
+            Assert.True(pawn.PhysicsColliding);
+            Object.Destroy(movable.gameObject);
+
             // Drop through: down and jump on a jumpable platform sink the player below it.
             Land(player, start);
             Engine.Press("down");
