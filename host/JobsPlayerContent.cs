@@ -13,7 +13,8 @@ namespace Host
     /// parry's stagger damager, stun and feedback. Damage layers: the player's hurt box is layer 1,
     /// the player's attacks hit layer 2 (the enemies). Courage: the bonuses that level-ups offer,
     /// the bonus pick panel's choices and the moonhunger moon on the HUD. Cloning: the hub's clone
-    /// spawn point, the special weapons a new clone chooses from and the panel it chooses in.
+    /// spawn point, the event tree of the first doppelganger's death (a short wait), the special
+    /// weapons a new clone chooses from and the panel it chooses in.
     /// </summary>
     public static class JobsPlayerContent
     {
@@ -97,6 +98,9 @@ namespace Host
             GameObject spawn = new GameObject("HubCloneSpawnPoint");
             spawn.transform.position = HubCloneSpawn;
             Engine.SetField(Object.FindObjectOfType<SceneController>(), "_hubCloneSpawnPoint", spawn.transform);
+            ScriptedEvents.EventTreeSO firstDoppelgangerDeath = ScriptableObject.CreateInstance<ScriptedEvents.EventTreeSO>();
+            firstDoppelgangerDeath.SetStartingNode(firstDoppelgangerDeath.CreateNewNode<ScriptedEvents.Event_General_Wait>(Vector2.zero));
+            Engine.SetField(Object.FindObjectOfType<SceneController>(), "_eventOnFirstDoppelgangerDeath", firstDoppelgangerDeath);
         }
 
         /// <summary>

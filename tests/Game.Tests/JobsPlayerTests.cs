@@ -448,11 +448,18 @@ namespace Game.Tests
             Assert.NotNull(PlayerInventory.CloneWeapon);
             Assert.True(PlayerInputFacade.Instance.GameInputEnabled);
 
-            // A shrine's sacrifice leaves a doppelganger in the world (as the save point records it).
+            // The first sacrifice at a corrupted shrine, confirmed in its popup, sends the body to the
+            // hub and leaves a doppelganger at the shrine (built here, as the chunk holds it).
             clone.PlayerPawn.UnitRigidBody.gravityScale = 0f;
             clone.PlayerPawn.UnitRigidBody.velocity = Vector2.zero;
-            save.WorldData.DoppelgangerCreationCount = 2;
-            save.PlayerData.CreateAndUseNewCloneInstanceData().SavePointGUID = "savePoint_chasms";
+            Engine.SetField(PlaceSavePoint(clone, "savePoint_chasms"), "_startsCorrupted", true);
+            HoldUse();
+            Engine.Tap("enter");
+            Engine.Step(200);
+            clone = SceneController.Instance.Player;
+            clone.PlayerPawn.UnitRigidBody.gravityScale = 0f;
+            clone.PlayerPawn.UnitRigidBody.velocity = Vector2.zero;
+            Assert.Equal(1, save.WorldData.DoppelgangerCreationCount);
             Assert.True(save.PlayerData.IsDoppelgangerActive);
             UnitControllerDoppelganger doppel = BuildDoppelganger(clone.transform.position + new Vector3(1.2f, 0f, 0f));
             Engine.Step(5);
@@ -468,6 +475,8 @@ namespace Game.Tests
             Assert.True(doppel.IsDead);
             Assert.False(save.PlayerData.IsDoppelgangerActive);
             Assert.Null(save.PlayerData.PlayerCloneData);
+            Engine.Step(60);
+            Assert.NotNull(Find<SpecialGenerationPanel>());
 
             // A scripted event can destroy a doppelganger too.
             save.PlayerData.CreateAndUseNewCloneInstanceData().SavePointGUID = "savePoint_boneyard";
