@@ -60,8 +60,16 @@ namespace Host
             // The parry: a stagger hit in front, the stun put on the attacker, and its feedback.
             UnitModifierStun stun = ScriptableObject.CreateInstance<UnitModifierStun>();
             stun.name = "ParryStun";
+            stun.Flags = UnitModifierBase.EModifierFlags.NegativeEffect | UnitModifierBase.EModifierFlags.Timed | UnitModifierBase.EModifierFlags.NonStackable;
             stun.Duration = 1.5f;
-            Engine.SetField(receiver, "_parryStaggerDamager", Damager("ParryStagger", damagers.transform, new Vector3(0.8f, 0.8f, 0f), damagers, 15));
+            // The counter clip switches the stagger off after its short life: a one-shot sheet that
+            // switches its object off at its end stands in for it.
+            DamagingTriggerPlayer stagger = Damager("ParryStagger", damagers.transform, new Vector3(0.8f, 0.8f, 0f), damagers, 15);
+            stagger.gameObject.AddComponent<SpriteRenderer>();
+            SpritesheetController staggerClip = stagger.gameObject.AddComponent<SpritesheetController>();
+            Engine.SetField(staggerClip, "_spriteArray", new[] { SceneKit.Placeholder("parry_stagger") });
+            Engine.SetField(staggerClip, "_disableGameObjectOnEnd", true);
+            Engine.SetField(receiver, "_parryStaggerDamager", stagger);
             Engine.SetField(receiver, "_parryStunModifier", stun);
             Engine.SetField(damagers, "_parryStunModifier", stun);
             Engine.SetField(pawn, "_parrySuccessShake", new CameraShakeProperties());

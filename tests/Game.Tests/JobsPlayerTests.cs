@@ -274,22 +274,20 @@ namespace Game.Tests
             Assert.True(Trigger(player, "doAirAttack2"));
             Land(player, player.transform.position - new Vector3(0f, 0.5f, 0f));
 
-            // Parry, once the tutorial has unlocked it: L opens the parry, whose clip listens for a
-            // hit; the enemy's swing lands no damage, stuns the enemy and the stagger hits it.
-            SavesHandler.ActiveSave.PlayerData.TutorialParryUnlocked = true;
+            // Parry: the enemy's swing lands no damage, stuns the enemy and the stagger hits it.
             Engine.Step(60);
-            DamageReceiverPlayer receiver = player.GetComponentInChildren<DamageReceiverPlayer>();
-            Engine.Tap("l");
-            Engine.SetField(receiver, "_parryListeningModeEnabled", true);
-            Swing(enemy.transform.Find("Attacks/Attack").gameObject);
-            Engine.SetField(receiver, "_parryListeningModeEnabled", false);
-            // The slow motion that the parry starts stretches the next physics step out.
-            Engine.Step(10);
+            Parry(player, enemy);
             Assert.Equal(100f, player.HealthEntity.CurrentHP);
             Assert.True(enemy.UnitPawn.UnitAnimatorController.IsStunned);
             Assert.True(Trigger(player, "doParryCounter"));
             Assert.True(Time.timeScale < 1f);
             Assert.Equal(35f, enemy.HealthEntity.CurrentHP);
+
+            // The stun wears off, and a second parry staggers again.
+            Engine.Step(120);
+            Assert.False(enemy.UnitPawn.UnitAnimatorController.IsStunned);
+            Parry(player, enemy);
+            Assert.Equal(20f, enemy.HealthEntity.CurrentHP);
             Assert.Empty(Errors);
         }
 
