@@ -526,16 +526,18 @@ namespace Game.Tests
         {
             SignedInService service = new SignedInService();
             typeof(AchievementsControllerBase).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, service);
-            EnterWorld();
+            PlayerController player = EnterWorld();
+            UnitController enemy = JobsPlayerWorld.BuildEnemy(player.transform.position + new Vector3(1.2f, 0f, 0f), 1000, true);
+            Engine.Step(2);
 
             for (int i = 0; i < 9; i++)
             {
-                AchievementsManager.Instance.PlayerParried();
+                JobsPlayerWorld.Parry(player, enemy);
             }
             Assert.Equal(9, service.Stats["ACH_PARRY"]);
             Assert.Empty(service.Unlocked);
-            AchievementsManager.Instance.PlayerParried();
-            AchievementsManager.Instance.PlayerParried();
+            JobsPlayerWorld.Parry(player, enemy);
+            JobsPlayerWorld.Parry(player, enemy);
             Assert.Equal(new[] { "ACH_PARRY" }, service.Unlocked);
             Assert.Empty(Errors);
         }
