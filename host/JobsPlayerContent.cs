@@ -13,7 +13,8 @@ namespace Host
     /// parry's stagger damager, stun and feedback. Damage layers: the player's hurt box is layer 1,
     /// the player's attacks hit layer 2 (the enemies). Courage: the bonuses that level-ups offer,
     /// the bonus pick panel's choices and the moonhunger moon on the HUD. Cloning: the hub's clone
-    /// spawn point, the special weapons a new clone chooses from and the panel it chooses in.
+    /// spawn point, the event tree of the first doppelganger's death (a short wait), the special
+    /// weapons a new clone chooses from and the panel it chooses in.
     /// </summary>
     public static class JobsPlayerContent
     {
@@ -59,8 +60,16 @@ namespace Host
             // The parry: a stagger hit in front, the stun put on the attacker, and its feedback.
             UnitModifierStun stun = ScriptableObject.CreateInstance<UnitModifierStun>();
             stun.name = "ParryStun";
+            stun.Flags = UnitModifierBase.EModifierFlags.NegativeEffect | UnitModifierBase.EModifierFlags.Timed | UnitModifierBase.EModifierFlags.NonStackable;
             stun.Duration = 1.5f;
-            Engine.SetField(receiver, "_parryStaggerDamager", Damager("ParryStagger", damagers.transform, new Vector3(0.8f, 0.8f, 0f), damagers, 15));
+            // The counter clip switches the stagger off after its short life: a one-shot sheet that
+            // switches its object off at its end stands in for it.
+            DamagingTriggerPlayer stagger = Damager("ParryStagger", damagers.transform, new Vector3(0.8f, 0.8f, 0f), damagers, 15);
+            stagger.gameObject.AddComponent<SpriteRenderer>();
+            SpritesheetController staggerClip = stagger.gameObject.AddComponent<SpritesheetController>();
+            Engine.SetField(staggerClip, "_spriteArray", new[] { SceneKit.Placeholder("parry_stagger") });
+            Engine.SetField(staggerClip, "_disableGameObjectOnEnd", true);
+            Engine.SetField(receiver, "_parryStaggerDamager", stagger);
             Engine.SetField(receiver, "_parryStunModifier", stun);
             Engine.SetField(damagers, "_parryStunModifier", stun);
             Engine.SetField(pawn, "_parrySuccessShake", new CameraShakeProperties());
@@ -97,6 +106,9 @@ namespace Host
             GameObject spawn = new GameObject("HubCloneSpawnPoint");
             spawn.transform.position = HubCloneSpawn;
             Engine.SetField(Object.FindObjectOfType<SceneController>(), "_hubCloneSpawnPoint", spawn.transform);
+            ScriptedEvents.EventTreeSO firstDoppelgangerDeath = ScriptableObject.CreateInstance<ScriptedEvents.EventTreeSO>();
+            firstDoppelgangerDeath.SetStartingNode(firstDoppelgangerDeath.CreateNewNode<ScriptedEvents.Event_General_Wait>(Vector2.zero));
+            Engine.SetField(Object.FindObjectOfType<SceneController>(), "_eventOnFirstDoppelgangerDeath", firstDoppelgangerDeath);
         }
 
         /// <summary>

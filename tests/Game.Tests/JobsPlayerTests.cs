@@ -46,6 +46,21 @@ namespace Game.Tests
             Assert.True(pawn.InAir);
             Assert.True(player.transform.position.y > start.y + 0.5f);
 
+            // On a moving jumpable platform the drop-through sinks the player too, and it collides again after it.
+            Vector3 onMovable = start + new Vector3(30f, 0f, 0f);
+            Land(player, onMovable);
+            BoxCollider2D movable = Box("Movable", "GroundMovableJumpable", new Vector2(onMovable.x, onMovable.y - 0.2f), new Vector2(2f, 0.4f));
+            movable.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Engine.Step(2);
+            Engine.Press("down");
+            Engine.Step(1);
+            Engine.Tap("space");
+            Engine.Step(20);
+            Engine.Release("down");
+            Assert.Equal(onMovable.y - 0.59f, player.transform.position.y, 2);
+            Assert.True(pawn.PhysicsColliding);
+            Object.Destroy(movable.gameObject);
+
             // Drop through: down and jump on a jumpable platform sink the player below it.
             Land(player, start);
             Engine.Press("down");
@@ -259,22 +274,20 @@ namespace Game.Tests
             Assert.True(Trigger(player, "doAirAttack2"));
             Land(player, player.transform.position - new Vector3(0f, 0.5f, 0f));
 
-            // Parry, once the tutorial has unlocked it: L opens the parry, whose clip listens for a
-            // hit; the enemy's swing lands no damage, stuns the enemy and the stagger hits it.
-            SavesHandler.ActiveSave.PlayerData.TutorialParryUnlocked = true;
+            // Parry: the enemy's swing lands no damage, stuns the enemy and the stagger hits it.
             Engine.Step(60);
-            DamageReceiverPlayer receiver = player.GetComponentInChildren<DamageReceiverPlayer>();
-            Engine.Tap("l");
-            Engine.SetField(receiver, "_parryListeningModeEnabled", true);
-            Swing(enemy.transform.Find("Attacks/Attack").gameObject);
-            Engine.SetField(receiver, "_parryListeningModeEnabled", false);
-            // The slow motion that the parry starts stretches the next physics step out.
-            Engine.Step(10);
+            Parry(player, enemy);
             Assert.Equal(100f, player.HealthEntity.CurrentHP);
             Assert.True(enemy.UnitPawn.UnitAnimatorController.IsStunned);
             Assert.True(Trigger(player, "doParryCounter"));
             Assert.True(Time.timeScale < 1f);
             Assert.Equal(35f, enemy.HealthEntity.CurrentHP);
+
+            // The stun wears off, and a second parry staggers again.
+            Engine.Step(120);
+            Assert.False(enemy.UnitPawn.UnitAnimatorController.IsStunned);
+            Parry(player, enemy);
+            Assert.Equal(20f, enemy.HealthEntity.CurrentHP);
             Assert.Empty(Errors);
         }
 
@@ -433,11 +446,18 @@ namespace Game.Tests
             Assert.NotNull(PlayerInventory.CloneWeapon);
             Assert.True(PlayerInputFacade.Instance.GameInputEnabled);
 
-            // A shrine's sacrifice leaves a doppelganger in the world (as the save point records it).
+            // The first sacrifice at a corrupted shrine, confirmed in its popup, sends the body to the
+            // hub and leaves a doppelganger at the shrine (built here, as the chunk holds it).
             clone.PlayerPawn.UnitRigidBody.gravityScale = 0f;
             clone.PlayerPawn.UnitRigidBody.velocity = Vector2.zero;
-            save.WorldData.DoppelgangerCreationCount = 2;
-            save.PlayerData.CreateAndUseNewCloneInstanceData().SavePointGUID = "savePoint_chasms";
+            Engine.SetField(PlaceSavePoint(clone, "savePoint_chasms"), "_startsCorrupted", true);
+            HoldUse();
+            Engine.Tap("enter");
+            Engine.Step(200);
+            clone = SceneController.Instance.Player;
+            clone.PlayerPawn.UnitRigidBody.gravityScale = 0f;
+            clone.PlayerPawn.UnitRigidBody.velocity = Vector2.zero;
+            Assert.Equal(1, save.WorldData.DoppelgangerCreationCount);
             Assert.True(save.PlayerData.IsDoppelgangerActive);
             UnitControllerDoppelganger doppel = BuildDoppelganger(clone.transform.position + new Vector3(1.2f, 0f, 0f));
             Engine.Step(5);
@@ -453,6 +473,8 @@ namespace Game.Tests
             Assert.True(doppel.IsDead);
             Assert.False(save.PlayerData.IsDoppelgangerActive);
             Assert.Null(save.PlayerData.PlayerCloneData);
+            Engine.Step(60);
+            Assert.NotNull(Find<SpecialGenerationPanel>());
 
             // A scripted event can destroy a doppelganger too.
             save.PlayerData.CreateAndUseNewCloneInstanceData().SavePointGUID = "savePoint_boneyard";
