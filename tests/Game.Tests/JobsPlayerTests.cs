@@ -475,6 +475,8 @@ namespace Game.Tests
             Assert.Null(save.PlayerData.PlayerCloneData);
             Engine.Step(60);
             Assert.NotNull(Find<SpecialGenerationPanel>());
+            Engine.Tap("enter");
+            Engine.Step(30);
 
             // A scripted event can destroy a doppelganger too.
             save.PlayerData.CreateAndUseNewCloneInstanceData().SavePointGUID = "savePoint_boneyard";
