@@ -26,74 +26,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// An enemy prefab: body (floating, nothing in the stand-in stops a fall), health,
-        /// modifiers, animator, pawn and controller on the root; sprite, hurt box and attack group as
-        /// children.
+        /// The enemy kit's unit prefab with no behaviour graph, a body of mass 2, the given health
+        /// and the controller's fields set.
         /// </summary>
         public static UnitController EnemyPrefab(string name, int maxHP, params object[] controllerFields)
         {
-            GameObject unit = Engine.CreatePrefab(name);
-            unit.layer = LayerMask.NameToLayer("Enemy");
-            GameObject sprite = Child("Sprite", unit, Vector3.zero);
-            GameObject raycastTarget = Child("RaycastTarget", unit, new Vector3(0f, 0.8f, 0f));
-            GameObject groundTrigger = Child("GroundTrigger", unit, Vector3.zero);
-            GameObject hurtBox = Child("HurtBox", unit, new Vector3(0f, 0.8f, 0f));
-            hurtBox.layer = LayerMask.NameToLayer("HealthSystem");
-            GameObject attacks = Child("Attacks", unit, Vector3.zero);
-
-            Rigidbody2D body = unit.AddComponent<Rigidbody2D>();
-            body.gravityScale = 0f;
-            body.mass = 2f;
-            BoxCollider2D physics = unit.AddComponent<BoxCollider2D>();
-            physics.size = new Vector2(0.6f, 1.4f);
-            physics.offset = new Vector2(0f, 0.75f);
-            BoxCollider2D ground = groundTrigger.AddComponent<BoxCollider2D>();
-            ground.isTrigger = true;
-            ground.size = new Vector2(0.5f, 0.1f);
-            BoxCollider2D hurt = hurtBox.AddComponent<BoxCollider2D>();
-            hurt.isTrigger = true;
-            hurt.size = new Vector2(0.6f, 1.4f);
-
-            SpriteRenderer renderer = sprite.AddComponent<SpriteRenderer>();
-            UnitShaderController shader = sprite.AddComponent<UnitShaderController>();
-            Fill(shader, "_renderer", renderer, "_defaultSettings", new UnitShaderSettings());
-            unit.AddComponent<Animator>();
-            UnitAnimatorController animator = unit.AddComponent<UnitAnimatorController>();
-            Fill(animator, "_cameraShakes", new CameraShakeProperties[0], "_slowMoProperties", new UnitAnimatorController.SlowMoProperties[0]);
-            unit.AddComponent<RigidbodySimpleLerp>();
-            unit.AddComponent<UnitEffectsSpawner>();
-
-            UnitModifierController modifiers = unit.AddComponent<UnitModifierController>();
-            HealthEntity health = unit.AddComponent<HealthEntity>();
-            DamageReceiver receiver = hurtBox.AddComponent<DamageReceiver>();
-            DamagingTriggerGroup damagers = attacks.AddComponent<DamagingTriggerGroup>();
-            Fill(modifiers, "_damageReceiver", receiver);
-            Fill(health, "_maxHP", maxHP, "_receivers", new[] { receiver });
-            receiver.MaskDamageType = EnemyLayer;
-            Fill(receiver, "_healthEntity", health, "_modifierController", modifiers, "_onHitEffects", new Transform[0],
-                "_bloodPrefabOmni", new Transform[0], "_bloodPrefabDirectional", new Transform[0]);
-            Fill(damagers, "_modifierController", modifiers, "_healthEntity", health);
-
-            UnitPawn pawn = unit.AddComponent<UnitPawn>();
-            Fill(pawn, "_spriteRenderer", renderer, "_behaviourRaycastTarget", raycastTarget.transform, "_physicsCollider", physics,
-                "_groundTrigger", ground, "_flippables", new[] { attacks.transform }, "_damageReceiver", receiver, "_damagingTriggerGroup", damagers,
-                "_modifierController", modifiers, "_shaderController", shader);
-            Fill(receiver, "_unitPawn", pawn);
-
-            UnitController controller = unit.AddComponent<UnitController>();
-            Fill(controller, "_behaviourRaycastTarget", raycastTarget.transform);
-            Fill(controller, controllerFields);
-            Fill(damagers, "_unitController", controller);
-            return controller;
-        }
-
-        private static GameObject Child(string name, GameObject parent, Vector3 localPosition)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = localPosition;
-            go.layer = parent.layer;
-            return go;
+            UnitController controller = EnemiesKit.EnemyPrefab<UnitController, UnitPawn, HealthEntity, DamageReceiver, UnitAnimatorController>(name, null, maxHP);
+            controller.GetComponent<Rigidbody2D>().mass = 2f;
+            return Fill(controller, controllerFields);
         }
 
         /// <summary>
