@@ -105,10 +105,11 @@ namespace Host
         {
             GameObject spawn = new GameObject("HubCloneSpawnPoint");
             spawn.transform.position = HubCloneSpawn;
-            Engine.SetField(Object.FindObjectOfType<SceneController>(), "_hubCloneSpawnPoint", spawn.transform);
+            SceneController sceneController = Object.FindObjectOfType<SceneController>();
+            Engine.SetField(sceneController, "_hubCloneSpawnPoint", spawn.transform);
             ScriptedEvents.EventTreeSO firstDoppelgangerDeath = ScriptableObject.CreateInstance<ScriptedEvents.EventTreeSO>();
             firstDoppelgangerDeath.SetStartingNode(firstDoppelgangerDeath.CreateNewNode<ScriptedEvents.Event_General_Wait>(Vector2.zero));
-            Engine.SetField(Object.FindObjectOfType<SceneController>(), "_eventOnFirstDoppelgangerDeath", firstDoppelgangerDeath);
+            Engine.SetField(sceneController, "_eventOnFirstDoppelgangerDeath", firstDoppelgangerDeath);
         }
 
         /// <summary>
