@@ -62,5 +62,7 @@ public class DeveloperMenuData : Singleton<DeveloperMenuData>
 
     private void Start()
     {
+        AddButton("Damage enemies", () => { DamageAllEnemies(false); return null; });
+        AddButton("Damage friendlies", () => { DamageAllEnemies(true); return null; });
     }
 }

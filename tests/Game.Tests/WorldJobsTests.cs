@@ -785,31 +785,54 @@ namespace Game.Tests
         [Fact]
         public void J47_MenuKeyOpensDeveloperMenuButtonsRunAndLogShowsMessages()
         {
-            EnterWorld();
+            PlayerController player = EnterWorld();
+            UnitController prefab = EnemiesKit.EnemyPrefab<UnitController, UnitPawn, HealthEntity, DamageReceiver, UnitAnimatorController>("Ghoul", null, 100);
+            UnitController enemy = Object.Instantiate(prefab, player.transform.position + new Vector3(5f, 0f, 0f), Quaternion.identity);
+            Set(prefab, "_isFriendly", true);
+            UnitController friend = Object.Instantiate(prefab, player.transform.position + new Vector3(-5f, 0f, 0f), Quaternion.identity);
             int calls = 0;
             DeveloperMenuData.Instance.AddButton("Refill", () => null);
             DeveloperMenuData.Instance.AddButton("God mode", () => "God mode: " + (++calls % 2 == 1 ? "on" : "off"));
             DeveloperMenuData.Instance.AddButton("Teleport", () => null);
 
-            // The menu key opens it over the game, with a button for each action and the middle one selected.
+            // The menu key opens it over the game, with a button for each action, the menu's own
+            // two first, and the middle one selected.
             Engine.Tap("f1");
             Engine.Step(3);
             MoonscarsUI.DeveloperMenuButton[] buttons = Object.FindObjectsOfType<MoonscarsUI.DeveloperMenuButton>();
-            Assert.Equal(new[] { "Refill", "God mode", "Teleport" }, System.Array.ConvertAll(buttons, b => b.Label));
+            Assert.Equal(new[] { "Damage enemies", "Damage friendlies", "Refill", "God mode", "Teleport" }, System.Array.ConvertAll(buttons, b => b.Label));
             Assert.False(PlayerInputFacade.Instance.GameInputEnabled);
-            Assert.Same(buttons[1].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
-            // They stand in a column: down reaches the last, up the middle again.
+            Assert.Same(buttons[2].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            // They stand in a column: down reaches the next one.
             Engine.Tap("down");
             Engine.Step(2);
-            Assert.Same(buttons[2].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
-            Engine.Tap("up");
-            Engine.Step(2);
+            Assert.Same(buttons[3].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
 
             // Submitting runs the action and shows its answer on the button.
             Engine.Tap("enter");
             Engine.Step(2);
             Assert.Equal(1, calls);
-            Assert.Equal("God mode: on", buttons[1].Label);
+            Assert.Equal("God mode: on", buttons[3].Label);
+
+            // Up at the top: the enemies' button takes 50 from each enemy and spares the friendly
+            // units, then the friendlies' button takes 50 from each of those; both keep their labels.
+            for (int i = 0; i < 3; i++)
+            {
+                Engine.Tap("up");
+                Engine.Step(2);
+            }
+            Assert.Same(buttons[0].GetComponentInChildren<MoonscarsUI.ButtonExpanded>().gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            Engine.Tap("enter");
+            Engine.Step(2);
+            Assert.Equal(50f, enemy.HealthEntity.CurrentHP);
+            Assert.Equal(100f, friend.HealthEntity.CurrentHP);
+            Engine.Tap("down");
+            Engine.Step(2);
+            Engine.Tap("enter");
+            Engine.Step(2);
+            Assert.Equal(50f, friend.HealthEntity.CurrentHP);
+            Assert.Equal(50f, enemy.HealthEntity.CurrentHP);
+            Assert.Equal(new[] { "Damage enemies", "Damage friendlies" }, new[] { buttons[0].Label, buttons[1].Label });
 
             // The key again closes it, removes its buttons and gives the controls back.
             Engine.Tap("f1");
