@@ -448,7 +448,10 @@ namespace Host
             InventoryAmuletSlotsController amuletSlots = amulets.AddComponent<InventoryAmuletSlotsController>();
             SceneKit.Set(amuletSlots, "_buttonGroup", amulets.GetComponent<ButtonItemPickableGroup>());
             SceneKit.Set(amuletSlots, "_amuletButtons", ItemButtons("Amulet", amulets.transform, PlayerInventory.AmuletsEquipped.Length));
-            SceneKit.Set(amuletSlots, "_highlight", Inactive("Highlight", amulets.transform));
+            // The highlight stands beside the row, at its position, so the row does not lay it out as a cell.
+            GameObject amuletHighlight = SceneKit.Ui("AmuletHighlight", go.transform, 400f, 0f);
+            amuletHighlight.SetActive(false);
+            SceneKit.Set(amuletSlots, "_highlight", amuletHighlight);
 
             GameObject details = SceneKit.Ui("ItemDetails", go.transform, 0f, -300f);
             InventoryItemDetailView detailView = details.AddComponent<InventoryItemDetailView>();
