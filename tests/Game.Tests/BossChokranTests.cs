@@ -78,6 +78,10 @@ namespace Game.Tests
                 CombatKit.Swing(blow);
                 Assert.Equal(2f, Flag(boss, "_stage"));
 
+                // The claw hit's short invulnerability runs out before the kill.
+                CombatKit.Seconds(0.6f);
+                Assert.False(playerHealth.IsIgnoringDamage);
+
                 // Killed: the defeat is told, flags and the death event set, moon hunger goes off,
                 // the player is briefly safe; the camera is released seven seconds later.
                 MoonhungerOn();

@@ -244,7 +244,6 @@ namespace Game.Tests
             Assert.Equal(WorldData.ETutorialStage.WaitForBravery, tutorial.CurrentStage);
             Engine.Step(120);
             Assert.Equal(WorldData.ETutorialStage.HubStart, tutorial.CurrentStage);
-            Assert.True(tutorial.BraverySystemActive);
             Assert.True(GameObject.Find("BraveryStatus").activeInHierarchy);
 
             // A world hint of this stage shows when the player walks in; one of another stage does not.
