@@ -267,6 +267,7 @@ namespace Host
             Engine.SetField(controller, "_behaviourRaycastTarget", raycastTarget.transform);
             Engine.SetField(controller, "_damageReceiver", receiver);
             Engine.SetField(controller, "_damagingTriggerGroup", damagers);
+            Engine.SetField(controller, "_doNotRegisterUnit", true);
             Engine.SetField(damagers, "_unitController", controller);
             JobsPlayerContent.FillPlayer(player, controller);
             StoryContent.AddDialogueAnchor(player, controller);

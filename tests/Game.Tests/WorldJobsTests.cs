@@ -815,7 +815,7 @@ namespace Game.Tests
             Assert.Equal("God mode: on", buttons[3].Label);
 
             // Up at the top: the enemies' button takes 50 from each enemy and spares the friendly
-            // units, then the friendlies' button takes 50 from each of those; both keep their labels.
+            // units and the player, then the friendlies' button takes 50 from each of those; both keep their labels.
             for (int i = 0; i < 3; i++)
             {
                 Engine.Tap("up");
@@ -826,6 +826,7 @@ namespace Game.Tests
             Engine.Step(2);
             Assert.Equal(50f, enemy.HealthEntity.CurrentHP);
             Assert.Equal(100f, friend.HealthEntity.CurrentHP);
+            Assert.Equal(100f, player.HealthEntity.CurrentHP);
             Engine.Tap("down");
             Engine.Step(2);
             Engine.Tap("enter");
