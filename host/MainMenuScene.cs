@@ -141,7 +141,7 @@ namespace Host
         /// A yes/no popup whose OK button confirms on a press; cancel says no. Its header and body
         /// texts are what it shows when opened without texts of its own.
         /// </summary>
-        private static GenericPopupWindow BuildPopup(string name, Transform parent, string header, string body)
+        internal static GenericPopupWindow BuildPopup(string name, Transform parent, string header, string body)
         {
             GameObject root = SceneKit.Ui(name, parent, 0f, 0f, typeof(Image));
             PopupContent(root, header, body, true);

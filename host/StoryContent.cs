@@ -88,17 +88,17 @@ namespace Host
 
             GameObject tutorials = SceneKit.Ui("Tutorials", root, 0f, 0f);
             TutorialUIController tutorialUI = tutorials.AddComponent<TutorialUIController>();
-            SceneKit.Set(tutorialUI, "_popupBurst", Popup("PopupBurst", tutorials.transform, "Burst", "Use the burst to break the wall."));
-            SceneKit.Set(tutorialUI, "_popupSpellLearned", Popup("PopupSpellLearned", tutorials.transform, "Spell learned", "The spell is equipped."));
-            SceneKit.Set(tutorialUI, "_popupFirstSacrifice", Popup("PopupFirstSacrifice", tutorials.transform, "Sacrifice", "Sacrifice your clone?"));
-            SceneKit.Set(tutorialUI, "_popupInventory", Popup("PopupInventory", tutorials.transform, "Inventory", "Open the inventory."));
-            SceneKit.Set(tutorialUI, "_popupSavePoint", Popup("PopupSavePoint", tutorials.transform, "Save point", "Hold use to rest."));
-            SceneKit.Set(tutorialUI, "_popupGraves", Popup("PopupGraves", tutorials.transform, "Graves", "Your currency waits at your grave."));
-            SceneKit.Set(tutorialUI, "_popupMoonhunger", Popup("PopupMoonhunger", tutorials.transform, "Moonhunger", "The moon hungers."));
-            SceneKit.Set(tutorialUI, "_popupSpiteMoonThreat", Popup("PopupSpiteMoonThreat", tutorials.transform, "Spite moon", "The spite moon threatens."));
+            SceneKit.Set(tutorialUI, "_popupBurst", MainMenuScene.BuildPopup("PopupBurst", tutorials.transform, "Burst", "Use the burst to break the wall."));
+            SceneKit.Set(tutorialUI, "_popupSpellLearned", MainMenuScene.BuildPopup("PopupSpellLearned", tutorials.transform, "Spell learned", "The spell is equipped."));
+            SceneKit.Set(tutorialUI, "_popupFirstSacrifice", MainMenuScene.BuildPopup("PopupFirstSacrifice", tutorials.transform, "Sacrifice", "Sacrifice your clone?"));
+            SceneKit.Set(tutorialUI, "_popupInventory", MainMenuScene.BuildPopup("PopupInventory", tutorials.transform, "Inventory", "Open the inventory."));
+            SceneKit.Set(tutorialUI, "_popupSavePoint", MainMenuScene.BuildPopup("PopupSavePoint", tutorials.transform, "Save point", "Hold use to rest."));
+            SceneKit.Set(tutorialUI, "_popupGraves", MainMenuScene.BuildPopup("PopupGraves", tutorials.transform, "Graves", "Your currency waits at your grave."));
+            SceneKit.Set(tutorialUI, "_popupMoonhunger", MainMenuScene.BuildPopup("PopupMoonhunger", tutorials.transform, "Moonhunger", "The moon hungers."));
+            SceneKit.Set(tutorialUI, "_popupSpiteMoonThreat", MainMenuScene.BuildPopup("PopupSpiteMoonThreat", tutorials.transform, "Spite moon", "The spite moon threatens."));
             SceneKit.Set(tutorialUI, "_indexedPopups", new GenericPopupWindow[]
             {
-                Popup("PopupIndexed0", tutorials.transform, "Hint", "A hint."),
+                MainMenuScene.BuildPopup("PopupIndexed0", tutorials.transform, "Hint", "A hint."),
             });
             SceneKit.Set(controller, "_tutorialUIController", tutorialUI);
         }
@@ -129,29 +129,6 @@ namespace Host
             SceneKit.Set(view, "_nameText", name);
             SceneKit.Set(view, "_verticalLayout", layout);
             return view;
-        }
-
-        /// <summary>
-        /// A popup with one OK button, saved inactive; its texts are what it shows when opened
-        /// without texts of its own.
-        /// </summary>
-        private static GenericPopupWindow Popup(string name, Transform parent, string header, string body)
-        {
-            GameObject root = SceneKit.Ui(name, parent, 0f, 0f, typeof(Image));
-            TextMeshProUGUI headerText = SceneKit.Text("Header", root.transform, 0f, 80f, header);
-            TextMeshProUGUI bodyText = SceneKit.Text("Body", root.transform, 0f, 40f, body);
-            ButtonExpanded ok = SceneKit.Button("OK", root.transform, 0f, -40f, "OK");
-            ok.navigation = new Navigation { mode = Navigation.Mode.None };
-            GameObject backHint = SceneKit.Hint("HintBack", root.transform, -200f, -150f, "<sprite name=uiCancel> Back");
-
-            GenericPopupWindow popup = root.AddComponent<GenericPopupWindow>();
-            SceneKit.Set(popup, "_headerText", headerText);
-            SceneKit.Set(popup, "_bodyText", bodyText);
-            SceneKit.Set(popup, "_okButton", ok);
-            SceneKit.Set(popup, "_backHint", backHint);
-            SceneKit.Set(popup, "_triggerListenType", GenericPopupWindow.EPlayerTriggerListenType.OnAction);
-            root.SetActive(false);
-            return popup;
         }
 
         /// <summary>
