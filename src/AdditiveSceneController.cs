@@ -226,6 +226,11 @@ public class AdditiveSceneController : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     private void OnDrawGizmos()
     {
         _bounds.BoundingBox.DrawGizmos(Color.blue);
