@@ -208,13 +208,14 @@ namespace BehaviourStateMachine
 					for (int i = 0; i < _nextLinksCache.Count; i++)
 					{
 						Transition transition = _nextLinksCache[i] as Transition;
-						// The loop keeps going after a switch, so the refreshed cache of the new
-						// state is scanned from the same index in this frame.
+						// The loop stops after a switch, so the new state's transitions are
+						// checked from the start on a later frame.
 						if (transition.Validate(_currentState, _controlledUnit))
 						{
 							State next = (State)GetNodeInfo(transition.NodeEndID).Node;
 
 							SwitchState(next);
+							break;
 						}
 					}
 				}
