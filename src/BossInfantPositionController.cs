@@ -47,7 +47,7 @@ public class BossInfantPositionController : MonoBehaviour
         for (int i = 0; i < _positions.Length; i++)
         {
             p = _positions[i];
-            if (!_usedPositions.Contains(p))
+            if (currentPosition != null && !_usedPositions.Contains(p))
             {
                 d = Vector2.Distance(p.position, currentPosition.position);
                 if (_stage0pickRange.x < d && d <= _stage0pickRange.y)
