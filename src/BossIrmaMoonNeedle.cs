@@ -82,12 +82,12 @@ public class BossIrmaMoonNeedle : ProjectileBase
 	{
 		_anticipAnimation.enabled = false;
 		_flyAnimation.enabled = true;
-		Vector2 vector = (Vector2)_target.position - (Vector2)base.transform.position;
+		Vector2 vector = (_target != null) ? ((Vector2)_target.position - (Vector2)base.transform.position) : (Vector2)_rendererTransform.up;
 		// Velocity has a constant magnitude of _speed. If the target is exactly at the needle,
 		// normalized returns zero and the needle stays still.
 		_rb.velocity = vector.normalized * _speed;
 		_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, vector);
-		_targetPosAimed = _target.position;
+		_targetPosAimed = (_target != null) ? (Vector2)_target.position : (Vector2)base.transform.position + vector;
 		_shouldAim = false;
 	}
 
@@ -131,7 +131,7 @@ public class BossIrmaMoonNeedle : ProjectileBase
 
 	private void FixedUpdate()
 	{
-		if (_shouldAim)
+		if (_shouldAim && _target != null)
 		{
 			Vector2 vector = (Vector2)_target.position - (Vector2)base.transform.position;
 			_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, vector);
