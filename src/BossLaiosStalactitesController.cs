@@ -76,7 +76,7 @@ public class BossLaiosStalactitesController : MonoBehaviour
 			{
 				// This skips stalactites that are still falling and the one dropped last, so the
 				// same one never falls twice in a row. If all are excluded, available is empty and
-				// indexing it throws.
+				// this drop is skipped.
 				if (targets[j].IsBusy || targets[j] == previous)
 					continue;
 				else
@@ -84,9 +84,12 @@ public class BossLaiosStalactitesController : MonoBehaviour
 			}
 
 			// select a random stalactite
-			int selectedIndex = UnityEngine.Random.Range(0, available.Count);
-			previous = available[selectedIndex];
-			previous.Fall();
+			if (available.Count > 0)
+			{
+				int selectedIndex = UnityEngine.Random.Range(0, available.Count);
+				previous = available[selectedIndex];
+				previous.Fall();
+			}
 
 			// clear the stalactite list, get some sleep
 			available.Clear();
