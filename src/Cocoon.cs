@@ -500,6 +500,7 @@ public class Cocoon : MonoBehaviour
                 if (!isDead)
                 {
                     gameObject.SetActive(false);
+                    _spawnedUnitDead = true;
                     UnitsHandler.Instance.RegisterSpawnerDead(this);
                 }
                 else
