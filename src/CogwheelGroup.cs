@@ -98,7 +98,7 @@ public class CogwheelGroup : MonoBehaviour
         TriggerDisablingIncrement();
         
         // Toggles without saving, then toggles back after the duration, so the state returns to
-        // where it started. useSave is ignored, so the flag is still written each time.
+        // where it started. Neither toggle writes the flag.
         DoTriggerAction(false);
         yield return new WaitForSeconds(_temporaryTriggerDuration);
         DoTriggerAction(false);
@@ -164,13 +164,13 @@ public class CogwheelGroup : MonoBehaviour
             // Reverse.
             _currentState = _currentState != ECogsState.Stopped ? ECogsState.Stopped : ECogsState.Normal;
             SetSpeedMultiplierSmooth((float)_currentState);
-            SetSavedState((int)_currentState);
+            if (useSave) SetSavedState((int)_currentState);
         }
         else
         {
             _currentState = _currentState == ECogsState.Normal ? ECogsState.Reverse : ECogsState.Normal;
             SetSpeedMultiplierSmooth((float)_currentState);
-            SetSavedState((int)_currentState);
+            if (useSave) SetSavedState((int)_currentState);
         }
 
         AudioController.Play(_triggerSoundId, transform.position);
