@@ -90,6 +90,9 @@ public class DamagingTriggerGroup : MonoBehaviour {
         if (_vampirismMultiplier > 0f) {
             _healthEntity.TakeHeal(damage * _vampirismMultiplier);
         }
+        if (wasKillingBlow) {
+            OnMadeKillingBlow?.Invoke();
+        }
     }
 
     /// <summary>
