@@ -11,7 +11,7 @@ public class FleshWall : MonoBehaviour
 	[SerializeField] private SpritesheetController _spritesheetControllerIdle = null;
 	[SerializeField] private SpritesheetController _spritesheetControllerOpen = null;
 	[SerializeField] private Sprite _spriteOpen = null;
-	[SerializeReference] private Collider2D _physicsCollider = null;
+	[SerializeField] private Collider2D _physicsCollider = null;
 	[SerializeField] private PlayerTrigger _playerTrigger = null;
 	[SerializeField] [GlobalFlag] private string _useFlag = null;
 	[SerializeField] private HintInteractable _hintInteractable = null;
