@@ -25,8 +25,8 @@ public class HealthEntityBossChokran : HealthEntity
 
     public override void TakeDamage(float damage, DamagingTrigger sender, out bool wasKillingBlow, int deathAnimationIndex = 0, bool isCrit = false, bool isPoison = false, bool isEffect = false)
     {
-        // isPoison and isEffect are not forwarded, so base death handling sees them as false.
-        base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit);
+        // isPoison and isEffect are forwarded, so base death handling sees the real damage kind.
+        base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit, isPoison, isEffect);
 
         if (ShouldIgnoreDamageRetaining)
             return;
