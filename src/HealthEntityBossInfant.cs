@@ -34,7 +34,7 @@ public class HealthEntityBossInfant : HealthEntity
     public override void TakeDamage(float damage, DamagingTrigger sender, out bool wasKillingBlow, int deathAnimationIndex = 0, bool isCrit = false, bool isPoison = false, bool isEffect = false)
     {
         // Unlike the other bosses, damage is always counted here, with no ignore flag.
-        base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit);
+        base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit, isPoison, isEffect);
         int intDamage = (int)damage;
 
         // The spike signal fires before limit accounting, so listeners may see it followed by the
