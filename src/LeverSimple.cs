@@ -220,9 +220,8 @@ public class LeverSimple : MonoBehaviour
             yield return null;
         }
 
-        // The flag is set after both success and fail pulls, so any completed pull marks the lever
-        // as used.
-        if (!string.IsNullOrEmpty(_useFlag))
+        // The flag is set only after a completed success pull, so a failed pull can be retried.
+        if (success && !string.IsNullOrEmpty(_useFlag))
         {
             SaveSystem.SavesHandler.ActiveSave.GlobalFlags.SetFlag(_useFlag, true);
         }
@@ -320,5 +319,6 @@ public class LeverSimple : MonoBehaviour
     private void OnDisable()
     {
         _damageReceiver.OnDamageReceived -= OnDamageReceived;
+        _activityCoroutine = null;
     }
 }

@@ -64,13 +64,21 @@ namespace Game.Tests
             Assert.False(door.transform.Find("Solid").GetComponent<Collider2D>().enabled);
             Assert.True(Flag("door_hall"));
 
-            // A lever elsewhere opens a gate through its receiver, once; a second pull fails.
+            // A lever elsewhere opens a gate through its receiver, once; a second pull fails. A
+            // pull while the gate does not accept fails and leaves the lever free to pull again.
             Vector3 leverPlace = here + new Vector3(20f, 0f, 0f);
             Door gate = BuildDoor("Gate", leverPlace + new Vector3(6f, 0f, 0f), "gate_1", "gate_1");
-            LeverSimple lever = BuildLever(leverPlace, "lever_1", gate.GetComponentInChildren<TriggerReceiver>(true));
+            TriggerReceiver gateReceiver = gate.GetComponentInChildren<TriggerReceiver>(true);
+            LeverSimple lever = BuildLever(leverPlace, "lever_1", gateReceiver);
             gate.gameObject.SetActive(true);
             lever.gameObject.SetActive(true);
             MovePlayer(player, leverPlace - new Vector3(0f, 0.8f, 0f));
+            gateReceiver.SetAcceptingTriggers(false);
+            Engine.Tap("e");
+            Seconds(1.5f);
+            Assert.False(gate.IsDoorOpen);
+            Assert.Null(Flag("lever_1"));
+            gateReceiver.SetAcceptingTriggers(true);
             Engine.Tap("e");
             Seconds(1.5f);
             Assert.True(gate.IsDoorOpen);
