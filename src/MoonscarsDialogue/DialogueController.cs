@@ -85,8 +85,9 @@ namespace MoonscarsDialogue
 
             if (targetUnit == null)
             {
-                // The callback is not invoked here.
+                // The line is treated as closed at once so the tree keeps going.
                 Debug.LogError($"{nameof(DialogueController)}::{nameof(ShowDialogue)}() - target unit not found");
+                onDialogueClosed?.Invoke();
                 return;
             }
 

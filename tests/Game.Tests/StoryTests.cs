@@ -24,7 +24,8 @@ namespace Game.Tests
             UnitController karina = Npc("npc_karina", Constants.Localization.ENpcNames.Karina);
 
             // Karina greets; a gate then picks the player's answer: the first link whose queries
-            // pass wins, so a first meeting falls through to the last link.
+            // pass wins, so a first meeting falls through to the last link. A line by a unit that
+            // is not in the scene is passed over.
             DialogueDataSO dialogue = DialogueTree("Karina talk");
             NodeInfo greet = Node<DialogueNodeLine>(dialogue, ("_targetingPlayer", false), ("_targetUnitGUID", "npc_karina"), ("_spokenTerm", "Hello again."),
                 ("_gruntSound", DialogueGruntsSO.EGruntType.Karina));
@@ -34,6 +35,7 @@ namespace Game.Tests
             Link(dialogue, greet, gate);
             Link(dialogue, gate, again, Set(Query<DialogueQueryCheckFlagBool>(("_globalKey", "met_karina"), ("_isValue", true))));
             Link(dialogue, gate, first);
+            Link(dialogue, first, Node<DialogueNodeLine>(dialogue, ("_targetingPlayer", false), ("_targetUnitGUID", "npc_gone"), ("_spokenTerm", "Gone.")));
 
             // Using the NPC's trigger runs the talk, which marks the meeting when it ends.
             EventTreeSO talk = EventTree("Karina");
@@ -66,7 +68,7 @@ namespace Game.Tests
             Assert.Null(Object.FindObjectOfType<DialogueView>());
             Assert.Equal(true, Flag("met_karina"));
             Assert.Null(DialogueController.Instance.DialogueInstance);
-            Assert.Empty(Errors);
+            Assert.Contains("target unit not found", Assert.Single(Errors));
         }
 
         private static string[] Texts(DialogueView view)
