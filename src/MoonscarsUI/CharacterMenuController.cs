@@ -282,8 +282,8 @@ namespace MoonscarsUI
 		{		
 			base.Awake();
 
-			// Inventory is left visible; the other tabs start hidden so only the first SetCategory
-			// decides what shows.
+			// All tabs start hidden so only the first SetCategory decides what shows.
+			_inventoryController.Hide(true);
 			_skillTreeController.Hide(true);
 			_mapController.Hide(true);
 			_optionsMenuController.Hide(true);
