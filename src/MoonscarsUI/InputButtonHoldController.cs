@@ -116,14 +116,23 @@ namespace MoonscarsUI
                 Debug.LogError($"cancelled, concurrent: {_activeWaits.Count}");
             }
             _held = false;
-            // Releasing the button cancels every pending hold at once, including ones still
-            // waiting for a press.
+            // Releasing the button cancels every hold that has started at once; holds still
+            // waiting for a press stay pending.
+            List<HoldInfo> released = new();
             foreach (var wait in _activeWaits)
             {
+                if (wait.Key.Status != HoldInfo.EStatus.Waiting)
+                {
+                    continue;
+                }
                 wait.Key.Status = HoldInfo.EStatus.Cancelled;
                 StopCoroutine(wait.Value);
+                released.Add(wait.Key);
             }
-            _activeWaits.Clear();
+            foreach (HoldInfo info in released)
+            {
+                _activeWaits.Remove(info);
+            }
         }
 
         private void Start()
