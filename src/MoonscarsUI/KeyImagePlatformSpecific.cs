@@ -180,9 +180,10 @@ namespace MoonscarsUI
 
             _keyNameText.text = effectivePath;
 
-            // If no binding matched a composite name, foundIndex stays -1 and this indexer
-            // receives -1.
-            Debug.Log($"<color=white>(KEY)</color> - {bindings[foundIndex].effectivePath} - {InputControlPath.ToHumanReadableString(bindings[foundIndex].effectivePath)}");
+            // If no binding matched a composite name, foundIndex stays -1 and nothing is
+            // logged.
+            if (foundIndex >= 0)
+                Debug.Log($"<color=white>(KEY)</color> - {bindings[foundIndex].effectivePath} - {InputControlPath.ToHumanReadableString(bindings[foundIndex].effectivePath)}");
             return true;
         }
 
