@@ -50,8 +50,7 @@ namespace MoonscarsUI
             _hintQuestion.gameObject.SetActive(true);
 
             // Raised before the action lookup. If the lookup fails below, no operation starts and
-            // OnStopRebinding is never raised, so the panel's UI input stays off until the panel
-            // is disabled.
+            // OnStopRebinding is raised straight away.
             OnStartRebinding?.Invoke(this);
 
             var currentPlatform = Singleton<InputPlatformSpecificController>.Instance.CurrentPlatform;
@@ -60,6 +59,7 @@ namespace MoonscarsUI
             if (actionReference == null) 
             {
                 Debug.LogError("OptionsElementRebindable::StartRebinding() - not action reference!");
+                StopWithoutOperation();
                 return;
             }
 
@@ -236,6 +236,16 @@ namespace MoonscarsUI
                     }
                 }
             }
+
+            if (_rebindingCount == 0)
+                StopWithoutOperation();
+        }
+
+        private void StopWithoutOperation()
+        {
+            _imagePlatformSpecific.gameObject.SetActive(true);
+            _hintQuestion.gameObject.SetActive(false);
+            OnStopRebinding?.Invoke(this);
         }
 
         /// <summary>
