@@ -95,16 +95,17 @@ namespace MoonscarsUI
         protected override void Awake()
         {
             base.Awake();
-            // Only the spells view feeds the description panel; buff nodes selected here do not
-            // update it.
+            // Both the spells and buffs views feed the description panel.
             _spellsView.OnNodeSelectedEvent += OnNodeSelected;
+            _buffsView.OnNodeSelectedEvent += OnNodeSelected;
         }
 
         private void OnDestroy()
         {
-            // Mirrors the subscription in Awake so the spells view does not keep calling into a
+            // Mirrors the subscriptions in Awake so the views do not keep calling into a
             // destroyed controller.
             _spellsView.OnNodeSelectedEvent -= OnNodeSelected;
+            _buffsView.OnNodeSelectedEvent -= OnNodeSelected;
         }
 
         protected override void OnEnable()
