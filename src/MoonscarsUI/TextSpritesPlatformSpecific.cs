@@ -48,7 +48,7 @@ namespace MoonscarsUI
                     // The closing tag goes in after the sprite tag first, so the index of the
                     // opening position is still valid for the second insert.
                     Text = Text.Insert(end + 1, "</size>");
-                    Text = Text.Insert(Index, $"<size={13.3f}>");
+                    Text = Text.Insert(Index, "<size=13.3>");
                     // The search resumes from the old end index. Because the insert shifted the
                     // text right, this still lands inside the current tag and finds the next
                     // sprite.
