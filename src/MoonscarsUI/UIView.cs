@@ -45,6 +45,8 @@ namespace MoonscarsUI
 
         public virtual void Show(bool instant = false)
         {
+            // A view still fading out is shown again, so its hide is stopped first.
+            if (!_active) StopAllCoroutines();
             _active = true;
             gameObject.SetActive(true);
 
