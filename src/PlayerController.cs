@@ -314,6 +314,10 @@ public class PlayerController : UnitController
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        if (_affectedByMoonhunger)
+        {
+            SavesHandler.ActiveSave.WorldData.OnMoonhungerStateChanged -= OnMoonhungerStateChanged;
+        }
         _damagingTriggerGroup.OnSpecialAttackHit -= OnSpecialAttackHitDone;
         Singleton<PlayerInputFacade>.Instance.OnHorizontalChange -= OnHorizontalInputChange;
         Singleton<PlayerInputFacade>.Instance.OnVerticalChange -= OnVerticalInputChange;
