@@ -325,16 +325,21 @@ public class PlayerInputKeyboard : PlayerInputBase
         }
         #endregion
         #region AxisRB (for UseSpell2)
-        // This trigger sends only presses. Every change while the value is above 0.7 sends
-        // UseSpell2(true) again.
+        // Same 0.7 threshold handling as AxisLB: only crossing the threshold sends a press or release.
         float axisRB = Input.GetAxis("AxisRB");
         if (axisRB != _axisRB)
         {
-            _axisRB = axisRB;
-            if (axisRB > 0.7f)
+            if (axisRB > 0.7f && _axisRB <= 0.7f)
             {
+                _spell2Held = true;
                 UseSpell2(true);
             }
+            else if (axisRB <= 0.7f && _axisRB > 0.7f && _spell2Held == true)
+            {
+                _spell2Held = false;
+                UseSpell2(false);
+            }
+            _axisRB = axisRB;
         }
         #endregion
 
