@@ -180,8 +180,8 @@ public static class PlayerInventory
         {
             if (newItem.Stackable)
             {
-                // Stacking adds one, not amount.
-                _itemsOwning[newItem]++;
+                // Stacking adds amount.
+                _itemsOwning[newItem] += amount;
             }
             else
             {
@@ -450,9 +450,8 @@ public static class PlayerInventory
 
                 for (int j = 0; j < i; j++)
                 {
-                    // Reads results[j].WeaponType, so a null earlier slot, when no weapon matched,
-                    // throws here.
-                    if (results[j].WeaponType == type)
+                    // Skips a null earlier slot, left when no weapon matched.
+                    if (results[j] != null && results[j].WeaponType == type)
                     {
                         hasType = true;
                     }
@@ -770,8 +769,8 @@ public static class PlayerInventory
     public static void IncreaseManaPenaltyCount()
     {
         _manaPentaltyCount++;
-        // Written to the save at once; LoadFromRepresentation reads the penalty from the save, not
-        // from the representation.
+        // Written to the save at once; LoadFromRepresentation reads the penalty from the
+        // representation.
         SaveSystem.SavesHandler.ActiveSave.PlayerData.ManaPenaltyCount = _manaPentaltyCount;
         RecalculateManaMaxAvailable();
     }
@@ -791,8 +790,8 @@ public static class PlayerInventory
             manaMaxBonus = playerController.PlayerPawn.PlayerModifierController.MaxManaBonus;
         }
 
-        // Unlike loading, this leaves out the penalty and adds the pawn's bonus; the bonus is 0
-        // when no player exists.
+        // Like loading, this leaves out the penalty; unlike loading, it adds the pawn's bonus; the
+        // bonus is 0 when no player exists.
         _manaMaxAvailable = Mathf.RoundToInt((float)ManaMax * ManaBarsAvailable01) + manaMaxBonus;
         OnManaMaxAvailableChanged?.Invoke();
     }
@@ -844,14 +843,18 @@ public static class PlayerInventory
         // mana
         _manaBlocksAvailable = target.ManaBlocksAvailable;
         _manaPentaltyCount = target.ManaPenaltyCount;
-        // Sets current and max mana from the blocks minus the saved penalty, e.g. 1000 × 0.5 − 3 ×
-        // 50 = 350, with no pawn bonus.
-        _manaCurrent = _manaMaxAvailable = Mathf.RoundToInt(((float)ManaMax * ManaBarsAvailable01) - (AssetDatabaseSO.Instance.CloningSystemSettings.ManaPenaltyPerTick * ManaPenaltyCostMultiplier * SaveSystem.SavesHandler.ActiveSave.PlayerData.ManaPenaltyCount));
+        // Sets current and max mana from the blocks, e.g. 1000 × 0.5 = 500, with no pawn bonus;
+        // the penalty is applied by the ModifyMana clamp.
+        _manaCurrent = _manaMaxAvailable = Mathf.RoundToInt((float)ManaMax * ManaBarsAvailable01);
 
         ItemListSO itemListSO = AssetDatabaseSO.Instance.ItemList;
         foreach (var entry in target.ItemsOwningGUIDs)
         {
             PlayerItemBaseSO item = itemListSO.Find(entry.Key);
+            if (item == null)
+            {
+                continue;
+            }
             // Passes true so loading does not remove lower spells that are also in the save.
             AddItemToInventory(item, true, entry.Value);
             if (item.Category == PlayerItemBaseSO.EPlayerItemCategory.Spell)

@@ -103,6 +103,8 @@ namespace Game.Tests
             PlayerInstanceData saved = SavesHandler.ActiveSave.PlayerData.GetControlledPlayerInstanceData();
             saved.Position = new Vector2(40f, -6f);
             saved.ShadingType = ShadingSettingsSO.EShadingChoice.Depths;
+            // An item that the item list no longer holds is passed over when the save is loaded.
+            SavesHandler.ActiveSave.PlayerData.InventoryRepresentation.ItemsOwningGUIDs.Add("dropped-item", 1);
             SavesHandler.Save(SavesHandler.ActiveSave);
 
             // The next start continues that save.
