@@ -76,6 +76,8 @@ public class PlayerTrigger : MonoBehaviour
                 if (_holdCoroutine != null)
                 {
                     Debug.LogWarning(string.Format("PlayerTrigger::OnPlayerUseActionCallback({0}) - _holdCoroutine not null", isKeyDown));
+                    StopCoroutine(_holdCoroutine);
+                    _holdCoroutine = null;
                 }
 
                 // StartCoroutine fails on an inactive object, so nothing starts then.
