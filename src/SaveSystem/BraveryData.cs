@@ -206,6 +206,7 @@ namespace SaveSystem
             {
                 BraveryLevel = 0;
                 BraveryBonusesActive.Clear();
+                MoonblessedActiveBonuses.Clear();
             }
             else
             {
