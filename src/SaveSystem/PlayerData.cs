@@ -94,11 +94,11 @@ namespace SaveSystem
         }
 
         /// <summary>
-        /// Assigns false to PlayerCloneDataActive and returns that value.
+        /// Returns true when no clone is currently active.
         /// </summary>
         public bool IsNewClonePossible()
         {
-            return PlayerCloneDataActive = false;
+            return PlayerCloneDataActive == false;
         }
 
         public PlayerInstanceData CreateAndUseNewCloneInstanceData()
