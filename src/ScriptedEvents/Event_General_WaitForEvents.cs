@@ -34,6 +34,7 @@ namespace ScriptedEvents
             if (_trackingEvents.Count == 0)
             {
                 Debug.Log($"{nameof(Event_General_WaitForEvents)}: all events already completed.");
+                CompleteEvent();
             }
         }
 

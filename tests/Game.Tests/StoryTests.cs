@@ -85,7 +85,8 @@ namespace Game.Tests
 
             // The tree: set a flag, then three instant branches side by side: one that its query
             // lets through, one that its query stops, and one that triggers a receiver; the two
-            // live branches join before a wait and the last flag.
+            // live branches join before a wait and the last flag. A second join after the wait
+            // finds its one input already done and goes straight on.
             EventTreeSO tree = EventTree("Gate story");
             NodeInfo start = SetFlagNode(tree, "story_started");
             NodeInfo yes = SetFlagNode(tree, "branch_yes");
@@ -93,6 +94,7 @@ namespace Game.Tests
             NodeInfo wait = Node<Event_General_Wait>(tree, ("_seconds", 0.5f));
             NodeInfo triggerDoor = Node<Event_General_TriggerEntity>(tree, ("_id", "door"));
             NodeInfo join = Node<Event_General_WaitForEvents>(tree);
+            NodeInfo joinAfterWait = Node<Event_General_WaitForEvents>(tree);
             NodeInfo done = SetFlagNode(tree, "story_done");
             Link(tree, start, yes, Set(FlagIs("story_started", true)));
             Link(tree, start, no, Set(FlagIs("story_started", false)));
@@ -100,7 +102,8 @@ namespace Game.Tests
             Link(tree, yes, join);
             Link(tree, triggerDoor, join);
             Link(tree, join, wait);
-            Link(tree, wait, done);
+            Link(tree, wait, joinAfterWait);
+            Link(tree, joinAfterWait, done);
 
             // A door's receiver, and the gate that the player's walking in opens.
             GameObject door = new GameObject("Door");
