@@ -106,12 +106,15 @@ public class SculptorMeleeSpear : MonoBehaviour
 
     private void OnDisable()
     {
-        // Stopping the coroutine skips its cleanup, so the tip offset and halted aim can stay as
-        // they were.
+        // Stopping the coroutine skips its cleanup, so the tip offset, damager and halted aim are
+        // reset here.
         if (_attackCoroutine != null)
         {
             StopCoroutine(_attackCoroutine);
             _attackCoroutine = null;
+            _translateTarget.localPosition = Vector3.zero;
+            _damager.SetActive(false);
+            _shouldHaltAim = false;
         }
     }
 
