@@ -38,7 +38,7 @@ public class SpikesHidden : MonoBehaviour
 
     private void CheckActivity()
     {
-        int units = _triggerUnit.TrackingUnitsCount;
+        int units = _triggerUnit != null ? _triggerUnit.TrackingUnitsCount : 0;
         if (units == 0 && _deployed == true)
         {
             // A hide is already waiting; starting another would queue a second one.
