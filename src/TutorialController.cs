@@ -188,6 +188,8 @@ public class TutorialController : Singleton<TutorialController>
         // Subscribes only while at least one of the two death popups is still unseen.
         if(!activeSave.PlayerData.TutorialMoonhungerShowed || !activeSave.PlayerData.TutorialGravesShowed)
             SceneController.Instance.OnPlayerDeathCallback += OnPlayerDeath;
+        if(CurrentStage == WorldData.ETutorialStage.SpellLearning)
+            PlayerInventory.OnItemPicked += OnItemAcquired;
     }
 
     private void OnDestroy()
@@ -195,6 +197,7 @@ public class TutorialController : Singleton<TutorialController>
         // Unsubscribing a handler that was never added or was already removed does nothing, so
         // this is unconditional.
         SceneController.Instance.OnPlayerDeathCallback -= OnPlayerDeath;
+        PlayerInventory.OnItemPicked -= OnItemAcquired;
     }
     
     #endregion
