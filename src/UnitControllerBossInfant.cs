@@ -135,7 +135,7 @@ public class UnitControllerBossInfant : UnitController
 	{
 		// Stage 1 cloning replaces any stage 0 clones with a single stage 1 clone; it does not
 		// subscribe to the clone's death, so the cooldown timestamp stays unchanged.
-		for (int i = 0; i < _activeClones.Count; i++)
+		for (int i = _activeClones.Count - 1; i >= 0; i--)
 		{
 			_activeClones[i].HealthEntity.Die(0);
 		}
@@ -236,7 +236,7 @@ public class UnitControllerBossInfant : UnitController
 		base.OnHealthEntityDeath(deathAnimationIndex);
 		// Releases the held spot so later position requests can use it again.
 		_positionController.FreePosition(_occupiedPosition);
-		for (int i = 0; i < _activeClones.Count; i++)
+		for (int i = _activeClones.Count - 1; i >= 0; i--)
 		{
 			_activeClones[i].HealthEntity.Die(0);
 		}

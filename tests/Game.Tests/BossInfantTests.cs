@@ -199,16 +199,24 @@ namespace Game.Tests
             CombatKit.Seconds(1.5f);
             Assert.Equal(1f, Flag(boss, "s0cloningAvailable"));
 
-            // The stage 1 clone keeps above the player, its x mapped from the player's.
+            // A double cloning makes two clones, and the stage 1 cloning ends both of them.
+            Engine.SetField(boss, "_cloneStage1ChanceDouble", 1f);
+            boss.gameObject.SendMessage("OnAnimationCallbackCloneStage0");
+            Engine.Step(2);
             boss.gameObject.SendMessage("OnAnimationCallbackCloneStage1");
-            UnitController follower = clones[1];
+            Assert.True(clones[1].IsDead && clones[2].IsDead);
+
+            // The stage 1 clone keeps above the player, its x mapped from the player's.
+            UnitController follower = clones[3];
             Assert.IsType<UnitControllerBossInfantCloneS1>(follower);
             Engine.Step(2);
             Assert.Equal(new Vector2(25.6f, 5f), follower.UnitPawn.MoveTargetPos);
 
-            // The boss's death takes the clone with it; no statue stays for a clone.
+            // The boss's death takes every clone with it; no statue stays for a clone.
+            boss.gameObject.SendMessage("OnAnimationCallbackCloneStage0");
+            CombatKit.Seconds(2f);
             Hit(boss, 100);
-            Assert.True(follower.IsDead);
+            Assert.True(follower.IsDead && clones[4].IsDead && clones[5].IsDead);
             CombatKit.Seconds(10.5f);
             Assert.Single(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name == "InfantStatue(Clone)");
             Assert.Empty(_errors);
