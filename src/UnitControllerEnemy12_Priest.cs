@@ -116,9 +116,9 @@ public class UnitControllerEnemy12_Priest : UnitControllerAirborne {
             // is no longer needed after the override is set.
             UnitSpawnerGrave grave = UnitsHandler.Instance.FindNearestGrave(transform.position, out nearestUnitDistance);
             // A grave counts only when it is closer than _graveSearchDistance and the player is
-            // within _graveSearchPlayerMinDistance of this unit.
+            // at least _graveSearchPlayerMinDistance away from this unit.
             if (nearestUnitDistance < _graveSearchDistance &&
-                Vector2.Distance(_behaviourRaycastTarget.position, _playerTransform.position) < _graveSearchPlayerMinDistance)
+                Vector2.Distance(_behaviourRaycastTarget.position, _playerTransform.position) >= _graveSearchPlayerMinDistance)
             {
                 _flagGraveAvailble.Value = 1.0f;
                 _flagGraveFlyPosX.Value = grave.transform.position.x;

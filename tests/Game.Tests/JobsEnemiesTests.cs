@@ -313,7 +313,7 @@ namespace Game.Tests
         [Fact]
         public void J19_PriestHealsTheInjuredAllyAndRevivesTheDeadFromTheirGrave()
         {
-            EnterWorld(17f);
+            PlayerController player = EnterWorld(17f);
             UnitController risen = EnemiesKit.EnemyPrefab<UnitController, UnitPawn>("RisenGhoul", null);
             UnitController ghoulPrefab = EnemiesKit.EnemyPrefab<UnitController, UnitPawn>("Ghoul", null);
             EnemiesKit.AddGrave(ghoulPrefab, risen);
@@ -339,17 +339,21 @@ namespace Game.Tests
             Engine.Step(30);
             Assert.Equal(35f, units[1].HealthEntity.CurrentHP);
 
-            // The other ghoul dies; a second later its grave is up, and the priest flies over it.
+            // The other ghoul dies; a second later its grave is up, but the priest revives only
+            // once the player is at least the minimum distance away, and then flies over it.
             units[0].HealthEntity.Die();
             Engine.Step(100);
             Assert.Single(UnitsHandler.Instance.ActiveSpawnerGraves);
+            Assert.Equal("Heal", StateOf(priest));
+            player.PlayerPawn.Teleport(new Vector2(0f, 0f));
+            Engine.Step(40);
             Assert.Equal("Revive", StateOf(priest));
             Engine.Step(180);
             Assert.True(Vector2.Distance(priest.transform.position, new Vector2(18f, 1f)) < 1.5f, "priest at " + priest.transform.position);
 
             // The revive clip's event: the ray reaches the grave and a risen ghoul stands there.
             priest.gameObject.SendMessage("OnAnimationCallbackRevive");
-            Engine.Step(60);
+            Engine.Step(90);
             Assert.Empty(UnitsHandler.Instance.ActiveSpawnerGraves);
             UnitController raised = System.Array.Find(UnitsHandler.Instance.ActiveUnits, u => u.name.StartsWith("RisenGhoul"));
             Assert.NotNull(raised);
