@@ -210,12 +210,11 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 			smallProjectile.Init(_manyProjectilesOrbits[i]);
 			yield return new WaitForSeconds((i == _manyProjectilesCount - 1) ? _manyProjectilesPostSpawnDelay : _manyProjectilesSpawnInterval);
 		}
-		// Fires in groups of _manyProjectilesSalvoCount from the end; with num > 0, index 0 is
-		// never taken here when the count is a multiple of the salvo size, e.g. 9 and 3 visit
-		// 8..6, 5..3, then 2..0 only if num reaches 2.
-		for (int num = _smallProjectilesActive.Count - 1; num > 0; num -= _manyProjectilesSalvoCount)
+		// Fires in groups of _manyProjectilesSalvoCount from the end down to index 0; the last
+		// group may be shorter, e.g. 9 and 3 visit 8..6, 5..3, then 2..0.
+		for (int num = _smallProjectilesActive.Count - 1; num >= 0; num -= _manyProjectilesSalvoCount)
 		{
-			for (int num2 = num; num2 > num - _manyProjectilesSalvoCount; num2--)
+			for (int num2 = num; num2 > num - _manyProjectilesSalvoCount && num2 >= 0; num2--)
 			{
 				if (_playerController != null)
 				{
