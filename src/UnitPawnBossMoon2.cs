@@ -159,15 +159,27 @@ public class UnitPawnBossMoon2 : UnitPawnAirborne
         if (_homingProjectilesCoroutine != null)
         {
             StopCoroutine(_homingProjectilesCoroutine);
-            for (int i = 0; i < _homingProjectiles.Count; i++) 
-                Destroy(_homingProjectiles[i].gameObject);
-            _homingProjectiles.Clear();
+            _homingProjectilesCoroutine = null;
+        }
+        for (int i = 0; i < _homingProjectiles.Count; i++) 
+            Destroy(_homingProjectiles[i].gameObject);
+        _homingProjectiles.Clear();
+        if (_homingBackgroundSound != null)
+        {
+            _homingBackgroundSound.Stop();
+            _homingBackgroundSound = null;
         }
 
         if (_needleRainCoroutine != null)
         {
-            // The needle background sound is left playing here.
             StopCoroutine(_needleRainCoroutine);
+            _needleRainCoroutine = null;
+        }
+        // The needle background sound is stopped here as well.
+        if (_needleBackgroundSound != null)
+        {
+            _needleBackgroundSound.Stop();
+            _needleBackgroundSound = null;
         }
 
         SetRaysDamaging(false);
