@@ -73,7 +73,7 @@ public class UnitPawnEnemy22Golem : UnitPawn
         Vector2 dir2 = Vector2.down;
         float dist2 = 1f;
 
-        // This hit overrides the obstacle point above whenever ground is found under the player.
+        // This hit is used only when no obstacle was found between the golem and the player.
         int hitCount2 = Physics2D.Raycast(
             origin2,
             dir2,
@@ -81,7 +81,7 @@ public class UnitPawnEnemy22Golem : UnitPawn
             Constants.Physics.RaycastHit2DPool,
             dist2);
 
-        if (hitCount2 > 0)
+        if (hitCount1 == 0 && hitCount2 > 0)
         {
             Debug.DrawLine(playerUnit.BehaviourRaycastTarget.position, Constants.Physics.RaycastHit2DPool[0].point, Color.white, 1f);
             // Ground below the player – land on that point instead
