@@ -33,7 +33,7 @@ public class HealthEntityDoppelganger : HealthEntity
 
     public override void TakeDamage(float damage, DamagingTrigger sender, out bool wasKillingBlow, int deathAnimationIndex = 0, bool isCrit = false, bool isPoison = false, bool isEffect = false)
     {
-        base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit);
+        base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit, isPoison, isEffect);
 
         // Base damage still applies while retention is ignored; only the limit tracking is
         // skipped.
