@@ -20,8 +20,7 @@ public class HealthEntityLaiosHead : HealthEntity
 
 	public override void TakeDamage(float damage, DamagingTrigger sender, out bool wasKillingBlow, int deathAnimationIndex = 0, bool isCrit = false, bool isPoison = false, bool isEffect = false)
 	{
-		// Poison and effect flags are forced to false when passed to the base class.
-		base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit, false, false);
+		base.TakeDamage(damage, sender, out wasKillingBlow, deathAnimationIndex, isCrit, isPoison, isEffect);
 
 		int damageInt = Mathf.RoundToInt(damage);
 
