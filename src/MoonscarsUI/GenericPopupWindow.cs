@@ -81,7 +81,7 @@ namespace MoonscarsUI
                     // The closing tag goes in after the '>' first, so the earlier insert point at
                     // index is still valid for the opening tag.
                     bodyContent = bodyContent.Insert(endTag + 1, "</size>");
-                    bodyContent = bodyContent.Insert (index, string.Format("<size={0}>", 13.3f));
+                    bodyContent = bodyContent.Insert (index, "<size=13.3>");
 
                     // The search restarts from endTag, which now falls inside the text that was
                     // just grown. The same tag is therefore not matched again.
@@ -130,7 +130,7 @@ namespace MoonscarsUI
                 {
                     var endTag = bodyContent.IndexOf(">", index);
                     bodyContent = bodyContent.Insert(endTag + 1, "</size>");
-                    bodyContent = bodyContent.Insert(index, string.Format("<size={0}>", 13.3f));
+                    bodyContent = bodyContent.Insert(index, "<size=13.3>");
 
                     index = bodyContent.IndexOf("<sprite name=", endTag);
                 }
