@@ -26,19 +26,19 @@ public class AchievementSettingsSO : ScriptableObject
 
                 for (int i = 0; i < _achievements.Count; i++)
                 {
-                    AchievementBase obj = _achievements[i];
+                    AchievementBase achievement = _achievements[i];
 
                     // Keyed by exact runtime type, so a subclass lands under its own type, not its
                     // base type.
-                    Type type = obj.GetType();
+                    Type type = achievement.GetType();
 
                     if (_achievementsDictionary.TryGetValue(type, out List<AchievementBase> list))
                     {
-                        list.Add(obj);
+                        list.Add(achievement);
                     }
                     else
                     {
-                        _achievementsDictionary[type] = new List<AchievementBase>() { obj };
+                        _achievementsDictionary[type] = new List<AchievementBase>() { achievement };
                     }
                 }
             }

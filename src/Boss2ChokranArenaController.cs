@@ -26,7 +26,7 @@ public class Boss2ChokranArenaController : MonoBehaviour
         _cameraZoneArena.Deactivate();
     }
 
-    private void OnNpcDeath(UnitSpawner arg1, UnitController arg2)
+    private void OnNpcDeath(UnitSpawner spawner, UnitController unit)
     {
         // Removed first, so only the first NPC death starts the fight.
         _npcSpawner.OnUnitDeath -= OnNpcDeath;
@@ -38,7 +38,7 @@ public class Boss2ChokranArenaController : MonoBehaviour
         _cameraZoneArena.Activate();
     }
 
-    private void OnBossDeath(UnitController obj)
+    private void OnBossDeath(UnitController boss)
     {
         // Handled once.
         _bossController.OnDeathCallback -= OnBossDeath;

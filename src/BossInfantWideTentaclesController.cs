@@ -22,13 +22,13 @@ public class BossInfantWideTentaclesController : MonoBehaviour
         _leftDone = _rightDone = false;
         //Expand lateral tentacle R
         Physics2D.Raycast(transform.position, Vector2.right, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, 30f);
-        float rightDist = Constants.Physics.RaycastHit2DPool[0].point.x;
-        _s1lateralTentacleRight.Expand(rightDist);
+        float rightWallX = Constants.Physics.RaycastHit2DPool[0].point.x;
+        _s1lateralTentacleRight.Expand(rightWallX);
 
         //Expand lateral tentacle L
         Physics2D.Raycast(transform.position, Vector2.left, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, 30f);
-        float leftDist = Constants.Physics.RaycastHit2DPool[0].point.x;
-        _s1lateralTentacleLeft.Expand(leftDist);
+        float leftWallX = Constants.Physics.RaycastHit2DPool[0].point.x;
+        _s1lateralTentacleLeft.Expand(leftWallX);
 
         // Waits at least one frame, and continues until both flags are set by OnReachedWall.
         do

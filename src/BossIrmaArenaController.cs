@@ -291,10 +291,10 @@ public class BossIrmaArenaController : MonoBehaviour
 		_player.PlayerPawn.HealthEntityPlayer.IgnoreDamageRetain();
 	}
 
-	private void OnStageTransferEventCompleted(EventTreeSO obj, bool completed)
+	private void OnStageTransferEventCompleted(EventTreeSO eventTree, bool completed)
 	{
 		// Unsubscribe from the event tree, since the same asset may run again.
-		obj.OnEventTreeCompleted -= OnStageTransferEventCompleted;
+		eventTree.OnEventTreeCompleted -= OnStageTransferEventCompleted;
 
 		AudioController.Play(_transferSoundID);
 		_musicController.TransitionToNext();
@@ -368,9 +368,9 @@ public class BossIrmaArenaController : MonoBehaviour
 		_platforms.SetActive(false);
 	}
 
-	private void OnBossDeathEventCompleted(EventTreeSO obj, bool completed)
+	private void OnBossDeathEventCompleted(EventTreeSO eventTree, bool completed)
 	{
-		obj.OnEventTreeCompleted -= OnBossDeathEventCompleted;
+		eventTree.OnEventTreeCompleted -= OnBossDeathEventCompleted;
 
 		// set save status
 		SavesHandler.ActiveSave.WorldData.SetMoonStatus(WorldData.EMoonStatus.Defeated);

@@ -69,8 +69,8 @@ public class BossIrmaMoonNeedle : ProjectileBase
 	{
 		_shouldAim = true;
 		_target = target;
-		Vector2 vector = (Vector2)_target.position - (Vector2)base.transform.position;
-		_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, vector);
+		Vector2 toTarget = (Vector2)_target.position - (Vector2)base.transform.position;
+		_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, toTarget);
 		_dieTime = Time.time + Random.Range(_lifeTimeRandom.x, _lifeTimeRandom.y);
 	}
 
@@ -82,12 +82,12 @@ public class BossIrmaMoonNeedle : ProjectileBase
 	{
 		_anticipAnimation.enabled = false;
 		_flyAnimation.enabled = true;
-		Vector2 vector = (_target != null) ? ((Vector2)_target.position - (Vector2)base.transform.position) : (Vector2)_rendererTransform.up;
+		Vector2 aimDirection = (_target != null) ? ((Vector2)_target.position - (Vector2)base.transform.position) : (Vector2)_rendererTransform.up;
 		// Velocity has a constant magnitude of _speed. If the target is exactly at the needle,
 		// normalized returns zero and the needle stays still.
-		_rb.velocity = vector.normalized * _speed;
-		_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, vector);
-		_targetPosAimed = (_target != null) ? (Vector2)_target.position : (Vector2)base.transform.position + vector;
+		_rb.velocity = aimDirection.normalized * _speed;
+		_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, aimDirection);
+		_targetPosAimed = (_target != null) ? (Vector2)_target.position : (Vector2)base.transform.position + aimDirection;
 		_shouldAim = false;
 	}
 
@@ -100,7 +100,7 @@ public class BossIrmaMoonNeedle : ProjectileBase
 		Object.Destroy(base.gameObject);
 	}
 
-	private void OnAnticipationAnimComplete(SpritesheetController obj)
+	private void OnAnticipationAnimComplete(SpritesheetController controller)
 	{
 		Shoot();
 	}
@@ -133,8 +133,8 @@ public class BossIrmaMoonNeedle : ProjectileBase
 	{
 		if (_shouldAim && _target != null)
 		{
-			Vector2 vector = (Vector2)_target.position - (Vector2)base.transform.position;
-			_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, vector);
+			Vector2 toTarget = (Vector2)_target.position - (Vector2)base.transform.position;
+			_rendererTransform.rotation = Quaternion.LookRotation(Vector3.forward, toTarget);
 		}
 		// The solid collider stays off until the needle is within the threshold of the aimed
 		// point, so it cannot hit level geometry on the way. Before Shoot, _targetPosAimed is

@@ -65,28 +65,28 @@ public class BossIrmaMoonRay : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		float num = 10f;
-		RaycastHit2D? raycastHit2D = null;
+		float rayLength = 10f;
+		RaycastHit2D? hit = null;
 		// Uses a pool array shared through Constants, so _hitPool[0] must be read right away,
 		// before any other raycast overwrites it.
 		if (Physics2D.Raycast(base.transform.position, base.transform.up, _contactFilter, _hitPool, 10f) > 0)
 		{
-			num = _hitPool[0].distance;
-			raycastHit2D = _hitPool[0];
+			rayLength = _hitPool[0].distance;
+			hit = _hitPool[0];
 		}
-		_vertexPosition.y = num;
+		_vertexPosition.y = rayLength;
 		_lineRenderer.SetPosition(1, _vertexPosition);
-		_colliderSize.y = num;
+		_colliderSize.y = rayLength;
 		_damageCollider.size = _colliderSize;
 		// The box grows from the ray origin. With offset equal to half the length, a 6-unit ray
 		// gives a box of height 6 centred at y=3.
-		_colliderOffset.y = num * 0.5f;
+		_colliderOffset.y = rayLength * 0.5f;
 		_damageCollider.offset = _colliderOffset;
 		_particles.transform.localPosition = _vertexPosition;
 		_visualsHit.transform.localPosition = _vertexPosition;
-		if (raycastHit2D.HasValue)
+		if (hit.HasValue)
 		{
-			_visualsHit.transform.rotation = Quaternion.LookRotation(Vector3.back, raycastHit2D.Value.normal);
+			_visualsHit.transform.rotation = Quaternion.LookRotation(Vector3.back, hit.Value.normal);
 		}
 	}
 }

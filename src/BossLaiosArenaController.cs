@@ -140,11 +140,11 @@ public class BossLaiosArenaController : MonoBehaviour
 
     private void Awake()
     {
-        bool flag = false;
+        bool shouldArm = false;
         // With no flag set, the arena is always active.
         if (string.IsNullOrEmpty(_useFlag))
         {
-            flag = true;
+            shouldArm = true;
         }
         else
         {
@@ -152,11 +152,11 @@ public class BossLaiosArenaController : MonoBehaviour
             // A missing flag counts the same as false.
             if (!flagValue.HasValue || !flagValue.Value)
             {
-                flag = true;
+                shouldArm = true;
             }
         }
 
-        if (flag)
+        if (shouldArm)
         {
             _playerTriggerArena.OnPlayerEnter += OnPlayerTriggerArenaEnter;
         }

@@ -22,32 +22,32 @@ public class BossMoon2PositionController : MonoBehaviour
 
 	public Transform GetNewPosition(Transform currentPosition)
 	{
-		Transform transform = null;
+		Transform newPosition = null;
 
-		Transform item;
-		List<Transform> list = new List<Transform>();
+		Transform candidate;
+		List<Transform> candidates = new List<Transform>();
 
 		for (int i = 0; i < _positions.Length; i++)
 		{
-			item = _positions[i];
+			candidate = _positions[i];
 
-			if (_usedPosition != item && Vector2.Distance(item.position, currentPosition.position) > _minimumChangeRange)
+			if (_usedPosition != candidate && Vector2.Distance(candidate.position, currentPosition.position) > _minimumChangeRange)
 			{
-				list.Add(item);
+				candidates.Add(candidate);
 			}
 		}
 
-		if (list.Count > 0)
+		if (candidates.Count > 0)
 		{
-			transform = list[Random.Range(0, list.Count)];
-			_usedPosition = transform;
-			return transform;
+			newPosition = candidates[Random.Range(0, candidates.Count)];
+			_usedPosition = newPosition;
+			return newPosition;
 		}
 
 		// If no position qualifies, it falls back to any position, which can be the same one as
 		// before.
-		transform = _positions[Random.Range(0, _positions.Length)];
-		_usedPosition = transform;
-		return transform;
+		newPosition = _positions[Random.Range(0, _positions.Length)];
+		_usedPosition = newPosition;
+		return newPosition;
 	}
 }

@@ -39,19 +39,19 @@ public class BossOC_Shadow : MonoBehaviour
 	private void OnAnimationCallbackPrepareSpikes()
 	{
 		Vector3 position = _spikesPredict.position;
-		Vector2 vector = _targetUnit.transform.position - position;
+		Vector2 toTarget = _targetUnit.transform.position - position;
 		_spikeTargetPoints.Clear();
 		for (int i = 0; i < _spikesCount; i++)
 		{
 			// The fan is centred on the aim direction. With count 5 and 15 degrees the angles are
 			// -30, -15, 0, 15, 30.
 			float angle = _spikesAngle * ((float)i - (float)(_spikesCount - 1) * 0.5f);
-			Vector2 vector2 = Quaternion.Euler(0f, 0f, angle) * vector;
-			BossOC_SpikeRay bossOC_SpikeRay = Object.Instantiate(_spikeRayPrefab, position, Quaternion.identity);
+			Vector2 rayDirection = Quaternion.Euler(0f, 0f, angle) * toTarget;
+			BossOC_SpikeRay spikeRay = Object.Instantiate(_spikeRayPrefab, position, Quaternion.identity);
 			// A ray that misses returns Vector2.zero and still gets a list entry, so the indices
 			// line up with the spear loop.
-			Vector2 item = bossOC_SpikeRay.Init(vector2);
-			_spikeTargetPoints.Add(item);
+			Vector2 hitPoint = spikeRay.Init(rayDirection);
+			_spikeTargetPoints.Add(hitPoint);
 		}
 	}
 
@@ -60,10 +60,10 @@ public class BossOC_Shadow : MonoBehaviour
 		Vector3 position = _spikesOrigin.position;
 		for (int i = 0; i < _spikesCount; i++)
 		{
-			Enemy9Spear enemy9Spear = Object.Instantiate(_spikePrefab, position, Quaternion.identity);
+			Enemy9Spear spear = Object.Instantiate(_spikePrefab, position, Quaternion.identity);
 			// Expects PrepareSpikes to have run with the same _spikesCount, otherwise the index
 			// goes out of range.
-			enemy9Spear.Init(_spikeTargetPoints[i]);
+			spear.Init(_spikeTargetPoints[i]);
 		}
 	}
 

@@ -29,14 +29,14 @@ public class BossOC_SpikeRay : MonoBehaviour
 			Object.Destroy(base.gameObject);
 			return Vector2.zero;
 		}
-		Vector3 vector = Constants.Physics.RaycastHit2DPool[0].point;
+		Vector3 hitPoint = Constants.Physics.RaycastHit2DPool[0].point;
 		// The fixed z places the line at a set depth.
-		vector.z = -3f;
+		hitPoint.z = -3f;
 		// _lengthCut of 0 draws the whole line from the origin. 0.5 starts it halfway to the hit
 		// point.
-		_lineRenderer.SetPosition(0, Vector3.Lerp(base.transform.position, vector, _lengthCut));
-		_lineRenderer.SetPosition(1, vector);
-		return vector;
+		_lineRenderer.SetPosition(0, Vector3.Lerp(base.transform.position, hitPoint, _lengthCut));
+		_lineRenderer.SetPosition(1, hitPoint);
+		return hitPoint;
 	}
 
 	private void OnEnable()

@@ -17,13 +17,13 @@ public class SpikeProximityDetector : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        var spikeComponent = collision.gameObject.GetComponent<DamagingTrigger>();
-        if (spikeComponent == null) return;
+        var damagingTrigger = collision.gameObject.GetComponent<DamagingTrigger>();
+        if (damagingTrigger == null) return;
 
         // Enter and exit must apply the same mask test, or the count drifts and never returns to
         // zero.
-        var spikeMask = (int)spikeComponent.MaskDamageType;
-        if ((_maskSpikes & spikeMask) != 0)
+        var triggerMask = (int)damagingTrigger.MaskDamageType;
+        if ((_maskSpikes & triggerMask) != 0)
         {
             _insideCount++;
             Debug.Log($"Spike count: {_insideCount}");
@@ -32,11 +32,11 @@ public class SpikeProximityDetector : MonoBehaviour
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        var spikeComponent = collision.gameObject.GetComponent<DamagingTrigger>();
-        if (spikeComponent == null) return;
+        var damagingTrigger = collision.gameObject.GetComponent<DamagingTrigger>();
+        if (damagingTrigger == null) return;
 
-        var spikeMask = (int)spikeComponent.MaskDamageType;
-        if ((_maskSpikes & spikeMask) != 0)
+        var triggerMask = (int)damagingTrigger.MaskDamageType;
+        if ((_maskSpikes & triggerMask) != 0)
         {
             _insideCount--;
             Debug.Log($"Spike count: {_insideCount}");

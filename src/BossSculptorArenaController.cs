@@ -101,7 +101,7 @@ public class BossSculptorArenaController : MonoBehaviour
 
         _stage = 0;
         _sculptorInstance.OnHealthReachedZeroAction += OnSculptorHealthReachedZero;
-        _sculptorInstance.OnInvokedGlobal += OnSculptorInvokedSpearsVertical;
+        _sculptorInstance.OnInvokedGlobal += OnSculptorInvokedGlobal;
         _sculptorInstance.OnPaceBreakerStarted += OnSculptorPaceBreakerStarted;
 
         // Garden runs for the whole first stage and is only stopped when the First One's health is
@@ -276,7 +276,7 @@ public class BossSculptorArenaController : MonoBehaviour
         _musicController.EndMusic();
         // Unsubscribing first stops a second zero-health event from starting this sequence again.
         _sculptorInstance.OnHealthReachedZeroAction -= OnSculptorHealthReachedZero;
-        _sculptorInstance.OnInvokedGlobal -= OnSculptorInvokedSpearsVertical;
+        _sculptorInstance.OnInvokedGlobal -= OnSculptorInvokedGlobal;
         _sculptorInstance.OnPaceBreakerStarted -= OnSculptorPaceBreakerStarted;
         _player.PlayerPawn.HealthEntityPlayer.IgnoreDamageRetain();
         _sculptorInstance.SetBehaviourActive(false);
@@ -488,7 +488,7 @@ public class BossSculptorArenaController : MonoBehaviour
         });
     }
 
-    private void OnSculptorInvokedSpearsVertical(UnitControllerBossSculptor.EGlobalAttacks attack)
+    private void OnSculptorInvokedGlobal(UnitControllerBossSculptor.EGlobalAttacks attack)
     {
         if (attack == UnitControllerBossSculptor.EGlobalAttacks.SpearsVertical && _spearsVertical.IsAvailable)
             _spearsVertical.Deploy();
@@ -619,7 +619,7 @@ public class BossSculptorArenaController : MonoBehaviour
         if (_sculptorInstance != null)
         {
             _sculptorInstance.OnHealthReachedZeroAction -= OnSculptorHealthReachedZero;
-            _sculptorInstance.OnInvokedGlobal -= OnSculptorInvokedSpearsVertical;
+            _sculptorInstance.OnInvokedGlobal -= OnSculptorInvokedGlobal;
             _sculptorInstance.OnPaceBreakerStarted -= OnSculptorPaceBreakerStarted;
         }
 

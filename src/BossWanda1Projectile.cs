@@ -47,7 +47,7 @@ public class BossWanda1Projectile : ProjectileBase
 		_spriteRenderer.flipX = flip;
 		if (_destroyOnDamage)
 		{
-			_damagingTrigger.OnHitSomething += OnDamaged;
+			_damagingTrigger.OnHitSomething += OnHitSomething;
 		}
 	}
 
@@ -74,7 +74,7 @@ public class BossWanda1Projectile : ProjectileBase
 		Object.Destroy(base.gameObject, 1f);
 	}
 
-	private void OnDamaged(DamagingTrigger source, DamageReceiver target, int finalDamage, bool wasKillingBlow)
+	private void OnHitSomething(DamagingTrigger source, DamageReceiver target, int finalDamage, bool wasKillingBlow)
 	{
 		Explode();
 	}
@@ -109,7 +109,7 @@ public class BossWanda1Projectile : ProjectileBase
 	{
 		if (_destroyOnDamage)
 		{
-			_damagingTrigger.OnHitSomething -= OnDamaged;
+			_damagingTrigger.OnHitSomething -= OnHitSomething;
 		}
 	}
 }

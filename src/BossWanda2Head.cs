@@ -160,18 +160,18 @@ public class BossWanda2Head : MonoBehaviour
 				// alive. onUnitSphere drops z, which makes the normalize needed.
 				_randomOffset = ((Vector2)UnityEngine.Random.onUnitSphere).normalized * 0.16f;
 			}
-			Vector2 vector = ((_followTransform == null) ? _followPos : ((Vector2)_followTransform.position)) + _randomOffset - _rb.position;
+			Vector2 toTarget = ((_followTransform == null) ? _followPos : ((Vector2)_followTransform.position)) + _randomOffset - _rb.position;
 			if (_followTransform == null)
 			{
 				// While holding, speed is proportional to distance, so the head settles on
 				// _followPos.
-				_rb.velocity = vector * 1f;
+				_rb.velocity = toTarget * 1f;
 			}
 			else
 			{
 				// Once the target falls behind the direction of travel, homing stops for good and
 				// the head keeps its current velocity.
-				if (Vector2.Dot(_rb.velocity, vector) < 0f)
+				if (Vector2.Dot(_rb.velocity, toTarget) < 0f)
 				{
 					_lostTrack = true;
 				}
@@ -179,9 +179,9 @@ public class BossWanda2Head : MonoBehaviour
 				{
 					// The turn is capped at _maxTurnRate degrees per second. With 10 and a 0.02 s
 					// step, that is 0.2 degrees each step.
-					vector = Vector3.RotateTowards(_rb.velocity, vector, _maxTurnRate * Time.fixedDeltaTime * (MathF.PI / 180f), 0f);
-					_rb.velocity = vector.normalized * _speed;
-					_spriteRenderer.flipX = vector.x < 0f;
+					toTarget = Vector3.RotateTowards(_rb.velocity, toTarget, _maxTurnRate * Time.fixedDeltaTime * (MathF.PI / 180f), 0f);
+					_rb.velocity = toTarget.normalized * _speed;
+					_spriteRenderer.flipX = toTarget.x < 0f;
 				}
 			}
 		}

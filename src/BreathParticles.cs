@@ -27,14 +27,14 @@ public class BreathParticles : MonoBehaviour
 		if (staminaPercent < 0.9f)
 		{
 			ParticleSystem.MinMaxGradient startColor = _pMainModule.startColor;
-			Color colorMin = startColor.colorMin;
+			Color endColor = startColor.colorMin;
 			// The alpha of both gradient ends comes from the curve at the stamina fraction, for
 			// example Evaluate(0.5) at half stamina.
-			colorMin.a = _transparency.Evaluate(staminaPercent);
-			startColor.colorMin = colorMin;
-			colorMin = startColor.colorMax;
-			colorMin.a = _transparency.Evaluate(staminaPercent);
-			startColor.colorMax = colorMin;
+			endColor.a = _transparency.Evaluate(staminaPercent);
+			startColor.colorMin = endColor;
+			endColor = startColor.colorMax;
+			endColor.a = _transparency.Evaluate(staminaPercent);
+			startColor.colorMax = endColor;
 			// The module struct is a copy, so the edited color has to be assigned back.
 			_pMainModule.startColor = startColor;
 		}

@@ -10,13 +10,13 @@ public class BurnFader : MonoBehaviour
     {
         SpriteRenderer sr = GetComponent<SpriteRenderer>();
         var sprite = sr.sprite;
-        var _controlMask = new Vector4(sprite.textureRect.min.x / sprite.texture.width,
-                                       sprite.textureRect.min.y / sprite.texture.height,
-                                       sprite.textureRect.max.x / sprite.texture.width,
-                                       sprite.textureRect.max.y / sprite.texture.height);
+        var controlMask = new Vector4(sprite.textureRect.min.x / sprite.texture.width,
+                                      sprite.textureRect.min.y / sprite.texture.height,
+                                      sprite.textureRect.max.x / sprite.texture.width,
+                                      sprite.textureRect.max.y / sprite.texture.height);
         // Reading sr.material makes a per-renderer material copy, so this object does not affect
         // others sharing the material.
-        sr.material.SetVector("_Rect", _controlMask);
+        sr.material.SetVector("_Rect", controlMask);
     }
 
     void Start()

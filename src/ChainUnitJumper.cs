@@ -121,13 +121,13 @@ public class ChainUnitJumper : MonoBehaviour
                     
                     Vector2 unitPosition = unit.BehaviourRaycastTarget.position;
                     float distance = Vector2.Distance(unit.BehaviourRaycastTarget.position, transform.position);
-                    Vector2 whereAt = (unitPosition-thisPos).normalized;
+                    Vector2 direction = (unitPosition-thisPos).normalized;
 
                     // Only the Ground layer blocks the line; jumpable platforms and obstacles do
                     // not.
-                    int raycastResult = Physics2D.Raycast(thisPos, whereAt, Constants.Physics.LevelCollisionsOnlyGroundContactFilter, Constants.Physics.RaycastHit2DPool, distance);
+                    int raycastResult = Physics2D.Raycast(thisPos, direction, Constants.Physics.LevelCollisionsOnlyGroundContactFilter, Constants.Physics.RaycastHit2DPool, distance);
 
-                    Debug.DrawRay(thisPos, whereAt * distance, raycastResult == 0 ? Color.white : Color.magenta, 1);
+                    Debug.DrawRay(thisPos, direction * distance, raycastResult == 0 ? Color.white : Color.magenta, 1);
                     // A unit behind ground is skipped, and distanceToTarget is not shrunk for it.
                     if (raycastResult == 0)
                     {

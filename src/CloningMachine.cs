@@ -74,7 +74,7 @@ public class CloningMachine : MonoBehaviour
             {
                 // With a first-clone event assigned, cloning waits until that event tree
                 // completes.
-                EventTreeFacade.Instance.RunEventTree(_firstCloneEvent).OnEventTreeCompleted += (et, m) => { SceneController.Instance.CloneOriginal(player); };
+                EventTreeFacade.Instance.RunEventTree(_firstCloneEvent).OnEventTreeCompleted += (eventTree, completed) => { SceneController.Instance.CloneOriginal(player); };
             }
             else
             {

@@ -376,10 +376,10 @@ public class Cocoon : MonoBehaviour
             }
             else
             {
-                // Despite its name, this holds the mana debt the player can still take on, and the
-                // cost is added to the debt only after the spawn succeeds.
-                var cost = PlayerInventory.ManaDebtAvailable;
-                if (cost >= _friendlySpawnCost)
+                // This holds the mana debt the player can still take on, and the cost is added to
+                // the debt only after the spawn succeeds.
+                var available = PlayerInventory.ManaDebtAvailable;
+                if (available >= _friendlySpawnCost)
                 {
                     SpawnEnemy(true, player.PlayerPawn.PlayerModifierController.CocoonRavenousOnUse);
                     PlayerInventory.AddManaDebt(_friendlySpawnCost);

@@ -117,8 +117,8 @@ public class CogwheelGroup : MonoBehaviour
         while (!Mathf.Approximately(_currentSpeedMultiplier, target))
         {
             yield return new WaitForFixedUpdate();
-            var angle = Mathf.MoveTowards(_currentSpeedMultiplier, target, _speedChangeSpeed * Time.fixedDeltaTime);
-            SetSpeedMultiplier(angle);
+            var speedMultiplier = Mathf.MoveTowards(_currentSpeedMultiplier, target, _speedChangeSpeed * Time.fixedDeltaTime);
+            SetSpeedMultiplier(speedMultiplier);
         }
 
         yield return new WaitForFixedUpdate();

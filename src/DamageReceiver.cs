@@ -192,12 +192,8 @@ public class DamageReceiver : MonoBehaviour
 
         if (_onHitEffects.Length != 0)
         {
-            // This local variable hides Component.transform, so the later blood and sound calls
-            // that use the unqualified transform get the spawned effect's transform, or a compile
-            // error if no effect list exists; base.transform and this.transform refer to the
-            // receiver.
-            Transform transform = UnityEngine.Object.Instantiate(_onHitEffects[UnityEngine.Random.Range(0, _onHitEffects.Length)], base.transform.position, Quaternion.identity);
-            transform.localScale = new Vector3(isFlippedX ? (-1f) : 1f, 1f, 1f);
+            Transform hitEffect = UnityEngine.Object.Instantiate(_onHitEffects[UnityEngine.Random.Range(0, _onHitEffects.Length)], base.transform.position, Quaternion.identity);
+            hitEffect.localScale = new Vector3(isFlippedX ? (-1f) : 1f, 1f, 1f);
         }
 
         if (modifiedProperties.SpawnBlood)
@@ -389,8 +385,8 @@ public class DamageReceiver : MonoBehaviour
                 // Player modifiers
                 if (properties.ShouldApplyPlayerSpellDamageModifier)
                 {
-                    DamagingTriggerGroup damagingTriggerGroup2 = Singleton<SceneController>.Instance.Player.PlayerPawn.DamagingTriggerGroup;
-                    damage *= damagingTriggerGroup2.OutputDamageSpellModifier;
+                    DamagingTriggerGroup playerTriggerGroup = Singleton<SceneController>.Instance.Player.PlayerPawn.DamagingTriggerGroup;
+                    damage *= playerTriggerGroup.OutputDamageSpellModifier;
                 }
 
                 // Receiver modifier

@@ -24,7 +24,7 @@ public class DebugCatcher : MonoBehaviour
     /// </summary>
     private void OnNewMessage(string condition, string stackTrace, LogType type)
     {
-        Text obj = Instantiate(_prefab, _parent);
+        Text entry = Instantiate(_prefab, _parent);
 
         string color = "gray";
         switch (type)
@@ -55,9 +55,9 @@ public class DebugCatcher : MonoBehaviour
             condition = reader.ReadLine();
         }
 
-        obj.text = string.Format("<color={0}>{1}</color>: {2}", color, type.ToString(), condition);
+        entry.text = string.Format("<color={0}>{1}</color>: {2}", color, type.ToString(), condition);
 
-        _logs.Add(obj);
+        _logs.Add(entry);
         // The oldest entry's GameObject is destroyed, not just dropped from the list, so the UI
         // children stay capped at 40.
         if (_logs.Count > 40)

@@ -42,15 +42,15 @@ public class DeveloperMenuData : Singleton<DeveloperMenuData>
         }
     }
 
-    private void DamageAllEnemies(bool friendlies)
+    private void DamageAllUnits(bool friendlies)
     {
         // The flag picks the friendly list instead of the enemy list; each unit takes a flat 50
         // damage with no source.
         var units = friendlies ? Singleton<UnitsHandler>.Instance.ActiveFriendlyUnits : Singleton<UnitsHandler>.Instance.ActiveUnits;
-        bool playerDead;
-        foreach (var item in units)
+        bool killed;
+        foreach (var unit in units)
         {
-            item.HealthEntity.TakeDamage(50f, null, out playerDead);
+            unit.HealthEntity.TakeDamage(50f, null, out killed);
         }
     }
 
@@ -62,7 +62,7 @@ public class DeveloperMenuData : Singleton<DeveloperMenuData>
 
     private void Start()
     {
-        AddButton("Damage enemies", () => { DamageAllEnemies(false); return null; });
-        AddButton("Damage friendlies", () => { DamageAllEnemies(true); return null; });
+        AddButton("Damage enemies", () => { DamageAllUnits(false); return null; });
+        AddButton("Damage friendlies", () => { DamageAllUnits(true); return null; });
     }
 }

@@ -13,7 +13,7 @@ public class Enemy12ReviveRay : MonoBehaviour
 	[SerializeField] private bool _spawnFriendlies;
 
 	private UnitPawn _parentUnit;
-	private UnitSpawnerGrave _targetUnit;
+	private UnitSpawnerGrave _targetGrave;
 	private ParticleSystem.EmissionModule _emissionModule;
 	private ParticleSystem.ShapeModule _shapeModule;
 
@@ -23,15 +23,15 @@ public class Enemy12ReviveRay : MonoBehaviour
 	public void Init(UnitPawn parentUnit, UnitSpawnerGrave targetUnit)
 	{
 		_parentUnit = parentUnit;
-		_targetUnit = targetUnit;
-		_endingPos.position = _targetUnit.transform.position;
+		_targetGrave = targetUnit;
+		_endingPos.position = _targetGrave.transform.position;
 		// Shape position is the healer's target relative to the end point, so particles start at
 		// the healer and flow toward the grave.
 		_shapeModule.position = _parentUnit.BehaviourRaycastTarget.position - _endingPos.position;
 		_emissionModule.enabled = true;
 		if (!string.IsNullOrEmpty(_healSoundID))
 		{
-			AudioController.Play(_healSoundID, _targetUnit.transform.position);
+			AudioController.Play(_healSoundID, _targetGrave.transform.position);
 		}
 	}
 
@@ -46,19 +46,19 @@ public class Enemy12ReviveRay : MonoBehaviour
 	// Update is called once per frame
 	private void Update()
 	{
-		if (_targetUnit != null)
+		if (_targetGrave != null)
 		{
-			_endingPos.position = _targetUnit.transform.position;
+			_endingPos.position = _targetGrave.transform.position;
 		}
 		if (_parentUnit != null && _parentUnit.BehaviourRaycastTarget != null)
 		{
 			_shapeModule.position = _parentUnit.BehaviourRaycastTarget.position - _endingPos.position;
 		}
 		// Fires only once; a destroyed grave cancels the revive.
-		if (!_didRevive && Time.time > _reviveTime && _targetUnit != null)
+		if (!_didRevive && Time.time > _reviveTime && _targetGrave != null)
 		{
 			_didRevive = true;
-			_targetUnit.Spawn(_spawnFriendlies);
+			_targetGrave.Spawn(_spawnFriendlies);
 		}
 	}
 }

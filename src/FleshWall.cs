@@ -106,10 +106,10 @@ public class FleshWall : MonoBehaviour
 		{
 			_soundLoop = AudioController.Play(_soundLoopID, transform);
 			
-			bool hasUnlockDash = SaveSystem.SavesHandler.ActiveSave.PlayerData.Upgrade_FleshWall;
-			_playerTrigger.gameObject.SetActive(hasUnlockDash);
+			bool hasFleshWallUpgrade = SaveSystem.SavesHandler.ActiveSave.PlayerData.Upgrade_FleshWall;
+			_playerTrigger.gameObject.SetActive(hasFleshWallUpgrade);
 			// Without the upgrade, the trigger stays hidden until the unlock event.
-			if (!hasUnlockDash)
+			if (!hasFleshWallUpgrade)
 			{
 				SaveSystem.SavesHandler.ActiveSave.PlayerData.OnAbilityUnlockedFleshWall += OnAbilityUnlockedFleshWall;
 			}

@@ -6,7 +6,7 @@ public class FlowMap : MonoBehaviour
     {   
         SpriteRenderer sr = GetComponent<SpriteRenderer>();
         var sprite = sr.sprite;
-        var _controlMask = new Vector4(sprite.textureRect.min.x / sprite.texture.width,
+        var uvRect = new Vector4(sprite.textureRect.min.x / sprite.texture.width,
                                        sprite.textureRect.min.y / sprite.texture.height,
                                        sprite.textureRect.max.x / sprite.texture.width,
                                        sprite.textureRect.max.y / sprite.texture.height);
@@ -14,7 +14,7 @@ public class FlowMap : MonoBehaviour
         // the material.
         var mpb = new MaterialPropertyBlock();
         sr.GetPropertyBlock(mpb);
-        mpb.SetVector("_Rect", _controlMask);
+        mpb.SetVector("_Rect", uvRect);
         sr.SetPropertyBlock(mpb);
     }
 }

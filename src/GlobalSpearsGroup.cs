@@ -74,11 +74,11 @@ public class GlobalSpearsGroup : MonoBehaviour
 
         for (int i = 0; i < _spawnPositions.Length; i++)
         {
-            Transform spawnt = _spawnPositions[i];
-            Vector3 posTemp = spawnt.position;
+            Transform spawnPoint = _spawnPositions[i];
+            Vector3 posTemp = spawnPoint.position;
             posTemp.z = z;
 
-            SculptorArenaSpear spear = Instantiate(_spearPrefab, posTemp, spawnt.rotation, transform);
+            SculptorArenaSpear spear = Instantiate(_spearPrefab, posTemp, spawnPoint.rotation, transform);
             _activeSpears.Add(spear);
         }
 

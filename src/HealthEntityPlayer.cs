@@ -60,11 +60,11 @@ public class HealthEntityPlayer : HealthEntity
         float scMultiplier = _scMaxHealthMultiplier;
         // The multiplier scales only the actual max; e.g. 10 × 1.5 rounds to 15 HP while 10 stays
         // as the visible amount.
-        int visibleMax = Mathf.RoundToInt(max * scMultiplier);
+        int availableMax = Mathf.RoundToInt(max * scMultiplier);
 
         // The scaled value becomes the real maximum and the unscaled one the visible amount;
         // health keeps its ratio across the change.
-        SetupPlayerHealth(visibleMax, max);
+        SetupPlayerHealth(availableMax, max);
     }
 
     private void OnCollectiblesHealthBonusAmountChanged(int count)

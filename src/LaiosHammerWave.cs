@@ -28,11 +28,11 @@ public class LaiosHammerWave : MonoBehaviour
 
 		_startPosX = transform.position.x;
 	
-		Transform awe = Instantiate(_fxPrefab, transform.position, Quaternion.identity);
+		Transform fx = Instantiate(_fxPrefab, transform.position, Quaternion.identity);
 		// The effect is mirrored when the wave goes right, so the effect prefab is expected to
 		// face left by default.
 		if (!left)
-			awe.transform.localScale = new Vector3(-1, 1, 1);
+			fx.transform.localScale = new Vector3(-1, 1, 1);
 	}
 
 	private void Update()

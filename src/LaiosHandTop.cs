@@ -96,8 +96,8 @@ public class LaiosHandTop : MonoBehaviour
 		this.OnStartedAttack?.Invoke(this, arg2: true);
 		// Faces the hand toward the player by mirroring X; the sign is +1 when the hand is right
 		// of the player. OnAnimationBoulderDone restores the scale to 1.
-		float x = Mathf.Sign(base.transform.position.x - _player.transform.position.x);
-		base.transform.localScale = new Vector3(x, 1f, 1f);
+		float facingSign = Mathf.Sign(base.transform.position.x - _player.transform.position.x);
+		base.transform.localScale = new Vector3(facingSign, 1f, 1f);
 	}
 
 	public void DoChangeStage2()

@@ -110,8 +110,8 @@ public class LayeredMusicController : MonoBehaviour
 
         while (Time.time < endtime)
         {
-            float val = Mathf.InverseLerp(startTime, endtime, Time.time);
-            _audioSources[layer].volume = Mathf.Lerp(startValue, targetVolume, val);
+            float t = Mathf.InverseLerp(startTime, endtime, Time.time);
+            _audioSources[layer].volume = Mathf.Lerp(startValue, targetVolume, t);
 
             yield return null;
         }

@@ -89,16 +89,16 @@ public class LeverSimple : MonoBehaviour
             return;
         }
 
-        var needsActivation = false;
+        var alreadyPulled = false;
         // A set flag means this lever was already pulled in a saved game, so it only plays the
         // failed pull.
         if (!string.IsNullOrEmpty(_useFlag))
         {
-            needsActivation = SaveSystem.SavesHandler.ActiveSave.GlobalFlags.GetFlagValue<bool>(_useFlag) ?? false;
+            alreadyPulled = SaveSystem.SavesHandler.ActiveSave.GlobalFlags.GetFlagValue<bool>(_useFlag) ?? false;
         }
 
         // Empty receiver lists and already-used levers both take the fail path.
-        if (_triggerReceivers.Length == 0 || needsActivation)
+        if (_triggerReceivers.Length == 0 || alreadyPulled)
         {
             _activityCoroutine = StartCoroutine(CPullingLever(false));
 

@@ -4,7 +4,7 @@ public class PixelShader : MonoBehaviour
 {
     private Material _material;
 
-    void Init()
+    void UpdateViewportPosition()
     {
         // Storing into a Vector2 drops z. The result is in viewport space, 0..1 across the camera
         // view.
@@ -16,7 +16,7 @@ public class PixelShader : MonoBehaviour
     void Awake()
     {
         _material = GetComponent<SpriteRenderer>().material;
-        Init();
+        UpdateViewportPosition();
     }
 
     void Start()
@@ -27,6 +27,6 @@ public class PixelShader : MonoBehaviour
 
     void LateUpdate()
     {
-        Init();
+        UpdateViewportPosition();
     }
 }

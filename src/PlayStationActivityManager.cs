@@ -34,8 +34,8 @@ public class PlayStationActivityManager : Singleton<PlayStationActivityManager>
             SaveSystem.SavesHandler.SaveName = saveSlot;
 
             UnityEngine.GameObject waiterGO = new UnityEngine.GameObject("GameSession waiter");
-            var sl = waiterGO.AddComponent<SimpleLoadGameAndWaitForLoadComplete>();
-            sl.LoadRootScene(() =>
+            var loader = waiterGO.AddComponent<SimpleLoadGameAndWaitForLoadComplete>();
+            loader.LoadRootScene(() =>
             {
                 if (Singleton<PlayStationActivityManager>.Instance == null)
                 {

@@ -32,8 +32,8 @@ public class PlayerActionTracker : MonoBehaviour
 
 	public void TriggerAction(Constants.PlayerRelated.EPlayerAction actionType)
 	{
-		// With no entry the value stays null, so triggering an unsubscribed action does nothing.
-		_actionDict.TryGetValue(actionType, out var value);
-		value?.Invoke(actionType);
+		// With no entry the handlers stay null, so triggering an unsubscribed action does nothing.
+		_actionDict.TryGetValue(actionType, out var handlers);
+		handlers?.Invoke(actionType);
 	}
 }

@@ -107,16 +107,16 @@ public class PlayerController : UnitController
         while (true)
         {
             yield return new WaitForSeconds(2f);
-            bool jumpableGroundHit = false;
+            bool onTimedGround = false;
             bool inAir = false;
             int stableChecks = 0;
             do
             {
                 yield return new WaitForSeconds(0.1f);
-                bool raycastGroundHit = _playerPawn.IsTouchingMovableGround;
-                jumpableGroundHit = _playerPawn.IsTouchingJumpableTimedGround;
+                bool onMovableGround = _playerPawn.IsTouchingMovableGround;
+                onTimedGround = _playerPawn.IsTouchingJumpableTimedGround;
                 inAir = _playerPawn.InAir;
-                if (raycastGroundHit | jumpableGroundHit | inAir)
+                if (onMovableGround | onTimedGround | inAir)
                 {
                     stableChecks = 0;
                 }
@@ -159,9 +159,9 @@ public class PlayerController : UnitController
         // to 1.0. A zero old multiplier would divide by zero.
         _damageReceiver.ApplyDamageInputSpellDelta(currMultiplier / prevMultiplier);
         _damageReceiver.ApplyDamageInputNonSpellDelta(currMultiplier / prevMultiplier);
-        float shmMultiplier = SavesHandler.ActiveSave.WorldData.GetPlayerOnHitManaBonusMultiplier(oldMoonhungerState);
-        float shmMultiplier2 = SavesHandler.ActiveSave.WorldData.GetPlayerOnHitManaBonusMultiplier();
-        _damagingTriggerGroup.ApplyOnHitManaBonus(shmMultiplier2 / shmMultiplier);
+        float prevOnHitManaMultiplier = SavesHandler.ActiveSave.WorldData.GetPlayerOnHitManaBonusMultiplier(oldMoonhungerState);
+        float currOnHitManaMultiplier = SavesHandler.ActiveSave.WorldData.GetPlayerOnHitManaBonusMultiplier();
+        _damagingTriggerGroup.ApplyOnHitManaBonus(currOnHitManaMultiplier / prevOnHitManaMultiplier);
     }
 
     private void OnHorizontalInputChange(float horizontal)

@@ -133,9 +133,9 @@ public class PlayerHarpoon : MonoBehaviour
 		}
 		else
 		{
-			Vector2 pushForce2 = _damagerIn.Properties.PushForce;
-			pushForce2.x = _pullForcePerDistance.Evaluate(distance);
-			_damagerIn.OverridePushForce(pushForce2);
+			Vector2 pullForce = _damagerIn.Properties.PushForce;
+			pullForce.x = _pullForcePerDistance.Evaluate(distance);
+			_damagerIn.OverridePushForce(pullForce);
 		}
 		_rigidBody.velocity = _velocity;
 		if (!_isReturning)

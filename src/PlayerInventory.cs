@@ -415,7 +415,7 @@ public static class PlayerInventory
                 availableWeapons.Add(item as PlayerItemWeapon);
             }
         }
-        int tierRange = GetAvailableWeaponTier();
+        int tier = GetAvailableWeaponTier();
         Constants.PlayerRelated.EPlayerWeaponType type;
         if (_lastWeapon == null)
         {
@@ -431,7 +431,7 @@ public static class PlayerInventory
         {
             // When several weapons match, the last one in the list wins; if none match, the slot
             // stays null.
-            if (availableWeapons[j].Tier == tierRange && availableWeapons[j].WeaponType == type)
+            if (availableWeapons[j].Tier == tier && availableWeapons[j].WeaponType == type)
             {
                 results[0] = availableWeapons[j];
             }
@@ -439,7 +439,7 @@ public static class PlayerInventory
 
         for (int i = 1; i < count; i++)
         {
-            tierRange = GetAvailableWeaponTier();
+            tier = GetAvailableWeaponTier();
             bool hasType = false;
             // Rerolls until the type differs from every earlier option, so it needs count at most
             // 7 to finish.
@@ -461,7 +461,7 @@ public static class PlayerInventory
 
             for (int j = 0; j < availableWeapons.Count; j++)
             {
-                if (availableWeapons[j].Tier == tierRange && availableWeapons[j].WeaponType == type)
+                if (availableWeapons[j].Tier == tier && availableWeapons[j].WeaponType == type)
                 {
                     results[i] = availableWeapons[j];
                 }
@@ -506,18 +506,18 @@ public static class PlayerInventory
         {
             // A rule with no flag always applies; a flagged rule applies only when that global
             // bool flag is true.
-            bool hasFlagRequired = string.IsNullOrEmpty(specialGenerationRules[i].FlagRequired);
+            bool ruleApplies = string.IsNullOrEmpty(specialGenerationRules[i].FlagRequired);
 
-            if (!hasFlagRequired)
+            if (!ruleApplies)
             {
                 var flag = SaveSystem.SavesHandler.ActiveSave.GlobalFlags.GetFlagValue<bool>(specialGenerationRules[i].FlagRequired);
                 if (flag != null && flag.Value == true)
                 {
-                    hasFlagRequired = true;
+                    ruleApplies = true;
                 }
             }
 
-            if (hasFlagRequired)
+            if (ruleApplies)
             {
                 float chanceTier1 = specialGenerationRules[i].ChanceTier1;
                 float chanceTier2 = specialGenerationRules[i].ChanceTier2;

@@ -18,8 +18,8 @@ public class PlayerItemConsumableMana : PlayerItemConsumable
     /// </summary>
     public override bool GetIsUsable()
     {
-        bool hasMana = PlayerInventory.Mana < PlayerInventory.ManaMaxAvailable;
+        bool manaBelowMax = PlayerInventory.Mana < PlayerInventory.ManaMaxAvailable;
         bool hasManaDebt = PlayerInventory.ManaDebt > 0;
-        return (hasMana || hasManaDebt);
+        return (manaBelowMax || hasManaDebt);
     }
 }

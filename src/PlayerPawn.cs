@@ -826,9 +826,9 @@ public class PlayerPawn : UnitPawn {
 
     private void OnAnimationCallbackThrowHarpoon(int tier)
     {
-        Transform bt = BehaviourRaycastTarget;
-        PlayerHarpoon harpoon = Instantiate(_harpoonPrefabs[tier], bt.position, Quaternion.identity);
-        harpoon.Init(_flipX, bt);
+        Transform raycastTarget = BehaviourRaycastTarget;
+        PlayerHarpoon harpoon = Instantiate(_harpoonPrefabs[tier], raycastTarget.position, Quaternion.identity);
+        harpoon.Init(_flipX, raycastTarget);
     }
 
     private void OnParrySuccessful()
@@ -1088,7 +1088,7 @@ public class PlayerPawn : UnitPawn {
     {
         float timeStart = Time.fixedTime;
         float t = 0f;
-        Vector2 p2 = Vector2.zero;
+        Vector2 dashVelocity = Vector2.zero;
         float totalDuration = _dashRegularVelocityXCurve.keys[_dashRegularVelocityXCurve.length - 1].time;
 
         if (_playerModifierController.DashShouldDamage)
@@ -1100,15 +1100,15 @@ public class PlayerPawn : UnitPawn {
         {
             t = Time.fixedTime - timeStart;
 
-            p2.x = _dashRegularVelocityXCurve.Evaluate(t) * (IsFlipX ? -1f : 1f);
-            p2.y = 0f;
+            dashVelocity.x = _dashRegularVelocityXCurve.Evaluate(t) * (IsFlipX ? -1f : 1f);
+            dashVelocity.y = 0f;
 
             if (Physics2D.Raycast(transform.position, Vector2.down, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, 0.04f) > 0)
             {
-                p2 = Quaternion.FromToRotation(Vector3.up, Constants.Physics.RaycastHit2DPool[0].normal) * p2;
+                dashVelocity = Quaternion.FromToRotation(Vector3.up, Constants.Physics.RaycastHit2DPool[0].normal) * dashVelocity;
             }
 
-            _rigidBody2d.velocity = p2;
+            _rigidBody2d.velocity = dashVelocity;
 
             yield return new WaitForFixedUpdate();
         }
@@ -1128,7 +1128,7 @@ public class PlayerPawn : UnitPawn {
         float timeStart = Time.fixedTime;
         float timeEnd = timeStart + _scimitarsTotalDuration;
         float t = 0f;
-        Vector2 p1 = Vector2.zero, p2 = Vector2.zero, vel = Vector2.zero;
+        Vector2 prevOffset = Vector2.zero, offset = Vector2.zero, vel = Vector2.zero;
 
         while (Time.fixedTime < timeEnd)
         {
@@ -1136,11 +1136,11 @@ public class PlayerPawn : UnitPawn {
 
             t = Time.fixedTime - timeStart;
 
-            p1 = p2;
-            p2.x = _scimitarsPositionXcurve.Evaluate(t) * (_flipX ? -1f : 1f);
-            p2.y = _scimitarsPositionYcurve.Evaluate(t);
+            prevOffset = offset;
+            offset.x = _scimitarsPositionXcurve.Evaluate(t) * (_flipX ? -1f : 1f);
+            offset.y = _scimitarsPositionYcurve.Evaluate(t);
 
-            vel = p2 - p1;
+            vel = offset - prevOffset;
             vel /= Time.fixedDeltaTime;
             _rigidBody2d.velocity = vel;
         }
@@ -1494,19 +1494,19 @@ public class PlayerPawn : UnitPawn {
 
         if (_activeLadder != null)
         {
-            float realmv = _verticalInput;
+            float ladderVerticalInput = _verticalInput;
             // Ladder movement toward a blocked end is reduced to zero for the animator. The loop
             // sound still follows raw input.
-            if (realmv < 0f && !_activeLadder.MoveDownAvailable)
+            if (ladderVerticalInput < 0f && !_activeLadder.MoveDownAvailable)
             {
-                realmv = 0f;
+                ladderVerticalInput = 0f;
             }
-            if (realmv > 0f && !_activeLadder.MoveUpAvailable)
+            if (ladderVerticalInput > 0f && !_activeLadder.MoveUpAvailable)
             {
-                realmv = 0f;
+                ladderVerticalInput = 0f;
             }
 
-            _playerAnimatorController.SetVerticalAxis(realmv);
+            _playerAnimatorController.SetVerticalAxis(ladderVerticalInput);
 
             if (_verticalInput != 0f)
             {
@@ -1649,9 +1649,9 @@ public class PlayerPawn : UnitPawn {
                     // target's y. The x of the target is mirrored for facing.
                     if (velocity.y < _gauntletSlideTargetVelocity.y)
                     {
-                        Vector2 tvel = _gauntletSlideTargetVelocity;
-                        tvel.x *= _flipX ? -1f : 1f;
-                        velocity = Vector3.RotateTowards(velocity, tvel, _gauntletSlideLerpCoeficients.x, _gauntletSlideLerpCoeficients.y);
+                        Vector2 targetVelocity = _gauntletSlideTargetVelocity;
+                        targetVelocity.x *= _flipX ? -1f : 1f;
+                        velocity = Vector3.RotateTowards(velocity, targetVelocity, _gauntletSlideLerpCoeficients.x, _gauntletSlideLerpCoeficients.y);
                         _rigidBody2d.velocity += velocity - _rigidBody2d.velocity;
                     }
                 }
@@ -1737,11 +1737,11 @@ public class PlayerPawn : UnitPawn {
                         {
                             if (Physics2D.Raycast(transform.position + Vector3.up * 0.96f, Vector2.down, Constants.Physics.LevelCollisionMovableJumpableOnlyContactFilter, Constants.Physics.RaycastHit2DPool, 0.48f) > 0)
                             {
-                                Vector3 cpos = Constants.Physics.RaycastHit2DPool[0].point;
+                                Vector3 grabPos = Constants.Physics.RaycastHit2DPool[0].point;
                                 _queueJump = false;
                                 _playerAnimatorController.GrabPlatform(true);
-                                cpos.z = transform.position.z;
-                                transform.position = cpos;
+                                grabPos.z = transform.position.z;
+                                transform.position = grabPos;
                                 _rigidBody2d.velocity = Vector2.zero;
                                 return;
                             }

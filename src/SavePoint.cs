@@ -156,14 +156,14 @@ public class SavePoint : MonoBehaviour
             return;
         }
 
-        bool inDefaultScene = Singleton<SceneController>.Instance.PlayingAsOriginal;
+        bool playingAsOriginal = Singleton<SceneController>.Instance.PlayingAsOriginal;
         SaveData save = SavesHandler.ActiveSave;
-        bool unlockedAdditionalCorruption = save.WorldData.GetIsSavePointUnlocked(_savePointGUID);
+        bool isUnlocked = save.WorldData.GetIsSavePointUnlocked(_savePointGUID);
 
         /// Forbid save or unlock savepoint inside hub when clone present in world
         if(save.PlayerData.PlayerCloneDataActive) {
             if(save.PlayerData.PlayerCloneData.SavePointGUID == _savePointGUID
-                || !unlockedAdditionalCorruption) {
+                || !isUnlocked) {
                 Debug.Log("SavePoint::OnPlayerUse() - aborting save, savepoint in use by doppelganger");
                 _lockedText.SetActive(true);
                 return;
@@ -172,7 +172,7 @@ public class SavePoint : MonoBehaviour
 
         Singleton<PlayStationActivityManager>.Instance.SavePointUsed();
 
-        if(unlockedAdditionalCorruption) {
+        if(isUnlocked) {
             // 1000 heal is meant to exceed any max health, giving a full heal before the save.
             player.HealthEntity.TakeHeal(1000F);
             PlayerInventory.RefillMana();
@@ -267,14 +267,14 @@ public class SavePoint : MonoBehaviour
     {
         Singleton<SceneController>.Instance.SavePointInPlayerZone = this;
         SaveData save = SavesHandler.ActiveSave;
-        bool unlockedAdditionalCorruption = save.WorldData.GetIsSavePointUnlocked(_savePointGUID);
-        if(!unlockedAdditionalCorruption)
+        bool isUnlocked = save.WorldData.GetIsSavePointUnlocked(_savePointGUID);
+        if(!isUnlocked)
             return;
 
         /// Forbid save while clone present in world
         if(save.PlayerData.PlayerCloneDataActive) {
             if(save.PlayerData.PlayerCloneData.SavePointGUID == _savePointGUID
-                || !unlockedAdditionalCorruption) {
+                || !isUnlocked) {
                 return;
             }
         }

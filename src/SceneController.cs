@@ -431,19 +431,19 @@ public class SceneController : Singleton<SceneController>
     private IEnumerator CDisableGroundJumpdown()
     {
         var layerGroundJumpable = Constants.Physics.GroundJumpableLayer;
-        var layerGroundMovable = Constants.Physics.GroundMovableJumpableLayer;
+        var layerGroundMovableJumpable = Constants.Physics.GroundMovableJumpableLayer;
         var layerPlayer = Constants.Physics.PlayerLayer;
-        var layerMaskLedgeTriggers = Constants.Physics.PlayerTriggerLedgesLayer;
+        var layerLedgeTriggers = Constants.Physics.PlayerTriggerLedgesLayer;
 
         Physics2D.IgnoreLayerCollision(layerPlayer, layerGroundJumpable, true);
-        Physics2D.IgnoreLayerCollision(layerPlayer, layerGroundMovable, true);
-        Physics2D.IgnoreLayerCollision(layerPlayer, layerMaskLedgeTriggers, true);
+        Physics2D.IgnoreLayerCollision(layerPlayer, layerGroundMovableJumpable, true);
+        Physics2D.IgnoreLayerCollision(layerPlayer, layerLedgeTriggers, true);
 
         yield return new WaitForSeconds(0.5f);
 
         Physics2D.IgnoreLayerCollision(layerPlayer, layerGroundJumpable, false);
-        Physics2D.IgnoreLayerCollision(layerPlayer, layerGroundMovable, false);
-        Physics2D.IgnoreLayerCollision(layerPlayer, layerMaskLedgeTriggers, false);
+        Physics2D.IgnoreLayerCollision(layerPlayer, layerGroundMovableJumpable, false);
+        Physics2D.IgnoreLayerCollision(layerPlayer, layerLedgeTriggers, false);
     }
 
     private IEnumerator CTeleportToLastSavePointWithScenesReload()
@@ -514,7 +514,7 @@ public class SceneController : Singleton<SceneController>
             // A save point in the player's zone sets its own grave position, replacing the
             // player's last grave position.
             Vector2 gravePos = SavePointInPlayerZone == null ? _playerController.SaveGravePosition : (Vector2) SavePointInPlayerZone.ForceGraveSpawnPos.position;
-            activeSave.WorldData.AddGrave(out var success, gravePos, PlayerInventory.GoldCurrent);
+            activeSave.WorldData.AddGrave(out var replacedOldGrave, gravePos, PlayerInventory.GoldCurrent);
             // All carried gold goes into the grave, leaving the player with zero.
             PlayerInventory.RemoveGoldCurrentInstance(PlayerInventory.GoldCurrent);
 

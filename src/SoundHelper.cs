@@ -59,10 +59,10 @@ public class SoundHelper : MonoBehaviour
             if (soundCol.SoundType != SoundType)
                 continue;
 
-            AudioObject[] soundIDs = new AudioObject[soundCol.LayerIDs.Length];
+            AudioObject[] audioObjects = new AudioObject[soundCol.LayerIDs.Length];
             for (int b = 0; b < soundCol.LayerIDs.Length; b++)
             {
-                soundIDs[b] = AudioController.Play(soundCol.LayerIDs[b], transform.position);
+                audioObjects[b] = AudioController.Play(soundCol.LayerIDs[b], transform.position);
             }
 
             // For stop-only entries the handles are stored so that the end of the linked phase
@@ -70,7 +70,7 @@ public class SoundHelper : MonoBehaviour
             // ones.
             if (soundCol.PhaseLinkStopOnly && soundCol.AnimationPhaseLink != EAnimationPhase.NONE)
             {
-                _activeSounds[soundCol.AnimationPhaseLink] = soundIDs;
+                _activeSounds[soundCol.AnimationPhaseLink] = audioObjects;
             }
 
             return;
@@ -89,15 +89,15 @@ public class SoundHelper : MonoBehaviour
             if (soundCol.SoundType != SoundType)
                 continue;
 
-            AudioObject[] soundIDs = new AudioObject[soundCol.LayerIDs.Length];
+            AudioObject[] audioObjects = new AudioObject[soundCol.LayerIDs.Length];
             for (int b = 0; b < soundCol.LayerIDs.Length; b++)
             {
-                soundIDs[b] = AudioController.Play(soundCol.LayerIDs[b], transform);
+                audioObjects[b] = AudioController.Play(soundCol.LayerIDs[b], transform);
             }
 
             if (soundCol.PhaseLinkStopOnly && soundCol.AnimationPhaseLink != EAnimationPhase.NONE)
             {
-                _activeSounds[soundCol.AnimationPhaseLink] = soundIDs;
+                _activeSounds[soundCol.AnimationPhaseLink] = audioObjects;
             }
 
             return;
@@ -139,14 +139,14 @@ public class SoundHelper : MonoBehaviour
                     continue;
 
                 SoundCollection soundCol = _soundCollection[a];
-                AudioObject[] soundIDs = new AudioObject[soundCol.LayerIDs.Length];
+                AudioObject[] audioObjects = new AudioObject[soundCol.LayerIDs.Length];
                 for (int b = 0; b < soundCol.LayerIDs.Length; b++)
                 {
-                    soundIDs[b] = AudioController.Play(soundCol.LayerIDs[b], transform);
+                    audioObjects[b] = AudioController.Play(soundCol.LayerIDs[b], transform);
                 }
                 // Several entries on one phase each overwrite this slot, so the last matching
                 // entry's handles are the ones kept for stopping.
-                _activeSounds[phase] = soundIDs;
+                _activeSounds[phase] = audioObjects;
             }
         }
         else

@@ -83,11 +83,11 @@ public class TriggerGate : MonoBehaviour
         {
             // Receivers are looked up by id only now, so only those enabled at this moment get the
             // trigger.
-            var triggerObjectsThatHasDummDeadbody = TriggerReceiver.GetTriggers(_triggerBroadcast);
+            var broadcastReceivers = TriggerReceiver.GetTriggers(_triggerBroadcast);
 
-            for (int i = 0; i < triggerObjectsThatHasDummDeadbody.Count; ++i)
+            for (int i = 0; i < broadcastReceivers.Count; ++i)
             {
-                triggerObjectsThatHasDummDeadbody[i].TriggerSimple();
+                broadcastReceivers[i].TriggerSimple();
                 yield return WaitForSecondsOrIgnoreDelay(_interval);
             }
         }

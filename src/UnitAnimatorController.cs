@@ -255,15 +255,15 @@ public class UnitAnimatorController : MonoBehaviour
 			_animator.ResetTrigger(_triggerQueue[i]);
 		}
 		_triggerQueue.Clear();
-		for (int num = _triggerQueueCustomFrames.Count - 1; num >= 0; num--)
+		for (int i = _triggerQueueCustomFrames.Count - 1; i >= 0; i--)
 		{
-			TriggerKeyFramePair triggerKeyFramePair = _triggerQueueCustomFrames[num];
-			int num2 = triggerKeyFramePair.framesLeft - 1;
-			triggerKeyFramePair.framesLeft = num2;
-			if (num2 <= 0)
+			TriggerKeyFramePair triggerKeyFramePair = _triggerQueueCustomFrames[i];
+			int framesLeft = triggerKeyFramePair.framesLeft - 1;
+			triggerKeyFramePair.framesLeft = framesLeft;
+			if (framesLeft <= 0)
 			{
-				_animator.ResetTrigger(_triggerQueueCustomFrames[num].key);
-				_triggerQueueCustomFrames.RemoveAt(num);
+				_animator.ResetTrigger(_triggerQueueCustomFrames[i].key);
+				_triggerQueueCustomFrames.RemoveAt(i);
 			}
 		}
 	}

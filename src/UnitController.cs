@@ -293,8 +293,8 @@ public class UnitController : MonoBehaviour
 		}
 		// Runs once from Start, after any ravenous scaling applied earlier, and multiplies on top
 		// of it.
-		float num = (float)_healthEntity.MaxHP * SavesHandler.ActiveSave.WorldData.GetEnemyMaxHealthBonus();
-		_healthEntity.SetMaxHP(Mathf.RoundToInt(num));
+		float scaledMaxHP = (float)_healthEntity.MaxHP * SavesHandler.ActiveSave.WorldData.GetEnemyMaxHealthBonus();
+		_healthEntity.SetMaxHP(Mathf.RoundToInt(scaledMaxHP));
 		float enemyBonePowederDropBonus = SavesHandler.ActiveSave.WorldData.GetEnemyBonePowederDropBonus();
 		_dropGoldRange.x = Mathf.RoundToInt((float)_dropGoldRange.x * enemyBonePowederDropBonus);
 		_dropGoldRange.y = Mathf.RoundToInt((float)_dropGoldRange.y * enemyBonePowederDropBonus);
@@ -360,20 +360,20 @@ public class UnitController : MonoBehaviour
 		{
 			for (int i = 0; i < itemsDropOnDeath.Length; i++)
 			{
-				PlayerItemBaseSO playerItemBaseSO = itemsDropOnDeath[i];
-				if (playerItemBaseSO == null)
+				PlayerItemBaseSO item = itemsDropOnDeath[i];
+				if (item == null)
 				{
 					continue;
 				}
 				// Items already owned are skipped with a warning, so a repeat kill never
 				// duplicates them.
-				if (PlayerInventory.IsItemOwned(playerItemBaseSO))
+				if (PlayerInventory.IsItemOwned(item))
 				{
 					Debug.LogWarning("UnitController::OnDeath() - item to drop already owned");
 				}
 				else
 				{
-					PlayerInventory.AddItemToInventory(playerItemBaseSO);
+					PlayerInventory.AddItemToInventory(item);
 				}
 			}
 		}

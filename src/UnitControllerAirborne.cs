@@ -25,8 +25,8 @@ public class UnitControllerAirborne : UnitController {
     private BehaviourStateMachine.BehaviourFlag _flagIsFlyingBack;
     
     private Vector2 _spawnPos;
-    private float _nextCheckInterval;
-    private float _nextCheckIntervalFixed;
+    private float _nextCheckTime;
+    private float _nextCheckTimeFixed;
 
     protected override void Awake() {
         base.Awake();
@@ -55,8 +55,8 @@ public class UnitControllerAirborne : UnitController {
 
         // Bounds are checked at most once per second of scaled time, so the flag can lag the real
         // position by up to that long.
-        if (_nextCheckInterval < Time.time) {
-            _nextCheckInterval = Time.time + _spawnCheckInterval;
+        if (_nextCheckTime < Time.time) {
+            _nextCheckTime = Time.time + _spawnCheckInterval;
 
             // The box is measured per axis, so _flyBounds holds half-extents: with bounds (4, 2)
             // the unit is out once it is more than 4 units sideways or 2 units vertically from
@@ -80,8 +80,8 @@ public class UnitControllerAirborne : UnitController {
 
         // Uses fixed time because the blocked test is a physics query; it has its own timer so it
         // does not share the Update cadence.
-        if (_nextCheckIntervalFixed < Time.fixedTime) {
-            _nextCheckIntervalFixed = Time.fixedTime + _spawnCheckInterval;
+        if (_nextCheckTimeFixed < Time.fixedTime) {
+            _nextCheckTimeFixed = Time.fixedTime + _spawnCheckInterval;
 
             if (_flagShouldCheckBlocked.Value != 0f) {
                 const float radius = 0.01f + 0.15f;

@@ -116,18 +116,18 @@ public class UnitControllerBossInfant : UnitController
 		_allClonesDeathTimestamp = float.PositiveInfinity;
 		// Spawns two clones with probability _cloneStage1ChanceDouble, otherwise one; for example,
 		// 0.3 gives two clones about 30% of the time.
-		int num = ((!(Random.Range(0f, 1f) < _cloneStage1ChanceDouble)) ? 1 : 2);
-		for (int i = 0; i < num; i++)
+		int cloneCount = ((!(Random.Range(0f, 1f) < _cloneStage1ChanceDouble)) ? 1 : 2);
+		for (int i = 0; i < cloneCount; i++)
 		{
-			UnitControllerBossInfant unitControllerBossInfant = Object.Instantiate(_cloneStage0Prefab, base.transform.position, Quaternion.identity) as UnitControllerBossInfant;
-			unitControllerBossInfant.transform.SetParent(base.transform.parent);
-			_activeClones.Add(unitControllerBossInfant);
+			UnitControllerBossInfant clone = Object.Instantiate(_cloneStage0Prefab, base.transform.position, Quaternion.identity) as UnitControllerBossInfant;
+			clone.transform.SetParent(base.transform.parent);
+			_activeClones.Add(clone);
 			// Subscribing to each clone's death lets the last one to die restart the cloning
 			// cooldown.
-			unitControllerBossInfant.OnDeathCallback += OnCloneDeath;
+			clone.OnDeathCallback += OnCloneDeath;
 			if (this.OnCloneSpawned != null)
 			{
-				this.OnCloneSpawned(unitControllerBossInfant);
+				this.OnCloneSpawned(clone);
 			}
 		}
 	}
@@ -140,12 +140,12 @@ public class UnitControllerBossInfant : UnitController
 			_activeClones[i].HealthEntity.Die(0);
 		}
 		_activeClones.Clear();
-		UnitControllerBossInfant unitControllerBossInfant = Object.Instantiate(_cloneStage1Prefab, base.transform.position, Quaternion.identity) as UnitControllerBossInfant;
-		unitControllerBossInfant.transform.SetParent(base.transform.parent);
-		_activeClones.Add(unitControllerBossInfant);
+		UnitControllerBossInfant clone = Object.Instantiate(_cloneStage1Prefab, base.transform.position, Quaternion.identity) as UnitControllerBossInfant;
+		clone.transform.SetParent(base.transform.parent);
+		_activeClones.Add(clone);
 		if (this.OnCloneSpawned != null)
 		{
-			this.OnCloneSpawned(unitControllerBossInfant);
+			this.OnCloneSpawned(clone);
 		}
 	}
 	private void OnAnimationCallbackSetStage1()
@@ -181,11 +181,11 @@ public class UnitControllerBossInfant : UnitController
 		if ((bool)_behaviourInstance)
 		{
 			_behaviourInstance.SetFlag("screamQueued", 1f);
-			Vector2 vector = ((_stageCurrent == 0) ? _screamDmgLimitStage0 : _screamDmgLimitStage1);
-			float num = ((_stageCurrent == 0) ? _screamRetentionTimeStage0 : _screamRetentionTimeStage1);
+			Vector2 screamDmgLimit = ((_stageCurrent == 0) ? _screamDmgLimitStage0 : _screamDmgLimitStage1);
+			float retentionTime = ((_stageCurrent == 0) ? _screamRetentionTimeStage0 : _screamRetentionTimeStage1);
 			// Rearms the damage threshold with a random integer between x and y of the current
 			// stage's range; the cast truncates, so a range of 10 to 20 yields 10 to 19.
-			_healthEntityInfant.Setup((int)Random.Range(vector.x, vector.y), num);
+			_healthEntityInfant.Setup((int)Random.Range(screamDmgLimit.x, screamDmgLimit.y), retentionTime);
 		}
 	}
 	private void OnDamagedBySpikes()

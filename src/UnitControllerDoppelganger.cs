@@ -331,10 +331,10 @@ public class UnitControllerDoppelganger : UnitController
         // UnitPawnDoppelganger.
         for (int i = 0; i < _spellSettings.Length; i++)
         {
-            SpellSettings buffSetting = _spellSettings[i];
-            if (buffSetting.SpellType == spellType)
+            SpellSettings spellSetting = _spellSettings[i];
+            if (spellSetting.SpellType == spellType)
             {
-                buffSetting.SpellItem.DoActionGenericUnit(_unitPawnDoppelganger);
+                spellSetting.SpellItem.DoActionGenericUnit(_unitPawnDoppelganger);
             }
         }
     }

@@ -172,7 +172,7 @@ public class UnitControllerLaiosHead : UnitController
 				_attackAvailbleFlag.Value = -1f;
 				return;
 			}
-			List<int> list = new List<int>();
+			List<int> freeAttackIndexes = new List<int>();
 			for (int i = 0; i < _attackFlags.Count; i++)
 			{
 				AttackFlags attackFlags = _attackFlags[i];
@@ -180,17 +180,17 @@ public class UnitControllerLaiosHead : UnitController
 				// flag. For example, timestamp 10 and cooldown 4 make it ready after t = 14.
 				if (Time.time > attackFlags.Timestamp.Value + attackFlags.Cooldown.Value)
 				{
-					list.Add(i);
+					freeAttackIndexes.Add(i);
 				}
 			}
-			if (list.Count == 0)
+			if (freeAttackIndexes.Count == 0)
 			{
 				_attackAvailbleFlag.Value = -1f;
 			}
 			else
 			{
 				// Picks uniformly among the ready indices, which match the order of _attackInfos.
-				_attackAvailbleFlag.Value = list[UnityEngine.Random.Range(0, list.Count)];
+				_attackAvailbleFlag.Value = freeAttackIndexes[UnityEngine.Random.Range(0, freeAttackIndexes.Count)];
 			}
 		}
 	}
@@ -228,12 +228,12 @@ public class UnitControllerLaiosHead : UnitController
 		for (int i = 0; i < _attackInfos.Length; i++)
 		{
 			AttackInfo attackInfo = _attackInfos[i];
-			AttackFlags item = new AttackFlags
+			AttackFlags attackFlags = new AttackFlags
 			{
 				Cooldown = _behaviourInstance.GetFlag(attackInfo.CooldownKey),
 				Timestamp = _behaviourInstance.GetFlag(attackInfo.TimestampKey)
 			};
-			_attackFlags.Add(item);
+			_attackFlags.Add(attackFlags);
 		}
 	}
 

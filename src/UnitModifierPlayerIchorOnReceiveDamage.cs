@@ -7,10 +7,10 @@ public class UnitModifierPlayerIchorOnReceiveDamage : UnitModifierBase
 	{
 		// Rounds to the nearest integer, so 3 damage at a coefficient of 0.1 gives 0 and no mana
 		// is granted.
-		int num = Mathf.RoundToInt((float)amount * IchorPerDamageCoeficient);
-		if (num != 0)
+		int ichorAmount = Mathf.RoundToInt((float)amount * IchorPerDamageCoeficient);
+		if (ichorAmount != 0)
 		{
-            PlayerInventory.ModifyMana(num, true);
+            PlayerInventory.ModifyMana(ichorAmount, true);
 		}
 	}
 

@@ -372,8 +372,8 @@ public class UnitPawn : MonoBehaviour
         {
             distance = _moveCheckDistance;
         }
-        var layerMask = checkTriggers ? Constants.Physics.LevelCollisionsWTriggersContactFilter : Constants.Physics.LevelCollisionsContactFilter;
-        int hits = Physics2D.Raycast(originPos, dir, layerMask, Constants.Physics.RaycastHit2DPool, distance);
+        var contactFilter = checkTriggers ? Constants.Physics.LevelCollisionsWTriggersContactFilter : Constants.Physics.LevelCollisionsContactFilter;
+        int hits = Physics2D.Raycast(originPos, dir, contactFilter, Constants.Physics.RaycastHit2DPool, distance);
 
         Debug.DrawRay(originPos, dir * distance, Color.cyan, _moveCheckInterval);
 
@@ -412,7 +412,7 @@ public class UnitPawn : MonoBehaviour
             {
                 fallDistance = 1.2f;
             }
-            hits = Physics2D.Raycast(originPos, Vector2.down, layerMask, Constants.Physics.RaycastHit2DPool, fallDistance);
+            hits = Physics2D.Raycast(originPos, Vector2.down, contactFilter, Constants.Physics.RaycastHit2DPool, fallDistance);
 
             Debug.DrawRay(originPos, Vector2.down * fallDistance, Color.blue, _moveCheckInterval);
             return hits > 0;

@@ -139,23 +139,23 @@ public class UnitPawnAirborne : UnitPawn
 			// altitude offset.
 			_targetRunPos = (Vector2)_targetPawn.transform.position + Vector2.up * _flightToPlayerVelocityAddAltitude + _targetPawn.VelocityRigidbody * _flightToPlayerVelocityAddMultiplier;
 		}
-		Vector2 a = ((!(_targetRunPos != Vector2.zero)) ? _lastTargetFlyPos : _targetRunPos);
+		Vector2 flyTarget = ((!(_targetRunPos != Vector2.zero)) ? _lastTargetFlyPos : _targetRunPos);
 		// Random jitter each step makes the flier wobble around the point instead of locking onto
 		// it.
-		a += UnityEngine.Random.insideUnitCircle * _targetPositionRandomizedRadius;
-		a.y += _flightTargetAddAltitude;
+		flyTarget += UnityEngine.Random.insideUnitCircle * _targetPositionRandomizedRadius;
+		flyTarget.y += _flightTargetAddAltitude;
 		Vector2 position = _rigidBody2d.position;
 		Vector2 velocity = _rigidBody2d.velocity;
 		// Desired velocity grows with distance, so the flier slows as it closes in; the result is
 		// then changed by at most _flightAcceleration per step and clamped to max speed.
-		Vector2 b = (a - position) * _speedCoef;
+		Vector2 desiredVelocity = (flyTarget - position) * _speedCoef;
 		// Once within the jitter radius plus 0.1 the target is cleared, and the flier keeps
 		// hovering around _lastTargetFlyPos.
 		if (Vector2.Distance(position, _targetRunPos + new Vector2(0f, _flightTargetAddAltitude)) < 0.1f + _targetPositionRandomizedRadius)
 		{
 			SetTargetMove(Vector2.zero);
 		}
-		_rigidBody2d.velocity = Vector2.ClampMagnitude(Vector2.MoveTowards(velocity, b, _flightAcceleration), _flightMaxSpeed);
+		_rigidBody2d.velocity = Vector2.ClampMagnitude(Vector2.MoveTowards(velocity, desiredVelocity, _flightAcceleration), _flightMaxSpeed);
 	}
 
 	protected override void Awake()

@@ -67,8 +67,8 @@ public class UnitPawnBoss2 : UnitPawn
 		UnitController playerTargetUnit = _behaviourInstance.PlayerTargetUnit;
 		// -1 or 1 by the side of the boss the player is on, so the shadow appears beyond the
 		// player on the far side; z -1.1 sets draw depth.
-		float num = Mathf.Sign(playerTargetUnit.BehaviourRaycastTarget.position.x - base.BehaviourRaycastTarget.position.x);
-		Vector3 position = playerTargetUnit.transform.position + new Vector3(_shadowSpacing * num, 0f, -1.1f);
+		float side = Mathf.Sign(playerTargetUnit.BehaviourRaycastTarget.position.x - base.BehaviourRaycastTarget.position.x);
+		Vector3 position = playerTargetUnit.transform.position + new Vector3(_shadowSpacing * side, 0f, -1.1f);
 		position.x = Mathf.Clamp(position.x, -142.5155f, -134.9978f);
 		position.y = _shadowSpawnPosY;
 		UnityEngine.Object.Instantiate(_shadowPrefab, position, Quaternion.identity, base.transform.parent).Init(playerTargetUnit);
@@ -76,16 +76,16 @@ public class UnitPawnBoss2 : UnitPawn
 
 	private void OnAnimationCallbackTeleportToPlayer()
 	{
-		UnitController unitController = _unitController.BehaviourInstance.PlayerTargetUnit;
-		if (unitController == null)
+		UnitController target = _unitController.BehaviourInstance.PlayerTargetUnit;
+		if (target == null)
 		{
 			Debug.LogWarning("Boss OC jump target unit is null. Defaulting to player.");
 			// Falls back to the scene player when the behaviour has no target.
-			unitController = Singleton<SceneController>.Instance.Player;
+			target = Singleton<SceneController>.Instance.Player;
 		}
 		Vector2 position = _rigidBody2d.position;
 		// Only x changes: the boss lands above the target but keeps its own height.
-		position.x = unitController.UnitPawn.UnitRigidBody.position.x;
+		position.x = target.UnitPawn.UnitRigidBody.position.x;
 		_rigidBody2d.MovePosition(position);
 	}
 
@@ -102,8 +102,8 @@ public class UnitPawnBoss2 : UnitPawn
 			Vector2 rotatedDirection = Quaternion.Euler(0f, 0f, angle) * direction;
 			// Each ray returns the end point it found; those points are stored for the shooting
 			// callback.
-			Vector2 item = UnityEngine.Object.Instantiate(_spikeRayPrefab, position, Quaternion.identity).Init(rotatedDirection, 30f, 0f);
-			_spikeTargetPoints.Add(item);
+			Vector2 endPoint = UnityEngine.Object.Instantiate(_spikeRayPrefab, position, Quaternion.identity).Init(rotatedDirection, 30f, 0f);
+			_spikeTargetPoints.Add(endPoint);
 		}
 	}
 

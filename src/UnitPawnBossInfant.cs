@@ -130,8 +130,8 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 		if (checkType != 0 && pos != Vector2.zero)
 		{
 			_movementAvailabilityCheckTimestamp = Time.time;
-			bool flag = pos.x - base.transform.position.x > 0f;
-			if (!CalculateCanMoveDirection(flag ? 1 : (-1), -1f, checkType, checkTriggers))
+			bool toRight = pos.x - base.transform.position.x > 0f;
+			if (!CalculateCanMoveDirection(toRight ? 1 : (-1), -1f, checkType, checkTriggers))
 			{
 				pos = Vector2.zero;
 			}
@@ -185,17 +185,17 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 		}
 		// Fires from the end of the list, removing each as it goes so DespawnAllProjectiles sees
 		// only unfired ones; without a player they are destroyed instead.
-		for (int num = _smallProjectilesActive.Count - 1; num >= 0; num--)
+		for (int i = _smallProjectilesActive.Count - 1; i >= 0; i--)
 		{
 			if (_playerController != null)
 			{
-				_smallProjectilesActive[num].ShootTo(_playerController.BehaviourRaycastTarget.position, 0f);
+				_smallProjectilesActive[i].ShootTo(_playerController.BehaviourRaycastTarget.position, 0f);
 			}
 			else
 			{
-				UnityEngine.Object.Destroy(_smallProjectilesActive[num].gameObject);
+				UnityEngine.Object.Destroy(_smallProjectilesActive[i].gameObject);
 			}
-			_smallProjectilesActive.RemoveAt(num);
+			_smallProjectilesActive.RemoveAt(i);
 			yield return new WaitForSeconds(_fewProjectilesShootInterval);
 		}
 		_projectilesActivity = null;
@@ -212,21 +212,21 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 		}
 		// Fires in groups of _manyProjectilesSalvoCount from the end down to index 0; the last
 		// group may be shorter, e.g. 9 and 3 visit 8..6, 5..3, then 2..0.
-		for (int num = _smallProjectilesActive.Count - 1; num >= 0; num -= _manyProjectilesSalvoCount)
+		for (int salvoStart = _smallProjectilesActive.Count - 1; salvoStart >= 0; salvoStart -= _manyProjectilesSalvoCount)
 		{
-			for (int num2 = num; num2 > num - _manyProjectilesSalvoCount && num2 >= 0; num2--)
+			for (int i = salvoStart; i > salvoStart - _manyProjectilesSalvoCount && i >= 0; i--)
 			{
 				if (_playerController != null)
 				{
-					// Angle offset inside a salvo is salvo angle times (num - num2 - 1), giving
+					// Angle offset inside a salvo is salvo angle times (salvoStart - i - 1), giving
 					// -15, 0, 15 for a salvo of 3 at 15 degrees.
-					_smallProjectilesActive[num2].ShootTo(_playerController.BehaviourRaycastTarget.position, _manyProjectilesSalvoAngle * (float)(num - num2 - 1));
+					_smallProjectilesActive[i].ShootTo(_playerController.BehaviourRaycastTarget.position, _manyProjectilesSalvoAngle * (float)(salvoStart - i - 1));
 				}
 				else
 				{
-					UnityEngine.Object.Destroy(_smallProjectilesActive[num2].gameObject);
+					UnityEngine.Object.Destroy(_smallProjectilesActive[i].gameObject);
 				}
-				_smallProjectilesActive.RemoveAt(num2);
+				_smallProjectilesActive.RemoveAt(i);
 			}
 			yield return new WaitForSeconds(_manyProjectilesShootInterval);
 		}
@@ -264,14 +264,14 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 		{
 			UnityEngine.Object.Destroy(_homingProjectileActive.gameObject);
 		}
-		for (int num = _smallProjectilesActive.Count - 1; num >= 0; num--)
+		for (int i = _smallProjectilesActive.Count - 1; i >= 0; i--)
 		{
-			BossInfantSmallProjectile bossInfantSmallProjectile = _smallProjectilesActive[num];
-			_smallProjectilesActive.RemoveAt(num);
+			BossInfantSmallProjectile projectile = _smallProjectilesActive[i];
+			_smallProjectilesActive.RemoveAt(i);
 			// Entries may already have been destroyed elsewhere, so destroyed ones are skipped.
-			if (bossInfantSmallProjectile != null)
+			if (projectile != null)
 			{
-				UnityEngine.Object.Destroy(bossInfantSmallProjectile.gameObject);
+				UnityEngine.Object.Destroy(projectile.gameObject);
 			}
 		}
 	}

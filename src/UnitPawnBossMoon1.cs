@@ -41,7 +41,7 @@ public class UnitPawnBossMoon1 : UnitPawnAirborne
 
 	private PlayerController _playerController;
 
-	private BossIrmaMoonHomingProjectile _homingProjectile;
+	private BossIrmaMoonHomingProjectile _healingProjectile;
 
 	private List<BossIrmaMoonHomingProjectile> _homingProjectiles = new List<BossIrmaMoonHomingProjectile>();
 
@@ -105,9 +105,9 @@ public class UnitPawnBossMoon1 : UnitPawnAirborne
 				Transform targetOrbit = _projectileOrbits[i];
 				// Each projectile appears at its extrude point and travels to the matching orbit,
 				// so both arrays must be the same length.
-				BossIrmaMoonHomingProjectile item = Object.Instantiate(_homingProjectilePrefab, _projectileOrbitsExtrude[i].position, Quaternion.identity, base.transform.parent);
-				_homingProjectiles.Add(item);
-				item.Init(targetOrbit, 0);
+				BossIrmaMoonHomingProjectile projectile = Object.Instantiate(_homingProjectilePrefab, _projectileOrbitsExtrude[i].position, Quaternion.identity, base.transform.parent);
+				_homingProjectiles.Add(projectile);
+				projectile.Init(targetOrbit, 0);
 			}
 		}
 		_homingBackgroundSound = AudioController.Play(_homingBackgroundSoundID, base.transform);
@@ -140,15 +140,15 @@ public class UnitPawnBossMoon1 : UnitPawnAirborne
 
 	private void OnAnimationCallbackSpawnHealingProjectile()
 	{
-		_homingProjectile = Object.Instantiate(_healingProjectilePrefab, base.transform.position, Quaternion.identity, base.transform.parent);
-		_homingProjectile.Init(base.transform, 0);
+		_healingProjectile = Object.Instantiate(_healingProjectilePrefab, base.transform.position, Quaternion.identity, base.transform.parent);
+		_healingProjectile.Init(base.transform, 0);
 	}
 
 	private void OnAnimationCallbackShootHealingProjectile()
 	{
 		// Aims at the other boss, so the healing projectile flies back to it; requires Init and
 		// SpawnHealingProjectile to have run.
-		_homingProjectile.ShootTo(_irma.BehaviourRaycastTarget);
+		_healingProjectile.ShootTo(_irma.BehaviourRaycastTarget);
 	}
 
 	protected override void Awake()

@@ -36,16 +36,16 @@ public class UnitPawnEnemy11Hopper : UnitPawn
         // is.
         if (priorTargetDistance < _jumpDistanceClamp.x || _jumpDistanceClamp.y < priorTargetDistance)
         {
-            float labelTargetDistance = Mathf.Clamp(priorTargetDistance, _jumpDistanceClamp.x, _jumpDistanceClamp.y);
-            Debug.DrawRay(priorPosition, (target - priorPosition).normalized * labelTargetDistance, Color.cyan, 3f);
+            float clampedDistance = Mathf.Clamp(priorTargetDistance, _jumpDistanceClamp.x, _jumpDistanceClamp.y);
+            Debug.DrawRay(priorPosition, (target - priorPosition).normalized * clampedDistance, Color.cyan, 3f);
             // A wall within the clamped distance becomes the landing point.
-            if (Physics2D.Raycast(priorPosition, target - priorPosition, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, labelTargetDistance) > 0)
+            if (Physics2D.Raycast(priorPosition, target - priorPosition, Constants.Physics.LevelCollisionsContactFilter, Constants.Physics.RaycastHit2DPool, clampedDistance) > 0)
             {
                 target = Constants.Physics.RaycastHit2DPool[0].point;
             }
             else
             {
-                target = priorPosition + (target - priorPosition).normalized * labelTargetDistance;
+                target = priorPosition + (target - priorPosition).normalized * clampedDistance;
             }
         }
 

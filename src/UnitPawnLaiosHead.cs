@@ -36,9 +36,9 @@ public class UnitPawnLaiosHead : UnitPawnAirborne
 	{
 		for (int i = 0; i < _spitHoldPos.Length; i++)
 		{
-			BossLaiosSpitProjectile bossLaiosSpitProjectile = Object.Instantiate(_spitPrefab, base.transform.position, Quaternion.identity);
-			bossLaiosSpitProjectile.Init(_spitHoldPos[i]);
-			_activeSpits.Enqueue(bossLaiosSpitProjectile);
+			BossLaiosSpitProjectile spit = Object.Instantiate(_spitPrefab, base.transform.position, Quaternion.identity);
+			spit.Init(_spitHoldPos[i]);
+			_activeSpits.Enqueue(spit);
 		}
 	}
 
@@ -75,12 +75,12 @@ public class UnitPawnLaiosHead : UnitPawnAirborne
 		base.OnDestroy();
 		while (_activeSpits.Count > 0)
 		{
-			BossLaiosSpitProjectile bossLaiosSpitProjectile = _activeSpits.Dequeue();
+			BossLaiosSpitProjectile spit = _activeSpits.Dequeue();
 			// A spit may already be destroyed after being fired, so only those that still exist
 			// are destroyed.
-			if (bossLaiosSpitProjectile != null)
+			if (spit != null)
 			{
-				Object.Destroy(bossLaiosSpitProjectile.gameObject);
+				Object.Destroy(spit.gameObject);
 			}
 		}
 		_player.OnDeathCallback -= OnPlayerDeath;

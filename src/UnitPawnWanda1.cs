@@ -13,15 +13,15 @@ public class UnitPawnWanda1 : UnitPawn
 
 	public override bool SetFlipLeft(bool newState, bool ignoreCheck = false)
 	{
-		bool change = base.SetFlipLeft(newState, ignoreCheck);
+		bool flipAllowed = base.SetFlipLeft(newState, ignoreCheck);
 
-		// Only flips the extra renderer when the base reports a real change.
-		if (change)
+		// Only flips the extra renderer when the base reports the flip was allowed.
+		if (flipAllowed)
 		{
 			_rendererOut.flipX = newState;
 		}
 
-		return change;
+		return flipAllowed;
 	}
 
 	public void OnAnimationCallbackSpawnProjectile()

@@ -55,12 +55,12 @@ public class UnitsHandler : Singleton<UnitsHandler>
     
     public void UnregisterUnit(UnitController unit, bool isFriendly = false)
     {
-        List<UnitController> list = !isFriendly ? _activeUnits : _activeFriendlyUnits;
+        List<UnitController> units = !isFriendly ? _activeUnits : _activeFriendlyUnits;
         // A missing unit is only logged. Remove and the unsubscribe below do nothing in that case.
-        if(!list.Contains(unit))
+        if(!units.Contains(unit))
             Debug.LogError($"ERR: Unit <{unit.gameObject.name}> not in list");
 
-        list.Remove(unit);
+        units.Remove(unit);
         if (!isFriendly)
         {
             unit.OnEngagedWithPlayer -= OnUnitEngagedWithPlayer;
@@ -69,13 +69,13 @@ public class UnitsHandler : Singleton<UnitsHandler>
 
     public UnitController FindUnit(string unitID, bool isFriendly = false)
     {
-        List<UnitController> list = !isFriendly ? _activeUnits : _activeFriendlyUnits;
-        for (int i = 0; i < list.Count; i++)
+        List<UnitController> units = !isFriendly ? _activeUnits : _activeFriendlyUnits;
+        for (int i = 0; i < units.Count; i++)
         {
             // Returns the first match by UnitID. When nothing matches, it logs a warning and
             // returns null.
-            if(list[i].UnitID == unitID)
-                return list[i];
+            if(units[i].UnitID == unitID)
+                return units[i];
         }
 
         Debug.LogWarning("Couldn't find active unit.");
@@ -87,14 +87,14 @@ public class UnitsHandler : Singleton<UnitsHandler>
         UnitController closest = null;
         distance = Mathf.Infinity;
         float curDistance;
-        List<UnitController> list = !friendly ? _activeUnits : _activeFriendlyUnits;
-        for (int i = 0; i < list.Count; i++)
+        List<UnitController> units = !friendly ? _activeUnits : _activeFriendlyUnits;
+        for (int i = 0; i < units.Count; i++)
         {
-            curDistance = Vector2.Distance(list[i].transform.position, pos);
+            curDistance = Vector2.Distance(units[i].transform.position, pos);
             if (curDistance < distance)
             {
                 distance = curDistance;
-                closest = list[i];
+                closest = units[i];
             }
         }
         return closest;

@@ -195,16 +195,16 @@ namespace BehaviourStateMachine
         {
 			// Caches the outgoing links once; SwitchState refreshes this cache on every change.
 			_nextLinksCache = GetConnectedLinks(GetNodeInfo(_currentState), 1);
-			float _lastLinkCheckTime = Time.time;
+			float lastLinkCheckTime = Time.time;
             while (true)
             {
                 _currentState.Update();
 
 				// An interval of zero or less checks transitions every frame; for example 0.1
 				// checks at most about ten times a second.
-				if (_currentState.TransitionCheckInterval <= 0 || Time.time > _lastLinkCheckTime + _currentState.TransitionCheckInterval)
+				if (_currentState.TransitionCheckInterval <= 0 || Time.time > lastLinkCheckTime + _currentState.TransitionCheckInterval)
 				{
-					_lastLinkCheckTime = Time.time;
+					lastLinkCheckTime = Time.time;
 					for (int i = 0; i < _nextLinksCache.Count; i++)
 					{
 						Transition transition = _nextLinksCache[i] as Transition;

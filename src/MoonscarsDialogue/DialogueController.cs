@@ -55,7 +55,7 @@ namespace MoonscarsDialogue
 
         public void ShowDialogue(string unitGUID, bool isPlayer, string textLine, Action onDialogueClosed)
         {
-            Transform playerShoulderTransform = null;
+            Transform dialogueAnchor = null;
             UnitController targetUnit = null;
 
             if (isPlayer)
@@ -92,18 +92,18 @@ namespace MoonscarsDialogue
             }
 
 
-            playerShoulderTransform = targetUnit.DialoguePositionTransform;
+            dialogueAnchor = targetUnit.DialoguePositionTransform;
 
             // Units with ENpcNames.None show no name.
             string npcName = targetUnit.NpcName == Constants.Localization.ENpcNames.None ?
                              string.Empty : Constants.Localization.NpcNameTerms[targetUnit.NpcName].ToLocalized();
 
 
-            if (playerShoulderTransform != null)
+            if (dialogueAnchor != null)
             {
                 // The view is parented to the unit's dialogue anchor, and its local pose is reset
                 // so it sits exactly on that anchor.
-                var dialogueView = Instantiate(_dialoguePrefab, playerShoulderTransform);
+                var dialogueView = Instantiate(_dialoguePrefab, dialogueAnchor);
                 dialogueView.transform.localPosition = Vector3.zero;
                 dialogueView.transform.localRotation = Quaternion.identity;
 

@@ -30,7 +30,7 @@ namespace MoonscarsUI
 
         private void InitBraveryBonuses()
         {
-            CloningSystemSettingSO.BraveryBonusPair[] list = AssetDatabaseSO.Instance.CloningSystemSettings.BraveryBonusEffects;
+            CloningSystemSettingSO.BraveryBonusPair[] bonusEffects = AssetDatabaseSO.Instance.CloningSystemSettings.BraveryBonusEffects;
             var activeBonuses = SaveSystem.SavesHandler.ActiveSave.BraveryData.BraveryBonusesActive;
             var moonblessedBonuses = SaveSystem.SavesHandler.ActiveSave.BraveryData.MoonblessedActiveBonuses;
 
@@ -44,7 +44,7 @@ namespace MoonscarsUI
 
                 if (active)
                 {
-                    _braveryBonusImages[i].sprite = list[activeBonuses[i]].Effect.IconSmall;
+                    _braveryBonusImages[i].sprite = bonusEffects[activeBonuses[i]].Effect.IconSmall;
                     // Checks the slot position i, not the bonus index stored in that slot.
                     _braveryBonusFrames[i].gameObject.SetActive(moonblessedBonuses.Contains(i));
                 }

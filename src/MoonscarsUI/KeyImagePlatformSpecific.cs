@@ -135,7 +135,7 @@ namespace MoonscarsUI
             }
 
             var bindings = action.bindings;
-            string effectivePath = String.Empty;
+            string keyLabel = String.Empty;
             int foundIndex = -1;
             // The last matching binding wins. Without a composite name every binding matches, so
             // the final binding's path is the one used.
@@ -155,7 +155,7 @@ namespace MoonscarsUI
 
                     // Only the last path segment is kept, in upper case. For example
                     // "<Keyboard>/space" becomes "SPACE".
-                    effectivePath = currentPath.Substring(currentPath.LastIndexOf("/") + 1).ToUpper();
+                    keyLabel = currentPath.Substring(currentPath.LastIndexOf("/") + 1).ToUpper();
                     foundIndex = i;
                 }
                 else
@@ -171,14 +171,14 @@ namespace MoonscarsUI
                                 _keyNameText = null;
                                 return false;
                             }
-                            effectivePath = currentPath.Substring(currentPath.LastIndexOf("/") + 1).ToUpper();
+                            keyLabel = currentPath.Substring(currentPath.LastIndexOf("/") + 1).ToUpper();
                             foundIndex = i;
                         }
                     }
                 }
             }
 
-            _keyNameText.text = effectivePath;
+            _keyNameText.text = keyLabel;
 
             // If no binding matched a composite name, foundIndex stays -1 and nothing is
             // logged.

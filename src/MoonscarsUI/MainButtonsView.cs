@@ -50,7 +50,7 @@ namespace MoonscarsUI
                 OnUserAction?.Invoke(EActionType.Quit);
             }
 
-            private void ConsoleVerification()
+            private void ResetQuitLabel()
             {
                 // The quit label term is reset every time the menu is enabled.
                 _buttonQuit.GetComponentInChildren<I2.Loc.Localize>().SetTerm("UI/MainMenu/MainButtons/Quit");
@@ -60,7 +60,7 @@ namespace MoonscarsUI
             {
                 base.OnEnable();
 
-                ConsoleVerification();
+                ResetQuitLabel();
 
                 // Listeners are added on enable and removed on disable, so a hidden menu never
                 // raises user actions.

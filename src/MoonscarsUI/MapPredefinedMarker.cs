@@ -30,9 +30,9 @@ namespace MoonscarsUI
         /// </summary>
         public void Init()
         {
-            bool inValidState = Validate();
-            gameObject.SetActive(inValidState);
-            OnInitialised?.Invoke(this, inValidState);
+            bool isValid = Validate();
+            gameObject.SetActive(isValid);
+            OnInitialised?.Invoke(this, isValid);
         }
 
         private bool Validate()

@@ -54,9 +54,9 @@ namespace MoonscarsUI
             OnStartRebinding?.Invoke(this);
 
             var currentPlatform = Singleton<InputPlatformSpecificController>.Instance.CurrentPlatform;
-            var actionReference = AssetDatabaseSO.Instance.KeysUI.GetInputActionReference(_key, currentPlatform);
+            var action = AssetDatabaseSO.Instance.KeysUI.GetInputActionReference(_key, currentPlatform);
 
-            if (actionReference == null) 
+            if (action == null) 
             {
                 Debug.LogError("OptionsElementRebindable::StartRebinding() - not action reference!");
                 StopWithoutOperation();
@@ -66,7 +66,7 @@ namespace MoonscarsUI
             // With no composite name, each binding in the loop starts its own whole-action rebind,
             // and the counter rises once per binding. With a name, only parts with that name are
             // rebound, each by its own index.
-            var inputBindingList = actionReference.bindings;
+            var inputBindingList = action.bindings;
             for (int i = 0; i < inputBindingList.Count; i++)
             {
                 // On PC, only keyboard and mouse are accepted. Escape cancels, and system keys
@@ -81,7 +81,7 @@ namespace MoonscarsUI
                         _rebindingCount++;
                         Debug.Log("<color=white>_rebindingCount++</color> " + _rebindingCount);
 
-                        actionReference.PerformInteractiveRebinding()
+                        action.PerformInteractiveRebinding()
                             .WithControlsHavingToMatchPath("<Keyboard>")
                             .WithControlsHavingToMatchPath("<Mouse>")
                             .WithControlsExcluding("<Keyboard>/escape")
@@ -103,7 +103,7 @@ namespace MoonscarsUI
                         _rebindingCount++;
                         Debug.Log("<color=white>_rebindingCount++</color> " + _rebindingCount);
 
-                        actionReference.PerformInteractiveRebinding(i)
+                        action.PerformInteractiveRebinding(i)
                             .WithControlsHavingToMatchPath("<Keyboard>")
                             .WithControlsHavingToMatchPath("<Mouse>")
                             .WithControlsExcluding("<Keyboard>/escape")
@@ -132,7 +132,7 @@ namespace MoonscarsUI
                         int indexCopy = i;
 
                         PlayerInputNewUniversal.Instance.PlayerActionsAssetInstance.Disable();
-                        actionReference.PerformInteractiveRebinding()
+                        action.PerformInteractiveRebinding()
                             .WithControlsExcluding("<Keyboard>/*")
                             .WithControlsExcluding("<Mouse>/*")
                             .WithControlsExcluding("*/dpad/*")
@@ -170,7 +170,7 @@ namespace MoonscarsUI
                                     path = string.Format("<{0}>{1}", newPathParts);
                                     Debug.Log("<color=green>new modified</color> path: " + path);
 
-                                    actionReference.ApplyBindingOverride(indexCopy, path);
+                                    action.ApplyBindingOverride(indexCopy, path);
                                 }
                                 
                                 OnRebindComplete(op);
@@ -188,7 +188,7 @@ namespace MoonscarsUI
 
                         int indexCopy = i;
 
-                        actionReference.PerformInteractiveRebinding(i)
+                        action.PerformInteractiveRebinding(i)
                             .WithControlsExcluding("<Keyboard>/*")
                             .WithControlsExcluding("<Mouse>/*")
                             .WithControlsExcluding("*/dpad/*")
@@ -220,7 +220,7 @@ namespace MoonscarsUI
                                     path = string.Format("<{0}>{1}", newPathParts);
                                     Debug.Log("<color=green>new modified</color> path: " + path);
 
-                                    actionReference.ApplyBindingOverride(indexCopy, path);
+                                    action.ApplyBindingOverride(indexCopy, path);
                                 }
                                 else
                                 {

@@ -109,11 +109,11 @@ namespace MoonscarsUI
                 // Walking backwards from the end removes later duplicates without shifting the
                 // indices still to be checked, so the first entry for each width and height is
                 // kept. For example, 1920x1080 at 60 Hz and at 144 Hz collapse to one entry.
-                for (int i2 = _availableResolutions.Count - 1; i2 > i; i2--)
+                for (int j = _availableResolutions.Count - 1; j > i; j--)
                 {
-                    var curRes2 = _availableResolutions[i2];
-                    if(curRes2.width == baseRes.width && curRes2.height == baseRes.height)
-                        _availableResolutions.RemoveAt(i2);
+                    var otherRes = _availableResolutions[j];
+                    if(otherRes.width == baseRes.width && otherRes.height == baseRes.height)
+                        _availableResolutions.RemoveAt(j);
                 }
             }
 
@@ -203,14 +203,14 @@ namespace MoonscarsUI
             // _availableVsyncCounts.
             _currentVsyncIndex = _availableVsyncCounts.IndexOf(curVsyncCount);
 
-            string[] resStrings = new string[]
+            string[] vsyncLabelTerms = new string[]
             {
                 "UI/Options/Disabled",
                 "UI/Options/Enabled",
                 "UI/Options/VSyncEnabledDouble",
             };
 
-            _arrowsVsync.SetValueList(resStrings, _currentVsyncIndex);
+            _arrowsVsync.SetValueList(vsyncLabelTerms, _currentVsyncIndex);
         }
 
         void InitFpsCapList()
@@ -240,14 +240,14 @@ namespace MoonscarsUI
 
         void InitPcNativeSupportPs()
         {
-            string[] resStrings = new string[]
+            string[] choiceTerms = new string[]
             {
                 "UI/Options/Disabled",
                 "UI/Options/Enabled",
             };
 
             _currentPcNativeSupportPs = _optionsController.Options.PC_NativePsInput ? 1 : 0;
-            _arrowsPcNativeSupportPs.SetValueList(resStrings, _currentPcNativeSupportPs);
+            _arrowsPcNativeSupportPs.SetValueList(choiceTerms, _currentPcNativeSupportPs);
         }
 
         void InitLanguageList()
@@ -347,8 +347,8 @@ namespace MoonscarsUI
             
             Debug.Log(string.Format("Submitted res at index {0} with value <{1}>", index, name));
             
-            var curRes = _availableResolutions[index];
-            Screen.SetResolution(curRes.width, curRes.height, Screen.fullScreenMode);  
+            var chosenRes = _availableResolutions[index];
+            Screen.SetResolution(chosenRes.width, chosenRes.height, Screen.fullScreenMode);  
             
             // The new size takes effect at the end of the frame, so this rebuild may still see the
             // old size. Update's size check rebuilds again once Screen reports the change.

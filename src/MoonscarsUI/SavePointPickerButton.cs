@@ -24,13 +24,13 @@ namespace MoonscarsUI
         /// </summary>
         public bool Init(string guid)
         {
-            var save = AssetDatabaseSO.Instance.SavePointsDatabase.GetSavePointInfo(guid);
-            if (!save.HasValue)
+            var savePointInfo = AssetDatabaseSO.Instance.SavePointsDatabase.GetSavePointInfo(guid);
+            if (!savePointInfo.HasValue)
             {
                 Debug.LogError("SavePointPickerButton::Init() - no info found for provided guid");
                 return false;
             }
-            SavePointInfo = save.Value;
+            SavePointInfo = savePointInfo.Value;
             _label.text = SavePointInfo.NameLocalized;
             _label.SetLocalizedFont();
             return true;

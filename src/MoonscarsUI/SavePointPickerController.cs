@@ -252,9 +252,9 @@ namespace MoonscarsUI
 			// last is 0, then stretches it to the range -0.1..1.1. With 5 buttons, index 1 gives
 			// 0.75, which becomes 0.8. Max(1, …) avoids dividing by zero when there is a single
 			// button.
-			float popupPosition = 1f - (float)_activeButtons.IndexOf(button) / Mathf.Max(1, _activeButtons.Count-1);
-			popupPosition = Mathf.Lerp(-0.1f, 1.1f, popupPosition);
-			_scrollbar.value = popupPosition;
+			float scrollValue = 1f - (float)_activeButtons.IndexOf(button) / Mathf.Max(1, _activeButtons.Count-1);
+			scrollValue = Mathf.Lerp(-0.1f, 1.1f, scrollValue);
+			_scrollbar.value = scrollValue;
 			_mapController.InjectSavePoint(button.SavePointInfo);
 		}
 		
@@ -269,9 +269,9 @@ namespace MoonscarsUI
 		
 		private void OnButtonGroupSelected(SavePointGroupPickerButton button)
 		{
-			float popupPosition = 1f - (float)_activeGroupButtons.IndexOf(button) / Mathf.Max(1, _activeGroupButtons.Count-1);
-			popupPosition = Mathf.Lerp(-0.1f, 1.1f, popupPosition);
-			_scrollbar.value = popupPosition;
+			float scrollValue = 1f - (float)_activeGroupButtons.IndexOf(button) / Mathf.Max(1, _activeGroupButtons.Count-1);
+			scrollValue = Mathf.Lerp(-0.1f, 1.1f, scrollValue);
+			_scrollbar.value = scrollValue;
 		}
 
 		private void Update()

@@ -37,11 +37,11 @@ public class SimpleCanvasGroupAlpha : MonoBehaviour
 		_endTime = _startTime + _duration;
 		if (_startAtRandom)
 		{
-			float num = Random.Range(0f, _duration);
+			float offset = Random.Range(0f, _duration);
 			// Shifting both ends back keeps the length but starts midway: duration 2, offset 0.5
 			// begins at 0.25 on the curve.
-			_startTime -= num;
-			_endTime -= num;
+			_startTime -= offset;
+			_endTime -= offset;
 		}
 	}
 

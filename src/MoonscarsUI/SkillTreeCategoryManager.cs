@@ -57,9 +57,9 @@ namespace MoonscarsUI
             // Iterates backwards so RemoveAt does not shift the entries still to visit.
             for (int i = _lines.Count - 1; i >= 0; i--)
             {
-                GameObject destroy = _lines[i];
+                GameObject line = _lines[i];
                 _lines.RemoveAt(i);
-                Destroy(destroy);
+                Destroy(line);
             }
 
             int gold = PlayerInventory.GoldCurrent;
