@@ -59,7 +59,7 @@ public class BossInfantHomingProjectile : ProjectileBase
         Destroy(base.gameObject, 0.5f);
         if (_spawnOnDestroy != null)
         {
-            GameObject obj = Instantiate(_spawnOnDestroy, base.transform.position, Quaternion.identity);
+            Instantiate(_spawnOnDestroy, base.transform.position, Quaternion.identity);
         }
         if (_rendererDisableOnDestroy != null)
         {

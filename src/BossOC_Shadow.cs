@@ -50,8 +50,7 @@ public class BossOC_Shadow : MonoBehaviour
 			BossOC_SpikeRay spikeRay = Object.Instantiate(_spikeRayPrefab, position, Quaternion.identity);
 			// A ray that misses returns Vector2.zero and still gets a list entry, so the indices
 			// line up with the spear loop.
-			Vector2 hitPoint = spikeRay.Init(rayDirection);
-			_spikeTargetPoints.Add(hitPoint);
+			_spikeTargetPoints.Add(spikeRay.Init(rayDirection));
 		}
 	}
 

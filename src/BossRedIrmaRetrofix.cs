@@ -18,7 +18,7 @@ public class BossRedIrmaRetrofix : MonoBehaviour
             activeSave.WorldData.SetMoonStatus(WorldData.EMoonStatus.Default);
             activeSave.WorldData.SetMoonhungerActive(value: false);
             activeSave.WorldData.SetMoonStatus(WorldData.EMoonStatus.Defeated);
-            Debug.Log((object)"<color=green>RETROFIX:</color> applying defeated moon when irma already dead but moon is still not");
+            Debug.Log("<color=green>RETROFIX:</color> applying defeated moon when irma already dead but moon is still not");
         }
         Destroy(base.gameObject);
     }

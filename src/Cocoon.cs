@@ -286,7 +286,7 @@ public class Cocoon : MonoBehaviour
         {
             for (int j = 0; j < amountPerTick && i < amount; j++, i++)
             {
-                var orb = Instantiate(orbPrefab, pos + (Vector3) UnityEngine.Random.insideUnitSphere * 0.1f, Quaternion.identity);
+                var orb = Instantiate(orbPrefab, pos + UnityEngine.Random.insideUnitSphere * 0.1f, Quaternion.identity);
                 orb.SetVelocity(Vector2.up * 2f + UnityEngine.Random.insideUnitCircle * 1.5f);
             }
             yield return new WaitForFixedUpdate();

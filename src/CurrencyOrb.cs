@@ -42,8 +42,6 @@ public class CurrencyOrb : MonoBehaviour
 		_absorbStartPosition = transform.position;
 
 		float startTime = Time.time;
-		// This local shadows the class constant of the same value.
-		float _absorbDistance = 1f;
 		// Flight time scales with distance: starting 0.5 units away gives 0.2 * 0.5 = 0.1 seconds.
 		float distanceMultiplier = Vector2.Distance(_absorbStartPosition, _playerTransform.position) / _absorbDistance;
 		float endTime = startTime + _absorbDuration * distanceMultiplier;

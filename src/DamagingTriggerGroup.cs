@@ -109,8 +109,7 @@ public class DamagingTriggerGroup : MonoBehaviour {
     [ContextMenu("Assign to children")]
     private void AssignToChildren() {
         DamagingTrigger[] componentsInChildren = GetComponentsInChildren<DamagingTrigger>(includeInactive: true);
-        DamagingTrigger[] array = componentsInChildren;
-        foreach (DamagingTrigger damagingTrigger in array) {
+        foreach (DamagingTrigger damagingTrigger in componentsInChildren) {
             damagingTrigger.AssignDamageGroup(this);
         }
     }
@@ -207,8 +206,7 @@ public class DamagingTriggerGroup : MonoBehaviour {
     /// </summary>
     protected virtual void OnDisable() {
         DamagingTrigger[] componentsInChildren = GetComponentsInChildren<DamagingTrigger>();
-        DamagingTrigger[] array = componentsInChildren;
-        foreach (DamagingTrigger damagingTrigger in array) {
+        foreach (DamagingTrigger damagingTrigger in componentsInChildren) {
             damagingTrigger.gameObject.SetActive(value: false);
         }
     }

@@ -45,8 +45,8 @@ public class HealthEntityBossChokran : HealthEntity
         {
             // Each hit expires on its own after _retentionTime, so the total covers only recent
             // damage.
-            _stackedDamage.Enqueue(new DamageRetained { DamageAmount = (int)damage, DamageExpireTime = Time.time + _retentionTime });
-            _stackedDamageTotal += (int)damage;
+            _stackedDamage.Enqueue(new DamageRetained { DamageAmount = intDamage, DamageExpireTime = Time.time + _retentionTime });
+            _stackedDamageTotal += intDamage;
         }
     }
 

@@ -56,8 +56,8 @@ public class HealthEntityBossInfant : HealthEntity
         }
         else
         {
-            _stackedDamage.Enqueue(new DamageRetained { DamageAmount = (int)damage, DamageExpireTime = Time.time + _retentionTime });
-            _stackedDamageTotal += (int)damage;
+            _stackedDamage.Enqueue(new DamageRetained { DamageAmount = intDamage, DamageExpireTime = Time.time + _retentionTime });
+            _stackedDamageTotal += intDamage;
         }
     }
 

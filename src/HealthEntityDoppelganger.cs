@@ -52,8 +52,8 @@ public class HealthEntityDoppelganger : HealthEntity
         }
         else
         {
-            _stackedDamage.Enqueue(new DamageRetained { DamageAmount = (int)damage, DamageExpireTime = Time.time + _retentionTime });
-            _stackedDamageTotal += (int)damage;
+            _stackedDamage.Enqueue(new DamageRetained { DamageAmount = intDamage, DamageExpireTime = Time.time + _retentionTime });
+            _stackedDamageTotal += intDamage;
         }
     }
 

@@ -57,10 +57,9 @@ public class HealthEntityPlayer : HealthEntity
             + _maxHealthAdd
             + AssetDatabaseSO.Instance.CloningSystemSettings.CollectibleBonusMaxHP * SaveSystem.SavesHandler.ActiveSave.PlayerData.CollectiblesFoundCountMaxHP;
 
-        float scMultiplier = _scMaxHealthMultiplier;
         // The multiplier scales only the actual max; e.g. 10 × 1.5 rounds to 15 HP while 10 stays
         // as the visible amount.
-        int availableMax = Mathf.RoundToInt(max * scMultiplier);
+        int availableMax = Mathf.RoundToInt(max * _scMaxHealthMultiplier);
 
         // The scaled value becomes the real maximum and the unscaled one the visible amount;
         // health keeps its ratio across the change.

@@ -13,8 +13,7 @@ public class KeySpritePlatformSpecific : MonoBehaviour
 
     private void UpdateImage()
     {
-        var sprite = AssetDatabaseSO.Instance.KeysUI.GetSprite(_key, InputPlatformSpecificController.Instance.CurrentPlatform);
-        _image.sprite = sprite;
+        _image.sprite = AssetDatabaseSO.Instance.KeysUI.GetSprite(_key, InputPlatformSpecificController.Instance.CurrentPlatform);
     }
 
     private void Instance_OnPlatformInputchanged(Constants.EPlatform obj)

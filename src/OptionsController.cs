@@ -159,7 +159,7 @@ public class OptionsController
         //  try to load options from file
         if (_fileOperator.CheckFileExists(k_fileName))
         {
-            string jsonFileData = null;
+            string jsonFileData;
 
             // load the data from the file
             jsonFileData = _fileOperator.Load(k_fileName);

@@ -135,7 +135,7 @@ public class PlayerController : UnitController
             }
             // Inside a save point zone the zone's forced grave spot is used instead of where the
             // player stands.
-            if ((UnityEngine.Object)Singleton<SceneController>.Instance.SavePointInPlayerZone == (UnityEngine.Object)null)
+            if (Singleton<SceneController>.Instance.SavePointInPlayerZone == null)
             {
                 _graveSafeSpawnPos = base.transform.position;
             }

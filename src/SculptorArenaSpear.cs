@@ -135,8 +135,7 @@ public class SculptorArenaSpear : ProjectileBase
             // Squaring the progress eases the turn in: it has done a quarter of the angle at the
             // halfway point.
             float zAngle = Mathf.Lerp(startZ, endZ, Mathf.Pow(percentage, 2));
-            Vector3 newEulerZ = new Vector3(0, 0, zAngle);
-            transform.localRotation = Quaternion.Euler(newEulerZ);
+            transform.localRotation = Quaternion.Euler(0, 0, zAngle);
 
             yield return null;
         }

@@ -19,12 +19,12 @@ public class TutorialController : Singleton<TutorialController>
     /// The ordered comparisons here and below depend on the declaration order of ETutorialStage, so
     /// reordering the enum changes these flags.
     /// </summary>
-    public bool CurrencyGlandsVisible => (int)CurrentStage >= (int)WorldData.ETutorialStage.WaitForBravery;
-    public bool BraverySystemActive => (int)CurrentStage > (int)WorldData.ETutorialStage.SpellUse;
+    public bool CurrencyGlandsVisible => CurrentStage >= WorldData.ETutorialStage.WaitForBravery;
+    public bool BraverySystemActive => CurrentStage > WorldData.ETutorialStage.SpellUse;
     public bool CloseCharacterMenuRestricted => CurrentStage == WorldData.ETutorialStage.SpellLearning;
     public bool SkillTreeBurstGlowing => CurrentStage == WorldData.ETutorialStage.SpellLearning;
     
-    public bool MagicDestructableAvailable => (int)CurrentStage <= (int)WorldData.ETutorialStage.SpellLearning;
+    public bool MagicDestructableAvailable => CurrentStage <= WorldData.ETutorialStage.SpellLearning;
     public bool MagicDestructableShowPopup => CurrentStage == WorldData.ETutorialStage.SpellUse;
 
     public bool SavePointShouldShowFirstSacrificePopup => SavesHandler.ActiveSave.WorldData.DoppelgangerCreationCount == 0;

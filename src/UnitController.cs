@@ -293,8 +293,7 @@ public class UnitController : MonoBehaviour
 		}
 		// Runs once from Start, after any ravenous scaling applied earlier, and multiplies on top
 		// of it.
-		float scaledMaxHP = (float)_healthEntity.MaxHP * SavesHandler.ActiveSave.WorldData.GetEnemyMaxHealthBonus();
-		_healthEntity.SetMaxHP(Mathf.RoundToInt(scaledMaxHP));
+		_healthEntity.SetMaxHP(Mathf.RoundToInt((float)_healthEntity.MaxHP * SavesHandler.ActiveSave.WorldData.GetEnemyMaxHealthBonus()));
 		float enemyBonePowederDropBonus = SavesHandler.ActiveSave.WorldData.GetEnemyBonePowederDropBonus();
 		_dropGoldRange.x = Mathf.RoundToInt((float)_dropGoldRange.x * enemyBonePowederDropBonus);
 		_dropGoldRange.y = Mathf.RoundToInt((float)_dropGoldRange.y * enemyBonePowederDropBonus);

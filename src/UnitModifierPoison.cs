@@ -22,9 +22,8 @@ public class UnitModifierPoison : UnitModifierBase
 	public override void OnUpdate(UnitController unitThis, HealthEntity healthEntity)
 	{
 		base.OnUpdate(unitThis, healthEntity);
-		bool wasKillingBlow;
 		// Damage is scaled by frame time, so DPS 10 over a 0.02 s frame deals 0.2.
-		healthEntity.TakeDamage(DPS * _damageModifier * Time.deltaTime, null, out wasKillingBlow, 0, false, false, true);
+		healthEntity.TakeDamage(DPS * _damageModifier * Time.deltaTime, null, out _, 0, false, false, true);
 	}
 
 	public override void OnEnd(UnitController unitThis, HealthEntity healthEntity)

@@ -13,8 +13,7 @@ public class UnitModifierReceiveDamageDelayed : UnitModifierBase
 		}
 		// With MultiplyPerSecondDuration set, DamageAtEnd 5 over a Duration of 3 deals 15.
 		float damage = ((!MultiplyPerSecondDuration) ? DamageAtEnd : (DamageAtEnd * Duration));
-		bool forceHurtAnimation;
-		healthEntity.TakeDamage(damage, null, out forceHurtAnimation, 0, false, false, true);
+		healthEntity.TakeDamage(damage, null, out _, 0, false, false, true);
 	}
 
 	public float DamageAtEnd;

@@ -23,8 +23,7 @@ public class UnitPawnEnemy18Warlord : UnitPawn
     /// </summary>
     private void OnAnimationCallbackDoBuff()
     {
-        var position = transform.position;
-        var pos = (Vector2) position;
+        var pos = (Vector2) transform.position;
         var units = IsFriendly
             ? Singleton<UnitsHandler>.Instance.ActiveFriendlyUnits
             : Singleton<UnitsHandler>.Instance.ActiveUnits;

@@ -18,13 +18,12 @@ public class UnitShaderSettings
     /// </summary>
     public static UnitShaderSettings Lerp(UnitShaderSettings a, UnitShaderSettings b, float t)
     {
-        UnitShaderSettings newInstance = new UnitShaderSettings
+        return new UnitShaderSettings
         {
             Exposure = Mathf.Lerp(a.Exposure, b.Exposure, t),
             Saturation = Mathf.Lerp(a.Saturation, b.Saturation, t),
             Brightness = Mathf.Lerp(a.Brightness, b.Brightness, t)
         };
-        return newInstance;
     }
 
     /// <summary>

@@ -78,8 +78,7 @@ namespace BehaviourStateMachine
 				}
 				else
 				{
-					UnitController closestUntriendly = _unitsHandler.GetClosestActive(selfPos, out _, false);
-					return closestUntriendly;
+					return _unitsHandler.GetClosestActive(selfPos, out _, false);
 				}
 			}
 		}

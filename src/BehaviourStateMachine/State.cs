@@ -153,21 +153,21 @@ namespace BehaviourStateMachine
 
 		public void AddActionEnter<T>() where T : StateActionBase
 		{
-			StateActionBase newInstance =(StateActionBase) ScriptableObjectNestable.CreateNestedInstance<T>(this, typeof(T).ToString());
+			StateActionBase newInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, typeof(T).ToString());
 
 			_actionsEnter.Add(newInstance);
 			ResetComplete();
 		}
 		public void AddActionUpdate<T>() where T : StateActionBase
 		{
-			StateActionBase newInstance = (StateActionBase)ScriptableObjectNestable.CreateNestedInstance<T>(this, typeof(T).ToString());
+			StateActionBase newInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, typeof(T).ToString());
 
 			_actionsUpdate.Add(newInstance);
 			ResetComplete();
 		}
 		public void AddActionExit<T>() where T : StateActionBase
 		{
-			StateActionBase newInstance = (StateActionBase)ScriptableObjectNestable.CreateNestedInstance<T>(this, typeof(T).ToString());
+			StateActionBase newInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, typeof(T).ToString());
 
 			_actionsExit.Add(newInstance);
 			ResetComplete();

@@ -57,8 +57,7 @@ namespace MoonscarsDialogue
             {
                 DialogueTransition transition = (DialogueTransition)connectedTransitions[i];
 
-                bool isTransitionOk = transition.Validate();
-                if (isTransitionOk)
+                if (transition.Validate())
                 {
                     DialogueNode nextLine = (DialogueNode)GetNodeInfo(transition.NodeEndID).Node;
 

@@ -124,13 +124,11 @@ namespace MoonscarsSkillTree
         {
             if (typeof(T) == typeof(SkillTreeNode))
             {
-                var nodeInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, "Spell Node");
-                return nodeInstance;
+                return ScriptableObjectNestable.CreateNestedInstance<T>(this, "Spell Node");
             }
             else if (typeof(T) == typeof(SkillTreeStartNode))
             {
-                var nodeInstance = ScriptableObjectNestable.CreateNestedInstance<T>(this, "Start Node");
-                return nodeInstance;
+                return ScriptableObjectNestable.CreateNestedInstance<T>(this, "Start Node");
             }
             else
             {

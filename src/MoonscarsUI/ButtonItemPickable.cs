@@ -62,12 +62,12 @@ namespace MoonscarsUI
                     // Stackable items show the amount currently held in the inventory.
                     _amountText.text = PlayerInventory.GetItemAmount(item).ToString();
                     _amountText.gameObject.SetActive(true);
-                    _amountTextBackground.gameObject.SetActive(true);
+                    _amountTextBackground.SetActive(true);
                 }
                 else
                 {
                     _amountText.gameObject.SetActive(false);
-                    _amountTextBackground.gameObject.SetActive(false);
+                    _amountTextBackground.SetActive(false);
                 }
             }
         }

@@ -13,12 +13,12 @@ namespace MoonscarsUI
             {
                 _amountText.text = amount.ToString();
                 _amountText.gameObject.SetActive(true);
-                _amountTextBackground.gameObject.SetActive(true);
+                _amountTextBackground.SetActive(true);
             }
             else
             {
                 _amountText.gameObject.SetActive(false);
-                _amountTextBackground.gameObject.SetActive(false);
+                _amountTextBackground.SetActive(false);
             }
 
             // Hold can be turned off per item.

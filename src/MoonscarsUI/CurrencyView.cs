@@ -49,7 +49,7 @@ namespace MoonscarsUI
 
             // The glands group appears only once the tutorial has made it visible; this is checked
             // on enable only.
-            _glandsParent.gameObject.SetActive(Singleton<TutorialController>.Instance.CurrencyGlandsVisible);
+            _glandsParent.SetActive(Singleton<TutorialController>.Instance.CurrencyGlandsVisible);
 
             WorldData.EReinforcementType reinforcementType = PlayerInventory.ReinforcementTypeCurrent;
             _bonePowderArrow.SetActive(reinforcementType == WorldData.EReinforcementType.BonePowder);

@@ -145,8 +145,7 @@ namespace NodeTree
         {
             // The generic type is not used here; subclasses override this to build the actual node
             // type.
-            NodeBase newNodeInstance = ScriptableObjectNestable.CreateNestedInstance<NodeBase>(this, "New Node");
-            return newNodeInstance;
+            return ScriptableObjectNestable.CreateNestedInstance<NodeBase>(this, "New Node");
         }
 
         /// <summary>
@@ -217,8 +216,7 @@ namespace NodeTree
 
         protected virtual LinkBase CreateLinkInstance()
         {
-            LinkBase newLinkInstance = ScriptableObjectNestable.CreateNestedInstance<LinkBase>(this, "Link");
-            return newLinkInstance;
+            return ScriptableObjectNestable.CreateNestedInstance<LinkBase>(this, "Link");
         }
 
         public virtual void DeleteLink(LinkBase target)

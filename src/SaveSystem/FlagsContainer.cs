@@ -108,8 +108,7 @@ namespace SaveSystem
         /// </summary>
         public void SetFlag<T>(string key, T value) where T : struct, IConvertible
         {
-            string valueStr = value.ToString();
-            SetFlag(key, valueStr);
+            SetFlag(key, value.ToString());
         }
 
         public void DeleteFlag(string key)

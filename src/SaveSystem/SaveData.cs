@@ -92,8 +92,7 @@ namespace SaveSystem
 
         public void SetUnitDead(UnitController unit, bool forever = false)
         {
-            var scene = unit.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(unit.gameObject.scene.name);
             sessionData.SetUnitDead(unit.UnitID, forever);
         }
 
@@ -123,43 +122,37 @@ namespace SaveSystem
 
         public void SetGoldPickupUsed(GoldPickup goldPickup)
         {
-            var scene = goldPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(goldPickup.gameObject.scene.name);
             sessionData.SetPickupUsed(goldPickup.GUID);
         }
 
         public bool GetIsGoldPickupUsed(GoldPickup goldPickup)
         {
-            var scene = goldPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(goldPickup.gameObject.scene.name);
             return sessionData.GetIsPickupUsed(goldPickup.GUID);
         }
 
         public void SetGlandPickupUsed(GlandPickup glandPickup)
         {
-            var scene = glandPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(glandPickup.gameObject.scene.name);
             sessionData.SetPickupUsed(glandPickup.GUID);
         }
 
         public bool GetIsGlandPickupUsed(GlandPickup glandPickup)
         {
-            var scene = glandPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(glandPickup.gameObject.scene.name);
             return sessionData.GetIsPickupUsed(glandPickup.GUID);
         }
 
         public void SetBonusPickupUsed(BonusPickup bonusPickup)
         {
-            var scene = bonusPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(bonusPickup.gameObject.scene.name);
             sessionData.SetPickupUsed(bonusPickup.GUID);
         }
 
         public bool GetIsBonusPickupUsed(BonusPickup bonusPickup)
         {
-            var scene = bonusPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(bonusPickup.gameObject.scene.name);
             return sessionData.GetIsPickupUsed(bonusPickup.GUID);
         }
 
@@ -181,15 +174,13 @@ namespace SaveSystem
 
         public void SetItemPikcupUsed(ItemPickup itemPickup)
         {
-            var scene = itemPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(itemPickup.gameObject.scene.name);
             sessionData.SetPickupUsed(itemPickup.GUID);
         }
 
         public bool GetIsItemPickupUsed(ItemPickup itemPickup)
         {
-            var scene = itemPickup.gameObject.scene;
-            var sessionData = GetLevelDataInstance(scene.name);
+            var sessionData = GetLevelDataInstance(itemPickup.gameObject.scene.name);
             return sessionData.GetIsPickupUsed(itemPickup.GUID);
         }
         #endregion

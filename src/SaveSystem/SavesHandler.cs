@@ -127,7 +127,7 @@ namespace SaveSystem
             }
             
             SaveData dataToReturn = null;
-            string json = null;
+            string json;
             
             
 
