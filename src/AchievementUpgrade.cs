@@ -17,7 +17,7 @@ public class AchievementUpgrade : AchievementBase
 
         // Caps per type: Health 8, Damage 4, anything else 6; reaching the cap completes even if
         // the target level is higher.
-        int maxLevel = type == EPlayerUpgradeTypes.Health ? 8 : (type == EPlayerUpgradeTypes.Damage ? 4 : 6);
+        int maxLevel = type == EPlayerUpgradeTypes.Health ? MaxUpgradesHealth : (type == EPlayerUpgradeTypes.Damage ? MaxUpgradesDamage : MaxUpgradesMana);
         if (_targetUpgradeType == type)
         {
             if (level >= _targetUpgradeLevel || level >= maxLevel)

@@ -9,7 +9,7 @@ public class AchievementWeaponDiscovered : AchievementBase
     {
         // Counts all discovered weapons in the active save; the passed weapon type is not used.
         // Completes at 7 or more.
-        if (SavesHandler.ActiveSave.PlayerData.DiscoveredWeapons.Count >= 7)
+        if (SavesHandler.ActiveSave.PlayerData.DiscoveredWeapons.Count >= WeaponTypesCount)
         {
             CompleteAchievement();
         }

@@ -65,11 +65,11 @@ public class BossIrmaMoonRay : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		float rayLength = 10f;
+		float rayLength = _maxDistance;
 		RaycastHit2D? hit = null;
 		// Uses a pool array shared through Constants, so _hitPool[0] must be read right away,
 		// before any other raycast overwrites it.
-		if (Physics2D.Raycast(base.transform.position, base.transform.up, _contactFilter, _hitPool, 10f) > 0)
+		if (Physics2D.Raycast(base.transform.position, base.transform.up, _contactFilter, _hitPool, _maxDistance) > 0)
 		{
 			rayLength = _hitPool[0].distance;
 			hit = _hitPool[0];

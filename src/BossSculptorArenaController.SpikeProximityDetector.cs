@@ -11,7 +11,7 @@ public class SpikeProximityDetector : MonoBehaviour
     /// </summary>
     private int _insideCount;
 
-    private const int _maskSpikes = 16;
+    private const int _maskSpikes = (int)EDamageReceiverLayer.Spike;
 
     public bool IsOverlappingSpikes => _insideCount > 0;
 

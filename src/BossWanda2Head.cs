@@ -179,7 +179,7 @@ public class BossWanda2Head : MonoBehaviour
 				{
 					// The turn is capped at _maxTurnRate degrees per second. With 10 and a 0.02 s
 					// step, that is 0.2 degrees each step.
-					toTarget = Vector3.RotateTowards(_rb.velocity, toTarget, _maxTurnRate * Time.fixedDeltaTime * (MathF.PI / 180f), 0f);
+					toTarget = Vector3.RotateTowards(_rb.velocity, toTarget, _maxTurnRate * Time.fixedDeltaTime * Mathf.Deg2Rad, 0f);
 					_rb.velocity = toTarget.normalized * _speed;
 					_spriteRenderer.flipX = toTarget.x < 0f;
 				}

@@ -62,7 +62,7 @@ public class Ladder : MonoBehaviour
         // Snaps 0.06 units beside the ladder centre, on the side opposite the facing direction,
         // and clamps height to the base and 0.08 below the top rail, so the climb loop starts
         // inside its own bounds.
-        _attachedBody.position = new Vector2(transform.position.x + 0.06f * (_toLeft ? 1 : -1), Mathf.Clamp(_attachedBody.position.y, transform.position.y, _pointTopRail.transform.position.y - 0.08f));
+        _attachedBody.position = new Vector2(transform.position.x + Constants.Animations.LadderOffsetX * (_toLeft ? 1 : -1), Mathf.Clamp(_attachedBody.position.y, transform.position.y, _pointTopRail.transform.position.y - 0.08f));
         _attachedPlayer.SetOnLadder(true, 0, this);
 
         _moveCoroutine = StartCoroutine(CMoveOnLadder());
@@ -148,7 +148,7 @@ public class Ladder : MonoBehaviour
             {
                 // Climbs at 0.9 units per second; the frame deltaTime is used although the loop
                 // waits for fixed steps.
-                var currentMove = Time.deltaTime * 0.9f;
+                var currentMove = Time.deltaTime * Constants.Physics.LadderClimbSpeed;
                 MoveUpAvailable = newPos.y + currentMove < _pointTopRail.position.y;
                 // The lower bound sits 0.08 below the base so the bottom exit is reached after the
                 // player passes the ladder origin.

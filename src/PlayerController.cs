@@ -106,7 +106,7 @@ public class PlayerController : UnitController
     {
         while (true)
         {
-            yield return new WaitForSeconds(2f);
+            yield return new WaitForSeconds(_graveCheckTimeInterval);
             bool onTimedGround = false;
             bool inAir = false;
             int stableChecks = 0;
@@ -353,12 +353,12 @@ public class PlayerController : UnitController
         base.Update();
         // Unscaled time keeps hold thresholds working while time scale is slowed or paused.
         // Clearing the flag makes each hold fire only once.
-        if (_isAttackLightInputDown && UnityEngine.Time.unscaledTime > _attackLightInputDownTimestamp + 0.35f)
+        if (_isAttackLightInputDown && UnityEngine.Time.unscaledTime > _attackLightInputDownTimestamp + Constants.Input.InputDelayChargedAttacks)
         {
             _isAttackLightInputDown = false;
             _playerPawn.AttackAsPlayerCharged1();
         }
-        if (_isDashInputDown && UnityEngine.Time.unscaledTime > _dashInputDownTimestamp + 0.35f)
+        if (_isDashInputDown && UnityEngine.Time.unscaledTime > _dashInputDownTimestamp + Constants.Input.InputDelayLongDash)
         {
             _isDashInputDown = false;
             _playerPawn.DoLongDash(newValue: true);

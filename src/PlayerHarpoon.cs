@@ -111,7 +111,7 @@ public class PlayerHarpoon : MonoBehaviour
 
 	private void OnEnable()
 	{
-		_autoDestoryTime = Time.fixedTime + 10f;
+		_autoDestoryTime = Time.fixedTime + _autoDestroyDuration;
 	}
 
 	private void FixedUpdate()

@@ -100,7 +100,7 @@ public static class PlayerInventory
     public static InventoryEntry ItemsOwning => _itemsOwning;
 
     public static PlayerItemSpell[] SpellsEquipped => _spellsEquipped;
-    static PlayerItemSpell[] _spellsEquipped = new PlayerItemSpell[3];
+    static PlayerItemSpell[] _spellsEquipped = new PlayerItemSpell[Constants.PlayerRelated.SpellSlotsCount];
 
     public static PlayerItemWeapon CloneWeapon => _weaponClone;
     public static PlayerItemWeapon LastWeapon => _lastWeapon;
@@ -108,7 +108,7 @@ public static class PlayerInventory
     static PlayerItemWeapon _lastWeapon;
 
     public static PlayerItemAmulet[] AmuletsEquipped => _amuletsEquipped;
-    static PlayerItemAmulet[] _amuletsEquipped = new PlayerItemAmulet[3];
+    static PlayerItemAmulet[] _amuletsEquipped = new PlayerItemAmulet[Constants.PlayerRelated.AmuletSlotsCount];
 
     public static int DEBUG_ForcedWeaponGenerationTier = -1;
     public static event Action<int> OnManaUpgradePicked;
@@ -420,7 +420,7 @@ public static class PlayerInventory
         if (_lastWeapon == null)
         {
             // Range(0, 7) on ints excludes 7, so types 1 to 7 are chosen.
-            type = (Constants.PlayerRelated.EPlayerWeaponType)(UnityEngine.Random.Range(0, 7) + 1);
+            type = (Constants.PlayerRelated.EPlayerWeaponType)(UnityEngine.Random.Range(0, Constants.PlayerRelated.WeaponTypesCount) + 1);
         }
         else
         {
@@ -446,7 +446,7 @@ public static class PlayerInventory
             do
             {
                 hasType = false;
-                type = (Constants.PlayerRelated.EPlayerWeaponType)(UnityEngine.Random.Range(0, 7) + 1);
+                type = (Constants.PlayerRelated.EPlayerWeaponType)(UnityEngine.Random.Range(0, Constants.PlayerRelated.WeaponTypesCount) + 1);
 
                 for (int j = 0; j < i; j++)
                 {

@@ -311,7 +311,7 @@ public class UnitController : MonoBehaviour
 	{
 		// Enrage happens once, the first time health drops below 75 percent of the total. For
 		// example, with a total of 200 the threshold is 150.
-		if (_canBeEnraged && !_isEnraged && current < 0.75f * (float)total)
+		if (_canBeEnraged && !_isEnraged && current < Constants.AI.EnragedThreshold * (float)total)
 		{
 			_isEnraged = true;
 			EnableEnraged();

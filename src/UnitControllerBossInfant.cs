@@ -296,7 +296,7 @@ public class UnitControllerBossInfant : UnitController
 		{
 			// Checks run at most every 0.5 s; the time steps forward in fixed amounts, so after a
 			// long pause several checks run back to back.
-			_nextCheckTime += 0.5f;
+			_nextCheckTime += _checkInterval;
 			// Moves away only when the player is closer than _stage0PosChangeDistance and at least
 			// _stage0PosChangeInterval seconds have passed since the last move.
 			if (_lastChangePosTime + _stage0PosChangeInterval < Time.time && Vector2.Distance(base.transform.position, _playerController.BehaviourRaycastTarget.position) < _stage0PosChangeDistance)

@@ -244,7 +244,7 @@ public class UnitControllerLaiosHead : UnitController
 		{
 			// Adds to the previous check time rather than to now, so the checks stay on a 0.5 s
 			// grid. After a long stall the checks run every frame until that time catches up.
-			_nextCheckTime += 0.5f;
+			_nextCheckTime += _checkInterval;
 			// Moves away when the player is within 2 units, at most once per _posChangeInterval,
 			// and only when the behaviour flag allows it.
 			if (_lastChangePosTime + _posChangeInterval < Time.time && _changePosDisabledFlag.Value == 0f && Vector2.Distance(base.transform.position, _playerController.BehaviourRaycastTarget.position) < 2f)

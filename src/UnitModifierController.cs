@@ -54,7 +54,7 @@ public class UnitModifierController : MonoBehaviour
 			else
 			{
 				// Adds no delay, so buildups are never blocked by this gate as things stand.
-				_nextBuildupApplyTime = Time.time + 0.0f;
+				_nextBuildupApplyTime = Time.time + Constants.PlayerRelated.BuildupApplyCooldown;
 			}
 		}
 

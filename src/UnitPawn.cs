@@ -410,7 +410,7 @@ public class UnitPawn : MonoBehaviour
             }
             else if (movementCheckType == EMovementAvailabilityCheckType.WallAndShallowFalls)
             {
-                fallDistance = 1.2f;
+                fallDistance = Constants.AI.MoveCheckShallowFallDepth;
             }
             hits = Physics2D.Raycast(originPos, Vector2.down, contactFilter, Constants.Physics.RaycastHit2DPool, fallDistance);
 
@@ -479,7 +479,7 @@ public class UnitPawn : MonoBehaviour
         if (_targetRunPos != Vector2.zero)
         {
             // The target counts as reached within 0.1 on x only. Vertical distance is ignored.
-            if (Mathf.Abs(transform.position.x - _targetRunPos.x) < 0.1f)
+            if (Mathf.Abs(transform.position.x - _targetRunPos.x) < Constants.AI.MoveTargetProximityRange)
             {
                 // target pos reached
                 SetTargetMove(Vector2.zero);
@@ -656,7 +656,7 @@ public class UnitPawn : MonoBehaviour
             var emission = _enragedIndicator.emission;
             // The enraged particles emit only while health is below 75% of the total. Example:
             // total 100 turns them on under 75.
-            emission.enabled = current < 0.75f * total;
+            emission.enabled = current < Constants.AI.EnragedThreshold * total;
         }
     }
 

@@ -151,7 +151,7 @@ public class UnitPawnAirborne : UnitPawn
 		Vector2 desiredVelocity = (flyTarget - position) * _speedCoef;
 		// Once within the jitter radius plus 0.1 the target is cleared, and the flier keeps
 		// hovering around _lastTargetFlyPos.
-		if (Vector2.Distance(position, _targetRunPos + new Vector2(0f, _flightTargetAddAltitude)) < 0.1f + _targetPositionRandomizedRadius)
+		if (Vector2.Distance(position, _targetRunPos + new Vector2(0f, _flightTargetAddAltitude)) < Constants.AI.MoveTargetProximityRange + _targetPositionRandomizedRadius)
 		{
 			SetTargetMove(Vector2.zero);
 		}

@@ -44,7 +44,7 @@ public class UnitPawnBoss2 : UnitPawn
 	private List<Vector2> _spikeTargetPoints = new List<Vector2>();
 
 	/// <summary>
-	/// Horizontal bounds for shadow spawns; the clamp below uses the same numbers written out.
+	/// Horizontal bounds for shadow spawns, used by the clamp below.
 	/// </summary>
 	private const float _shadowLeftLimit = -142.5155f;
 
@@ -69,7 +69,7 @@ public class UnitPawnBoss2 : UnitPawn
 		// player on the far side; z -1.1 sets draw depth.
 		float side = Mathf.Sign(playerTargetUnit.BehaviourRaycastTarget.position.x - base.BehaviourRaycastTarget.position.x);
 		Vector3 position = playerTargetUnit.transform.position + new Vector3(_shadowSpacing * side, 0f, -1.1f);
-		position.x = Mathf.Clamp(position.x, -142.5155f, -134.9978f);
+		position.x = Mathf.Clamp(position.x, _shadowLeftLimit, _shadowRightLimit);
 		position.y = _shadowSpawnPosY;
 		UnityEngine.Object.Instantiate(_shadowPrefab, position, Quaternion.identity, base.transform.parent).Init(playerTargetUnit);
 	}

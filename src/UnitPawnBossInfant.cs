@@ -127,7 +127,7 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 		_movementAvailabilityCheckTriggers = checkTriggers;
 		// A checkType of 0 skips the wall and fall check; a blocked direction turns the request
 		// into "no target".
-		if (checkType != 0 && pos != Vector2.zero)
+		if (checkType != EMovementAvailabilityCheckType.None && pos != Vector2.zero)
 		{
 			_movementAvailabilityCheckTimestamp = Time.time;
 			bool toRight = pos.x - base.transform.position.x > 0f;

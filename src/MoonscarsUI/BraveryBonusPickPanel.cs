@@ -109,7 +109,7 @@ namespace MoonscarsUI
 
                 // The popup is delayed half a second with input disabled, and Init reruns when it
                 // closes so selection returns to the panel.
-                Singleton<ScreenUIController>.Instance.DisableInputTemporarily(0.5f, () =>
+                Singleton<ScreenUIController>.Instance.DisableInputTemporarily(Constants.UI.InputLockTimeGeneric, () =>
                 {
                     Singleton<ScreenUIController>.Instance.TutorialUIController.ShowPopupSpiteMoonThreat(() => { Init(); });
                 });

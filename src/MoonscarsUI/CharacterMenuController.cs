@@ -60,7 +60,7 @@ namespace MoonscarsUI
 			// lock, and closing it forces the skill tree tab.
 			if (Singleton<TutorialController>.Instance.CurrentStage == WorldData.ETutorialStage.SpellLearning)
 			{
-				Singleton<ScreenUIController>.Instance.DisableInputTemporarily(0.5f, () => 
+				Singleton<ScreenUIController>.Instance.DisableInputTemporarily(Constants.UI.InputLockTimeGeneric, () => 
 				{
 					Singleton<ScreenUIController>.Instance.TutorialUIController.ShowPopupBurst(OnTutorialBurstPopupClosed);
 				});

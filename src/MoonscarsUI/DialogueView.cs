@@ -41,7 +41,7 @@ namespace MoonscarsUI
         /// </summary>
         private void OnSubmit()
         {
-            if (_onEnableTimestamp + 0.2f < Time.unscaledTime) // Prevent close instantly after open because of input system mix.
+            if (_onEnableTimestamp + Constants.UI.DialogueAcceptInterval < Time.unscaledTime) // Prevent close instantly after open because of input system mix.
             {
                 OnClosed?.Invoke();
                 // The view destroys itself after the event, so listeners must not keep using it.

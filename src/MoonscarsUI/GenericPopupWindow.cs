@@ -228,7 +228,7 @@ namespace MoonscarsUI
             if (_okButton != null) StartCoroutine(CDelayedSelect());
 
             // Input is briefly ignored so the press that opened the popup cannot also confirm it.
-            if (Singleton<ScreenUIController>.Instance != null) Singleton<ScreenUIController>.Instance.DisableInputTemporarily(.5f);
+            if (Singleton<ScreenUIController>.Instance != null) Singleton<ScreenUIController>.Instance.DisableInputTemporarily(Constants.UI.InputLockTimeGeneric);
 
             UISoundPlayer.PlayUISound(_openSound);
         }

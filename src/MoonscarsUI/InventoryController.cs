@@ -495,7 +495,7 @@ namespace MoonscarsUI
             {
                 tutorial.InventoryFirstTimeOpened = true;
 
-                Singleton<ScreenUIController>.Instance.DisableInputTemporarily(0.5f, () =>
+                Singleton<ScreenUIController>.Instance.DisableInputTemporarily(Constants.UI.InputLockTimeGeneric, () =>
                 {
                     Singleton<ScreenUIController>.Instance.TutorialUIController.ShowPopupInventory(() =>
                     {

@@ -110,7 +110,7 @@ namespace MoonscarsUI
             }
 
             // The limit shown here must match the limit of 5 checked in OnMarkerInput.
-            _markersText.text = string.Format(k_markersTextFormat.ToLocalized(), _customIndicators.Count, 5);
+            _markersText.text = string.Format(k_markersTextFormat.ToLocalized(), _customIndicators.Count, Constants.UI.MaxMapCustomMarks);
             _markersText.SetLocalizedFont();
         }
 
@@ -154,7 +154,7 @@ namespace MoonscarsUI
 
             if (_mapElementHovering == null)
             {
-                if (_customIndicators.Count < 5)
+                if (_customIndicators.Count < Constants.UI.MaxMapCustomMarks)
                 {
                     // If zoomed in we need to compensate as this distance will have doubled
                     Vector2 posWorldSpace = -(_scrollPositionActual * (_zoomedIn ? 0.5f : 1f)) / _scaleActual;

@@ -170,7 +170,7 @@ namespace MoonscarsUI
                 save.WorldData.TutorialSavePointFirstTimeOpened = true;
                 // The short input block stops the opening press from dismissing the tutorial popup
                 // at once.
-                ScreenUIController.Instance.DisableInputTemporarily(0.5f, () =>
+                ScreenUIController.Instance.DisableInputTemporarily(Constants.UI.InputLockTimeGeneric, () =>
                 {
                     ScreenUIController.Instance.TutorialUIController.ShowPopupSavepoint(() =>
                     {

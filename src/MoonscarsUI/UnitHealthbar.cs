@@ -171,7 +171,7 @@ namespace MoonscarsUI
             }
             // The enraged state starts once, the first time health drops below 75%, and only for
             // entities that request it.
-            if (newFill < 0.75f && _healthEntity.HealthbarShowEnraged)
+            if (newFill < Constants.AI.EnragedThreshold && _healthEntity.HealthbarShowEnraged)
             {
                 if (!_isEnraged)
                 {

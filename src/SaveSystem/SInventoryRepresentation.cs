@@ -41,9 +41,9 @@ namespace SaveSystem
             {
                 ManaBlocksAvailable = AssetDatabaseSO.Instance.CloningSystemSettings.ManaBlocksAvailableStart,
                 ItemsOwningGUIDs = new InventoryEntryRepresentation(),
-                EquippedSpellsGUIDs = new string[3],
-                EquippedWeaponsGUIDs = new string[3],
-                EquippedAmuletsGUIDs = new string[3]
+                EquippedSpellsGUIDs = new string[PlayerRelated.SpellSlotsCount],
+                EquippedWeaponsGUIDs = new string[PlayerRelated.WeaponSlotsCount],
+                EquippedAmuletsGUIDs = new string[PlayerRelated.AmuletSlotsCount]
             };
             return representation;
         }
