@@ -59,7 +59,7 @@ namespace MoonscarsUI
             if (action == null) 
             {
                 Debug.LogError("OptionsElementRebindable::StartRebinding() - not action reference!");
-                StopWithoutOperation();
+                EndRebinding();
                 return;
             }
 
@@ -238,10 +238,10 @@ namespace MoonscarsUI
             }
 
             if (_rebindingCount == 0)
-                StopWithoutOperation();
+                EndRebinding();
         }
 
-        private void StopWithoutOperation()
+        private void EndRebinding()
         {
             _imagePlatformSpecific.gameObject.SetActive(true);
             _hintQuestion.gameObject.SetActive(false);
@@ -274,11 +274,8 @@ namespace MoonscarsUI
 
             Debug.Log("On rebind stop: " + gameObject.name);
 
-            _imagePlatformSpecific.gameObject.SetActive(true);
-            _hintQuestion.gameObject.SetActive(false);
-
             // The panel hears about the stop before the image is redrawn with the new binding.
-            OnStopRebinding?.Invoke(this);
+            EndRebinding();
 
             _imagePlatformSpecific.UpdateImage(false);
         }
