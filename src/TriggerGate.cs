@@ -162,17 +162,15 @@ public class TriggerGate : MonoBehaviour
                 }
             }
 
-            // The flag is written before the query check, so a failed query still marks the gate
-            // as used.
-            if (!string.IsNullOrEmpty(_useFlag))
-            {
-                SavesHandler.ActiveSave.GlobalFlags.SetFlag(_useFlag, true);
-            }
-
             if (_querySetList != null)
             {
                 if (!_querySetList.Validate())
                     return;
+            }
+
+            if (!string.IsNullOrEmpty(_useFlag))
+            {
+                SavesHandler.ActiveSave.GlobalFlags.SetFlag(_useFlag, true);
             }
 
             StartCoroutine(IDelayedTrigger());

@@ -126,7 +126,23 @@ namespace Game.Tests
             Engine.SetField(gate, "_eventTree", tree);
             area.gameObject.SetActive(true);
 
+            // A gate whose query fails opens nothing, and is not marked as used for the next load.
+            PlayerTrigger sealedArea = TriggerArea("SealedArea", typeof(TriggerGate));
+            TriggerGate sealedGate = sealedArea.GetComponent<TriggerGate>();
+            QuerySetList sealedQuery = ScriptableObject.CreateInstance<QuerySetList>();
+            sealedQuery.AddNew<EventTreeQuerySet>("Query Set").List.Add(FlagIs("key_found", true));
+            Engine.SetField(sealedGate, "_collisionTriggers", new List<PlayerTrigger> { sealedArea });
+            Engine.SetField(sealedGate, "_triggerReceivers", new TriggerReceiver[0]);
+            Engine.SetField(sealedGate, "_spawnerDeaths", new List<UnitSpawner>());
+            Engine.SetField(sealedGate, "_cocoonDeaths", new List<Cocoon>());
+            Engine.SetField(sealedGate, "_useFlag", "sealed_used");
+            Engine.SetField(sealedGate, "_setFlagKey", "sealed_opened");
+            Engine.SetField(sealedGate, "_querySetList", sealedQuery);
+            sealedArea.gameObject.SetActive(true);
+
             Engine.Step(10);
+            Assert.Null(Flag("sealed_used"));
+            Assert.Null(Flag("sealed_opened"));
             Assert.Equal(true, Flag("gate_used"));
             Assert.Equal(true, Flag("story_started"));
             Assert.Equal(true, Flag("branch_yes"));
