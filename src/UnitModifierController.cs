@@ -64,12 +64,12 @@ public class UnitModifierController : MonoBehaviour
 			if (_activeModifiers.Contains(modifier))
 			{
 				UnregisterModifierSelf(modifier);
+			}
 
-				if (_lateUnregisterCoroutines.ContainsKey(modifier))
-				{
-					StopCoroutine(_lateUnregisterCoroutines[modifier]);
-					_lateUnregisterCoroutines.Remove(modifier);
-				}
+			if (_lateUnregisterCoroutines.ContainsKey(modifier))
+			{
+				StopCoroutine(_lateUnregisterCoroutines[modifier]);
+				_lateUnregisterCoroutines.Remove(modifier);
 			}
 		}
 

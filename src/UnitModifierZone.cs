@@ -53,8 +53,8 @@ public class UnitModifierZone : MonoBehaviour
 
 	private void OnPlayerExit(PlayerTrigger trigger, PlayerController player)
 	{
-		// When disabled, OnDisable has already stripped the effects and cleared the list, so
-		// stripping here again would double the unregister.
+		// When disabled, OnDisable has already stripped the effects, so stripping here again would
+		// double the unregister.
 		if (base.enabled)
 		{
 			StripEffects(player);
@@ -113,8 +113,5 @@ public class UnitModifierZone : MonoBehaviour
 		{
 			StripEffects(_unitList[i]);
 		}
-		// The list is cleared after stripping, so units that stay inside while the zone is
-		// disabled are forgotten until they enter again.
-		_unitList.Clear();
 	}
 }

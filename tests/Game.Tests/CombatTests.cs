@@ -121,6 +121,15 @@ namespace Game.Tests
             Assert.Equal(-10f, enemy.HealthEntity.CurrentHP);
             CombatKit.Seconds(10f);
             Assert.True(enemy == null);
+
+            // A unit gone at once after its death, as when the player leaves the area, still pays.
+            enemy = SpawnEnemy(player, "ghoul_2", 30, "_dropGoldChance", 1f, "_dropGoldRange", new Vector2Int(4, 4));
+            gold = PlayerInventory.GoldCurrent;
+            claw.transform.position = HurtBoxOf(enemy);
+            CombatKit.Swing(claw);
+            Object.Destroy(enemy.gameObject);
+            Engine.Step(30);
+            Assert.Equal(gold + 4, PlayerInventory.GoldCurrent);
         }
 
         [Fact]
@@ -145,6 +154,10 @@ namespace Game.Tests
             float hp = health.CurrentHP;
             CombatKit.Seconds(0.5f);
             Assert.Equal(hp, health.CurrentHP);
+            // Back on, it poisons the player who stayed in it.
+            pool.enabled = true;
+            Assert.Contains(poison, modifiers.ActiveModifiers);
+            pool.enabled = false;
 
             // A spring heals 5 at once, then 10 a second for a second.
             UnitModifierHeal regeneration = CombatKit.Modifier<UnitModifierHeal>(Buff | Timed, 1f, "HealPerSecond", 10f);
@@ -165,6 +178,14 @@ namespace Game.Tests
             Assert.Equal(0.5f, player.UnitPawn.MoveSpeedModifierMultiplier);
             CombatKit.Seconds(1.1f);
             Assert.Equal(1f, player.UnitPawn.MoveSpeedModifierMultiplier);
+
+            // A slowing mire switched off and on again slows for a full second from then.
+            UnitModifierZone mire = CombatKit.Zone(player.transform.position, slow);
+            CombatKit.Seconds(0.5f);
+            mire.enabled = false;
+            mire.enabled = true;
+            CombatKit.Seconds(0.7f);
+            Assert.Equal(0.5f, player.UnitPawn.MoveSpeedModifierMultiplier);
             Assert.True(_errors.Count == 0, string.Join("\n", _errors.Distinct()));
         }
 
