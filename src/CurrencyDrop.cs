@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Particle stream that flies from a source unit to a target unit; the currency is credited once,
-/// when the stream starts, not when it lands.
+/// at Init, not when the stream lands.
 /// </summary>
 public class CurrencyDrop : MonoBehaviour
 {
@@ -44,14 +44,8 @@ public class CurrencyDrop : MonoBehaviour
 
     IEnumerator CAbsorb()
 	{
-		// Short pause before the stream shows; the full amount is added to the inventory right
-		// after it.
-		yield return new WaitForSeconds(0.25f);
-		_endingPos.position = _targetUnit.position;
-		_shapeModule.position = _parentUnit.position - _endingPos.position;
-		_emissionModule.enabled = true;
-		_particleSystem.gameObject.SetActive(true);
-
+		// The full amount is added to the inventory at once, so it stands even when a unit is gone
+		// before the stream shows after its short pause.
 		if (_dropType == EDropType.BonePowder)
 		{
 			PlayerInventory.AddGoldCurrentInstance(_dropAmount);
@@ -60,6 +54,12 @@ public class CurrencyDrop : MonoBehaviour
 		{
 			PlayerInventory.AddGlands(_dropAmount);
 		}
+
+		yield return new WaitForSeconds(0.25f);
+		_endingPos.position = _targetUnit.position;
+		_shapeModule.position = _parentUnit.position - _endingPos.position;
+		_emissionModule.enabled = true;
+		_particleSystem.gameObject.SetActive(true);
 	}
 
 
