@@ -63,9 +63,8 @@ namespace MoonscarsUI
                 return;
             }
 
-            // With no composite name, each binding in the loop starts its own whole-action rebind,
-            // and the counter rises once per binding. With a name, only parts with that name are
-            // rebound, each by its own index.
+            // With no composite name, the first binding starts one whole-action rebind and the loop
+            // ends. With a name, only parts with that name are rebound, each by its own index.
             var inputBindingList = action.bindings;
             for (int i = 0; i < inputBindingList.Count; i++)
             {
@@ -96,6 +95,7 @@ namespace MoonscarsUI
                             .Start();
 
                         Debug.Log("start rebinding operation");
+                        break;
                     }
                     else if (_compositeBindingName == inputBindingList[i].name)
                     {
@@ -179,6 +179,7 @@ namespace MoonscarsUI
                             .Start();
 
                         Debug.Log("start rebinding operation");
+                        break;
                     }
                     else if (_compositeBindingName == inputBindingList[i].name)
                     {

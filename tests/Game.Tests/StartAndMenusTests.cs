@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using I2.Loc;
 using MoonscarsUI;
 using MoonscarsUI.MainMenu;
@@ -205,6 +206,15 @@ namespace Game.Tests
             Assert.Null(JumpPrompt());
             Assert.Equal("<XInputController>/buttonSouth", JumpRow().transform.Find("KeyImage").GetComponent<Image>().sprite.name);
             Assert.Equal("KeySprites_xBox", JumpRow().transform.parent.Find("HintReset").GetComponent<TMP_Text>().spriteAsset.name);
+
+            // Opened again, the interact row, of two bindings, rebinds its first on one press and
+            // keeps the other.
+            Type("gamepad/buttoneast", "gamepad/buttonsouth");
+            Type(Enumerable.Repeat("gamepad/dpad/down", 8).ToArray());
+            Type("gamepad/buttonsouth", "gamepad/buttonnorth");
+            InputAction interact = PlayerInputNewUniversal.Instance.PlayerActionsAssetInstance.PlayerActionsGamepadXBOX.Action;
+            Assert.Equal("<XInputController>/buttonNorth", interact.bindings[0].effectivePath);
+            Assert.Equal("<XInputController>/leftStick/up", interact.bindings[1].effectivePath);
         }
 
         [Fact]
