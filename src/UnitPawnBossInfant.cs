@@ -366,9 +366,9 @@ public class UnitPawnBossInfant : UnitPawnAirborne
 				return;
 			}
 			FixedUpdateAir();
-			// Spike receivers come back on once the flier reaches its target height point within
-			// 0.12 while movement is not aborted.
-			if (!_damageReceiverSpikes.activeSelf && !_movementAborted && Vector2.Distance(_targetRunPos - new Vector2(0f, 0f - _flightTargetAddAltitude), _rigidBody2d.position) < 0.12f)
+			// Spike receivers come back on once the flier reaches its last target height point
+			// within 0.12 while movement is not aborted.
+			if (!_damageReceiverSpikes.activeSelf && !_movementAborted && Vector2.Distance(_lastTargetFlyPos - new Vector2(0f, 0f - _flightTargetAddAltitude), _rigidBody2d.position) < 0.12f)
 			{
 				SetReceiverSpikesEnabled(value: true);
 			}

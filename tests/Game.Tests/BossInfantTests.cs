@@ -157,6 +157,8 @@ namespace Game.Tests
             // spot; the spike receiver is off until it gets there.
             GameObject spikeReceiver = boss.transform.Find("SpikeReceiver").gameObject;
             Assert.True(StepUntil(() => spikeReceiver.activeSelf, 240), "the boss never settled");
+            // The flier's own jitter of 1 clears its target before it gets within reach of the spot.
+            Engine.SetField(boss.UnitPawn, "_targetPositionRandomizedRadius", 1f);
             Transform from = EnemiesKit.Get<Transform>(boss, "_occupiedPosition");
             CombatKit.Swing(CombatKit.Hitbox(spikeReceiver.transform.position, EDamageReceiverLayer.Spike, new DamageTriggerProperties { Damage = 10 }));
             Assert.Equal(55f, boss.HealthEntity.CurrentHP);
